@@ -1,0 +1,16 @@
+using Dramelia.StPL;
+
+namespace Dramelia.SG
+{
+    /// <summary>
+    /// SGデータベースローダークラス
+    /// </summary>
+    public class SGLoader
+    {
+        /// <summary>
+        /// The private constructor prevents instances from being created.
+        /// </summary>
+        private SGLoader()
+        { ;}
+    }
+}
