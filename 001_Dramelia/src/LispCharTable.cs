@@ -1,5 +1,5 @@
 using Dramelia.Lisp;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 /// <summary>
 /// Maps a character code to the token class the reader gives it.

@@ -1,5 +1,5 @@
 using Dramelia.Lisp;
-using Serialization2;
+using Dramelia.StPL;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Dramelia;
-using Dramelia.EllanoGeometry2;
+using Dramelia.Ellano;
 
 internal partial class Module1
 {
@@ -395,9 +395,9 @@ internal partial class Module1
 		double accuracy = projection.m_pixelAccuracy;
 		// All three accuracy methods take GlobalLocker before GlobalLocker2; keep that order when
 		// nesting them.
-		using (new Serialization2.Lock(Serialization2.StObject.GlobalLocker))
+		using (new StPL.Lock(StPL.StObject.GlobalLocker))
 		{
-			using (new Serialization2.Lock(Serialization2.StObject.GlobalLocker2))
+			using (new StPL.Lock(StPL.StObject.GlobalLocker2))
 			{
 				// expand fills work, so it must run before work.boundingBox is read.
 				surface.expand(work, 0, accuracy);
@@ -765,9 +765,9 @@ internal partial class Module1
 	internal static double ComputeGeometryAccuracy(GbProjection P, GbGraphicsWork Q, GbGeometry R)
 	{
 		double pixelAccuracy = P.m_pixelAccuracy;
-		using (new Serialization2.Lock(Serialization2.StObject.GlobalLocker))
+		using (new StPL.Lock(StPL.StObject.GlobalLocker))
 		{
-			using (new Serialization2.Lock(Serialization2.StObject.GlobalLocker2))
+			using (new StPL.Lock(StPL.StObject.GlobalLocker2))
 			{
 				R.expand(Q, 0, pixelAccuracy);
 				Ge3dBox ge3dBox = new Ge3dBox();
@@ -952,9 +952,9 @@ internal partial class Module1
 	internal static double ComputeGeometryAccuracyChecked(GbProjection projection, GbGraphicsWork work, GbGeometry geometry)
 	{
 		double pixelAccuracy = projection.m_pixelAccuracy;
-		using (new Serialization2.Lock(Serialization2.StObject.GlobalLocker))
+		using (new StPL.Lock(StPL.StObject.GlobalLocker))
 		{
-			using (new Serialization2.Lock(Serialization2.StObject.GlobalLocker2))
+			using (new StPL.Lock(StPL.StObject.GlobalLocker2))
 			{
 				geometry.expand(work, 0, pixelAccuracy);
 				Ge3dBox ge3dBox = new Ge3dBox();

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
 using Dramelia;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 using Dramelia.Quadarel;
 using ta;
 

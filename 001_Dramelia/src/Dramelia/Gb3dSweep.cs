@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 using System.Collections.Generic;
 
 namespace Dramelia

@@ -1,8 +1,4 @@
 using System.Windows;
-using Dramelia.Layout;
-using Dramelia.Geometry;
-using Dramelia.Algorithms;
-using Dramelia.Other;
 using Dramelia.StPL;
 using System.Collections.Concurrent;
 

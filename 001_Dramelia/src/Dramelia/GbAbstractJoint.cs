@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System;
 using System.Reflection;
 using Dramelia.StPL;
-using static Dramelia.Module1;
+using static Module1;
 
 namespace Dramelia
 {

@@ -40,7 +40,7 @@ namespace Dramelia
 		/// The list is shared with the source after a memberwise copy, so it is replaced by a list
 		/// of duplicated elements.
 		/// </summary>
-		public override Serialization2.StObject postCopy()
+		public override StPL.StObject postCopy()
 		{
 			base.postCopy();
 			var e = new List<GbAnimateElement>();
@@ -50,7 +50,7 @@ namespace Dramelia
 			return this;
 		}
 		
-		public override void writeObject(Serialization2.ObjectWriter writer)
+		public override void writeObject(StPL.ObjectWriter writer)
 		{
 			base.writeObject(writer);
 
@@ -63,7 +63,7 @@ namespace Dramelia
 				writer.write(m_elements[i]);	// implicit
 		}
 
-		public override void readObject(Serialization2.ObjectReader reader)
+		public override void readObject(StPL.ObjectReader reader)
 		{
 			base.readObject(reader);
 			
@@ -89,31 +89,31 @@ namespace Dramelia
 			// Elements go to a buffer first so they are written as one block, matching the size
 			// prefix readFromSpeed reads.
 			using (var mem_stream = new System.IO.MemoryStream(96))
-			using (var speedwriter = new System.IO.BinaryWriter(mem_stream, Serialization2.StSystem.Encoding))
+			using (var speedwriter = new System.IO.BinaryWriter(mem_stream, StPL.StSystem.Encoding))
 			{
 				var count = m_elements.Count;
-				Serialization2.StObject.Write7BitEncodedInt(speedwriter, count);
+				StPL.StObject.Write7BitEncodedInt(speedwriter, count);
 				for (var i = 0; i < count; i++)
 					m_elements[i].writeToSpeed(speedwriter);
 
-				Serialization2.StObject.WriteToBlock(speedwriter, writer);
+				StPL.StObject.WriteToBlock(speedwriter, writer);
 			}
 		}
 
 		public override void readFromSpeed(System.IO.BinaryReader reader, GbModel model)
 		{
 			base.readFromSpeed(reader, model);
-			var speedsize = Serialization2.StObject.Read7BitEncodedInt(reader);
+			var speedsize = StPL.StObject.Read7BitEncodedInt(reader);
 			// The whole block is taken from the outer reader before parsing, so a short or
 			// unreadable block cannot shift later reads.
 			using (var mem_stream = new System.IO.MemoryStream(reader.ReadBytes(speedsize)))
-			using (var speedreader = new System.IO.BinaryReader(mem_stream, Serialization2.StSystem.Encoding))
+			using (var speedreader = new System.IO.BinaryReader(mem_stream, StPL.StSystem.Encoding))
 			{
 				// Truncated data ends the loop quietly: elements fully read so far stay, and the
 				// one being read is dropped.
 				try
 				{
-					var count = Serialization2.StObject.Read7BitEncodedInt(speedreader);
+					var count = StPL.StObject.Read7BitEncodedInt(speedreader);
 					// A zero count keeps the current list rather than clearing it.
 					if (count > 0)
 					{

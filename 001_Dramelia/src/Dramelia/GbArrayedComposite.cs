@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 #endregion
 
 namespace Dramelia
@@ -356,7 +356,7 @@ namespace Dramelia
         /// <returns>
         /// 自分自身。
         /// </returns>
-        public override Dramelia.Serialization2.StObject postCopy()
+        public override Dramelia.StPL.StObject postCopy()
         {
             base.postCopy();
 

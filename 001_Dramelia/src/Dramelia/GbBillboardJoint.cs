@@ -5,7 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using Dramelia.StPL;
-using static Dramelia.Module1;
+using static Module1;
 
 namespace Dramelia
 {

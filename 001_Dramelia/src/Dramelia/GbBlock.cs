@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia {
 	[System.Reflection.DefaultMember("Item")]

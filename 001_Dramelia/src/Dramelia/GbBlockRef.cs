@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Dramelia.StPL;
-using Dramelia.StUI;
 namespace Dramelia
 {
     [DefaultMember("Item")]

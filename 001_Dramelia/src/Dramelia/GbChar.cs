@@ -576,9 +576,9 @@ namespace Dramelia
                 // Both stroke methods nest GlobalLocker first, then GlobalLocker2. Keeping one
                 // order everywhere stops two threads from each holding one lock while waiting for
                 // the other.
-                using (Dramelia.Serialization2.Lock Lock = new Dramelia.Serialization2.Lock(Dramelia.Serialization2.StObject.GlobalLocker))
+                using (Dramelia.StPL.Lock Lock = new Dramelia.StPL.Lock(Dramelia.StPL.StObject.GlobalLocker))
                 {
-                    using (Dramelia.Serialization2.Lock Lock2 = new Dramelia.Serialization2.Lock(Dramelia.Serialization2.StObject.GlobalLocker2))
+                    using (Dramelia.StPL.Lock Lock2 = new Dramelia.StPL.Lock(Dramelia.StPL.StObject.GlobalLocker2))
                     {
 
                         // parentTextRef is dereferenced without a null check, so a struck-through
@@ -626,9 +626,9 @@ namespace Dramelia
             // This is style bit value 4, the same bit isUnderline reads.
             if ((byte)((byte)m_style & 4) != 0)
             {
-                using (Dramelia.Serialization2.Lock Lock = new Dramelia.Serialization2.Lock(Dramelia.Serialization2.StObject.GlobalLocker))
+                using (Dramelia.StPL.Lock Lock = new Dramelia.StPL.Lock(Dramelia.StPL.StObject.GlobalLocker))
                 {
-                    using (Dramelia.Serialization2.Lock Lock2 = new Dramelia.Serialization2.Lock(Dramelia.Serialization2.StObject.GlobalLocker2))
+                    using (Dramelia.StPL.Lock Lock2 = new Dramelia.StPL.Lock(Dramelia.StPL.StObject.GlobalLocker2))
                     {
                         GbText parentText = this.parentTextRef;
                         {
@@ -815,7 +815,7 @@ namespace Dramelia
         {
             // Field order here must match readFrom exactly, with version 0 written first. The
             // code, highlight, blank flag, stroke flag and all caches are not saved.
-            Dramelia.Serialization2.StObject.WriteVersionNumber(writer, 0);
+            Dramelia.StPL.StObject.WriteVersionNumber(writer, 0);
             // The style is stored as one byte, so FontType values above 255 would not round-trip.
             writer.Write((byte)this.m_style);
             writer.Write(this.m_fontHeight);
@@ -835,7 +835,7 @@ namespace Dramelia
         /// <param name="reader">読込み</param>
         public override void readFrom(System.IO.BinaryReader reader)
         {
-            Dramelia.Serialization2.StObject.ReadVersionNumber(reader);
+            Dramelia.StPL.StObject.ReadVersionNumber(reader);
             this.m_style = (FontType)reader.ReadByte();
             this.m_fontHeight = reader.ReadDouble();
             this.m_fontWidth = reader.ReadDouble();

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 using System.IO;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 
 namespace Dramelia {

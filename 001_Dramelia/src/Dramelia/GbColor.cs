@@ -3,7 +3,7 @@ namespace Dramelia
     using System;
     using System.Drawing;
     using System.Runtime.InteropServices;
-    using Dramelia.Serialization2;
+    using Dramelia.StPL;
     using System.IO;
 
     /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

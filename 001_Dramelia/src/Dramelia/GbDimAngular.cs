@@ -239,7 +239,7 @@ namespace Dramelia
 			arrow = m_arrowE;if (arrow != null) { arrowL.Add(arrow); }
 			return arrowL;
 		}
-		public override Dramelia.Serialization2.StObject postCopy()
+		public override Dramelia.StPL.StObject postCopy()
 		{
 			base.postCopy();
 			// The arrows are cloned so that a copy no longer shares them with its source.
@@ -353,7 +353,7 @@ namespace Dramelia
 			control = points__;
 			reset();
 		}
-		public override void writeObject(Dramelia.Serialization2.ObjectWriter writer)
+		public override void writeObject(Dramelia.StPL.ObjectWriter writer)
 		{
 			base.writeObject(writer);
 			// Format version marker. readObject must read the fields in exactly this order.
@@ -365,7 +365,7 @@ namespace Dramelia
 			m_arrowS.writeObject(writer);
 			m_arrowE.writeObject(writer);
 		}
-		public override void readObject(Dramelia.Serialization2.ObjectReader reader)
+		public override void readObject(Dramelia.StPL.ObjectReader reader)
 		{
 			base.readObject(reader);
 			// The version value is read but not checked.

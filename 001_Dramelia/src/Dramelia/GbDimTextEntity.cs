@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

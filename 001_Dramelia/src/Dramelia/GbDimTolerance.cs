@@ -233,7 +233,7 @@ namespace Dramelia
             }
         }
 
-        public override void writeObject(Serialization2.ObjectWriter writer)
+        public override void writeObject(StPL.ObjectWriter writer)
         {
             base.writeObject(writer);
             // The field order written below must match the non-zero-version branch of readObject.
@@ -246,7 +246,7 @@ namespace Dramelia
             writer.write((byte)JustificationValue);
         }
 
-        public override void readObject(Serialization2.ObjectReader reader)
+        public override void readObject(StPL.ObjectReader reader)
         {
             base.readObject(reader);
             int version = reader.read7BitEncodedInt();

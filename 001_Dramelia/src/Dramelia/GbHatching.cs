@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

@@ -1,5 +1,5 @@
 using System;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia;
 

@@ -330,7 +330,7 @@ namespace Dramelia
 		//---------------------------------------------------------------------
 		// writing and reading
 		//---------------------------------------------------------------------
-		public override void writeObject(Dramelia.Serialization2.ObjectWriter writer)	///< @~english @param[in] writer: Object writer. @brief Object write method.
+		public override void writeObject(Dramelia.StPL.ObjectWriter writer)	///< @~english @param[in] writer: Object writer. @brief Object write method.
 		{
 			base.writeObject(writer);
 			// This 0 must stay in step with the value readObject reads and discards. The field
@@ -340,7 +340,7 @@ namespace Dramelia
 			writer.write7BitEncodedInt(m_style);
 			writer.write7BitEncodedInt(m_size);
 		}
-		public override void readObject(Dramelia.Serialization2.ObjectReader reader)		///< @~english @param[in] reader: Object reader. @brief Object read method.
+		public override void readObject(Dramelia.StPL.ObjectReader reader)		///< @~english @param[in] reader: Object reader. @brief Object read method.
 		{
 			base.readObject(reader);
 			// The value written first by writeObject is read and discarded.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 using Dramelia.Lisp;
 using System.IO;
 using System.Drawing;

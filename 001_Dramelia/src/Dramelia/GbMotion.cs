@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

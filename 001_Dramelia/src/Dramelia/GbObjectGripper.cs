@@ -8,7 +8,7 @@ namespace Dramelia
 	/// m_copyPoints is the snapshot taken at initialize, and m_indexes lists the picked points.
 	/// Index i in m_indexes always refers to entry i in m_points.
 	/// </summary>
-	public class GbObjectGripper : Dramelia.Serialization2.StObject
+	public class GbObjectGripper : Dramelia.StPL.StObject
 	{
 		protected List<KeyValuePair<GbObjectID, Ge3dPoint[]>> m_points;
 

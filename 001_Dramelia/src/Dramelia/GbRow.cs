@@ -1,5 +1,5 @@
 using System.IO;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

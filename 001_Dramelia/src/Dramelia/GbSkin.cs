@@ -3,8 +3,8 @@ using System.IO;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using Dramelia.Serialization2;
-using Dramelia.Sg;
+using Dramelia.StPL;
+using Dramelia.SG;
 
 namespace Dramelia
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 using GCTrace = Dramelia.GbConfTrace;
 

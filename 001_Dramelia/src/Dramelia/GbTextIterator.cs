@@ -8,7 +8,7 @@ namespace Dramelia
     /// <remarks>
     /// コンストラクトしたとき、反復子は最初のGbCharの先頭を指す。
     /// </remarks>
-    public partial class GbTextIterator : Dramelia.Serialization2.StObject
+    public partial class GbTextIterator : Dramelia.StPL.StObject
     {
         #region メンバ変数
         /// <summary>

@@ -4,7 +4,7 @@ namespace Dramelia
 	/// Text style settings. fromSystemVariable and toSystemVariable use the same ids per field, so
 	/// the two lists must stay in step.
 	/// </summary>
-	public class GbTextProperty : Dramelia.Serialization2.StObject
+	public class GbTextProperty : Dramelia.StPL.StObject
 	{
 		private string m_fontName;
 
@@ -102,7 +102,7 @@ namespace Dramelia
 		/// <summary>
 		/// Adds nothing after base.postCopy and returns this instance.
 		/// </summary>
-		public override Dramelia.Serialization2.StObject postCopy()
+		public override Dramelia.StPL.StObject postCopy()
 		{
 			base.postCopy();
 			return this;

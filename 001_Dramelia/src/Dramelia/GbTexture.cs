@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

@@ -5,8 +5,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.ExceptionServices;
-using Dramelia.Serialization2;
-using Dramelia.EntityClasses;
+using Dramelia.StPL;
 
 namespace Dramelia
 {

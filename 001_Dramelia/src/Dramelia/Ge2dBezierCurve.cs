@@ -4,8 +4,8 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using Dramelia.EllanoGeometry2;
-using Dramelia.Serialization2;
+using Dramelia.Ellano;
+using Dramelia.StPL;
 
 namespace Dramelia
 {
@@ -338,7 +338,7 @@ namespace Dramelia
 			return new Ge2dPolyline(array3, array2, array);
 		}
 
-		public override Dramelia.EllanoGeometry2.EllanoCurve asEllanoCurve()
+		public override Dramelia.Ellano.EllanoCurve asEllanoCurve()
 		{
 			List<EllanoPoint> list = new List<EllanoPoint>(this.m_controlPoints.Length);
 			Ge2dPoint[] array = this.m_controlPoints;

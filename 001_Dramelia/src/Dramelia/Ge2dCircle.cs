@@ -1,5 +1,5 @@
-using Dramelia.EllanoGeometry2;
-using Dramelia.Serialization2;
+using Dramelia.Ellano;
+using Dramelia.StPL;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -8,9 +8,8 @@ using Dramelia;
 
 namespace Dramelia
 {
-	using Dramelia.EllanoGeometry2;
-	using Dramelia.Runtime;
-	using Dramelia.Serialization2;
+	using Dramelia.Ellano;
+	using Dramelia.StPL;
 
 	/// <summary>
 	/// Class for curve of 2d-space as range position of ellipse.

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using EllanoGeometry2;
-using Serialization2;
+using Dramelia.Ellano;
+using Dramelia.StPL;
 using System.Diagnostics;
 
 namespace Dramelia

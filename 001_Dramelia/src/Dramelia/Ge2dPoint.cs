@@ -3,8 +3,8 @@ using System.IO;
 
 using System.Runtime.InteropServices;
 
-using EllanoGeometry2;
-using Serialization2;
+using Dramelia.Ellano;
+using Dramelia.StPL;
 using System.Drawing;
 
 

@@ -1,5 +1,5 @@
-using EllanoGeometry2;
-using Serialization2;
+using Dramelia.Ellano;
+using Dramelia.StPL;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

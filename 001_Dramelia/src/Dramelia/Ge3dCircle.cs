@@ -4,8 +4,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Text;
 using System.IO;
-using Dramelia.Serialization2;
-using Dramelia.EllanoGeometry2;
+using Dramelia.StPL;
+using Dramelia.Ellano;
 namespace Dramelia
 {
     public class Ge3dCircle : Ge3dCurve

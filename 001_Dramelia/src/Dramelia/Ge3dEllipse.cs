@@ -1,7 +1,7 @@
 #define DEBUG
 
-using Dramelia.EllanoGeometry2;
-using Dramelia.Serialization2;
+using Dramelia.Ellano;
+using Dramelia.StPL;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -6,7 +6,7 @@ namespace Dramelia
 	/// <summary>
 	/// many faces to one 3d solid. 1999.6.17
 	/// </summary>
-	public class Ge3dMakeSolid : Dramelia.Serialization2.StObject
+	public class Ge3dMakeSolid : Dramelia.StPL.StObject
 	{
 		/// <summary>
 		/// face list.

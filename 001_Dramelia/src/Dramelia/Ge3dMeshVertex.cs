@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia {
     public class Ge3dMeshVertex : GeGeometry {

@@ -1,7 +1,7 @@
 namespace Dramelia
 {
-    using Dramelia.EllanoGeometry2;
-    using Dramelia.Serialization2;
+    using Dramelia.Ellano;
+    using Dramelia.StPL;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;

@@ -1,4 +1,4 @@
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

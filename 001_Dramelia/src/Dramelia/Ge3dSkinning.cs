@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Dramelia.Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia
 {
@@ -128,7 +128,7 @@ namespace Dramelia
             }
         }
 
-        public override Dramelia.Serialization2.StObject postCopy()
+        public override Dramelia.StPL.StObject postCopy()
         {
             base.postCopy();
             List<Ge3dCurve> m_curves = this.m_curves;

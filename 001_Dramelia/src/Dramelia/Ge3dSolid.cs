@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
-using Dramelia.Serialization2;
-using Dramelia.EllanoGeometry2;
+using Dramelia.StPL;
+using Dramelia.Ellano;
 
 namespace Dramelia
 {

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-using Dramelia.Serialization2;
-using Dramelia.Sg;
+using Dramelia.StPL;
+using Dramelia.SG;
 
 namespace Dramelia
 {

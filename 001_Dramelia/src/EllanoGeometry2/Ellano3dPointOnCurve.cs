@@ -1,4 +1,4 @@
-namespace EllanoGeometry2
+namespace Dramelia.Ellano
 {
     public class Ellano3dPointOnCurve:Ellano3dPoint
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Serialization2;
+using Dramelia.StPL;
 
-namespace EllanoGeometry2
+namespace Dramelia.Ellano
 {
 	public class EllanoBrepsSolid : StObject, IDisposable
 	{

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace EllanoGeometry2
+namespace Dramelia.Ellano
 {
     public abstract class EllanoCompositeCurve:EllanoBoundedCurve
     {

@@ -1,4 +1,4 @@
-namespace EllanoGeometry2
+namespace Dramelia.Ellano
 {
     public abstract class EllanoHyperbola:EllanoConic
     {

@@ -1,8 +1,8 @@
 using Dramelia;
-using EllanoGeometry2;
-using EllanoGeometry2.Topology;
+using Dramelia.Ellano;
+using Dramelia.Ellano;
 
-namespace EllanoGeometry2
+namespace Dramelia.Ellano
 {
 	/// <summary> 
 	/// ストライプ要素 

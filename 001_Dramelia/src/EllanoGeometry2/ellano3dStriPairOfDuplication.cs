@@ -1,9 +1,9 @@
 using System.IO;
 using Dramelia;
-using Serialization2;
-using EllanoGeometry2.Topology;
+using Dramelia.StPL;
+using Dramelia.Ellano;
 
-namespace EllanoGeometry2
+namespace Dramelia.Ellano
 {
 	/// <summary>
 	/// ３Ｄストライプ重複頂点対 

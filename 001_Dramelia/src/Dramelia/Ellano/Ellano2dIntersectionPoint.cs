@@ -1,4 +1,3 @@
-using Dramelia.Geometry;
 using static KendLibrary2d.ModuleEllanoLib;
 
 namespace Dramelia.Ellano

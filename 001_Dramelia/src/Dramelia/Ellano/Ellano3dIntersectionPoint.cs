@@ -1,4 +1,3 @@
-using Dramelia.Geometry;
 using static KendLibrary3d.ModuleEllanoLib;
 
 namespace Dramelia.Ellano

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using Dramelia.Geometry;
 using static KendLibrary2d.ModuleEllanoLib;
 
 namespace Dramelia.Ellano

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
-using Dramelia.Utility;
-using Serialization2;
+using Dramelia.StPL;
 
 namespace Dramelia.Quadarel
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-namespace Dramelia.Serialization2
+namespace Dramelia.StPL
 {
     public class Lock : IDisposable
     {
