@@ -54,28 +54,28 @@ internal class LispParser : LispParserBase
 
 	public LispObject ReadExpression(LispReadStream stream)
 	{
-		this.e(stream);
+		this.Bind(stream);
 		return this.ReadNext();
 	}
 
 	/// <summary>
-	/// Each SaveState call advances to the next token, and this override also keeps the current
-	/// mark, value and token so RestoreState can put them back.
+	/// Each ReadToken call advances to the next token, and this override also keeps the current
+	/// mark, value and token so Rewind can put them back.
 	/// </summary>
-	protected override LispObject SaveState()
+	protected override LispObject ReadToken()
 	{
-		this.SavedMark = xn;
-		this.SavedValue = xj;
-		this.SavedToken = xk;
-		return base.SaveState();
+		this.SavedMark = tokenStart;
+		this.SavedValue = result;
+		this.SavedToken = currentToken;
+		return base.ReadToken();
 	}
 
-	protected override void RestoreState()
+	protected override void Rewind()
 	{
-		base.RestoreState();
-		xn = this.SavedMark;
-		xj = this.SavedValue;
-		xk = this.SavedToken;
+		base.Rewind();
+		tokenStart = this.SavedMark;
+		result = this.SavedValue;
+		currentToken = this.SavedToken;
 	}
 
 	/// <summary>
@@ -83,7 +83,7 @@ internal class LispParser : LispParserBase
 	/// </summary>
 	public LispObject ReadNext()
 	{
-		if (xi.atEnd())
+		if (stream.atEnd())
 		{
 			return LispNil.NullList;
 		}
@@ -92,28 +92,28 @@ internal class LispParser : LispParserBase
 
 	protected LispObject ReadDatum()
 	{
-		this.SaveState();
-		if (xk == EofToken)
+		this.ReadToken();
+		if (currentToken == EofToken)
 		{
 			return LispNil.NullList;
 		}
-		if (xk == NumberToken)
+		if (currentToken == NumberToken)
 		{
-			return xj;
+			return result;
 		}
-		if (xk == StringToken)
+		if (currentToken == StringToken)
 		{
-			return xj;
+			return result;
 		}
-		if (xk == ObjectToken)
+		if (currentToken == ObjectToken)
 		{
-			return xj;
+			return result;
 		}
-		if (xk == SymbolToken)
+		if (currentToken == SymbolToken)
 		{
-			return xj;
+			return result;
 		}
-		if (xk == QuoteToken)
+		if (currentToken == QuoteToken)
 		{
 			// A quote token wraps the next datum as (quote datum), so 'x reads as a two-element
 			// list.
@@ -122,7 +122,7 @@ internal class LispParser : LispParserBase
 		}
 		else
 		{
-			if (xk != LeftParenToken)
+			if (currentToken != LeftParenToken)
 			{
 				throw new Exception(SyntaxError.ToString());
 			}
@@ -132,46 +132,46 @@ internal class LispParser : LispParserBase
 
 	protected LispObject ReadList()
 	{
-		this.SaveState();
+		this.ReadToken();
 		// End of input inside a list closes it as if a closing parenthesis were read, so
 		// unbalanced input is not reported.
-		if (xk == EofToken)
+		if (currentToken == EofToken)
 		{
 			return LispNil.NullList;
 		}
-		if (xk == RightParenToken)
+		if (currentToken == RightParenToken)
 		{
 			return LispNil.NullList;
 		}
-		if (xk == LeftParenToken)
+		if (currentToken == LeftParenToken)
 		{
 			// A nested opening parenthesis reads the inner list first, then continues the outer
 			// list with what follows it.
 			return LispCons.Head_tail(this.ReadList(), this.ReadList());
 		}
-		if (xk == NumberToken)
+		if (currentToken == NumberToken)
 		{
-			return LispCons.Head_tail(xj, this.ReadList());
+			return LispCons.Head_tail(result, this.ReadList());
 		}
-		if (xk == StringToken)
+		if (currentToken == StringToken)
 		{
-			return LispCons.Head_tail(xj, this.ReadList());
+			return LispCons.Head_tail(result, this.ReadList());
 		}
-		if (xk == ObjectToken)
+		if (currentToken == ObjectToken)
 		{
-			return LispCons.Head_tail(xj, this.ReadList());
+			return LispCons.Head_tail(result, this.ReadList());
 		}
-		if (xk == SymbolToken)
+		if (currentToken == SymbolToken)
 		{
-			return LispCons.Head_tail(xj, this.ReadList());
+			return LispCons.Head_tail(result, this.ReadList());
 		}
 		// Dotted tail: the datum after the period becomes the list's tail and must be followed
 		// directly by a closing parenthesis.
-		if (xk == PeriodToken)
+		if (currentToken == PeriodToken)
 		{
 			LispObject o = this.ReadDatum();
-			this.SaveState();
-			if (xk == RightParenToken)
+			this.ReadToken();
+			if (currentToken == RightParenToken)
 			{
 				return o;
 			}
@@ -180,14 +180,14 @@ internal class LispParser : LispParserBase
 		}
 		else
 		{
-			if (xk == QuoteToken)
+			if (currentToken == QuoteToken)
 			{
 				LispList o = LispCons.Head_tail(this.ReadDatum(), LispNil.NullList);
 				o = LispCons.Head_tail(QuoteToken, o);
 				return LispCons.Head_tail(o, this.ReadList());
 			}
 			// The saved token state is restored before throwing on an unexpected token.
-			this.RestoreState();
+			this.Rewind();
 			throw new Exception(SyntaxError.ToString());
 		}
 	}

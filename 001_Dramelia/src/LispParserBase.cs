@@ -34,6 +34,12 @@ class LispParserBase : LispObject
     protected LispReader formFactory;                // reader for code in braces
     protected int tokenStart;
 
+    protected LispParserBase()
+    {
+        charClassTable = LispCharTable.Instance;
+        formFactory = new LispReader();
+    }
+
     /// <summary>
     /// Return a copy made by the base clone.
     /// </summary>

@@ -153,23 +153,23 @@ internal class LispReader : StObject
 			return items[0];
 		}
 		second = items[1];
-		if (first.isNumber() && ((object)AtSymbol == (object)second || (object)CommaSymbol == (object)second))
+		if (first.isNumber() && (AtSymbol.Equals(second) || CommaSymbol.Equals(second)))
 		{
 			return BuildPoint(items);
 		}
-		if ((object)XKeywordSymbol == (object)second && ((object)PointSymbol == (object)first || (object)Ge3dPointSymbol == (object)first || (object)Ge2dPointSymbol == (object)first))
+		if (XKeywordSymbol.Equals(second) && (PointSymbol.Equals(first) || Ge3dPointSymbol.Equals(first) || Ge2dPointSymbol.Equals(first)))
 		{
 			return BuildPoint(items);
 		}
-		if ((object)ByteArraySymbol == (object)first && (object)FromPackedStringSymbol == (object)second)
+		if (ByteArraySymbol.Equals(first) && FromPackedStringSymbol.Equals(second))
 		{
 			return BuildByteArray(items);
 		}
-		if ((object)ImageSymbol == (object)first && (object)ExtentSymbol == (object)second)
+		if (ImageSymbol.Equals(first) && ExtentSymbol.Equals(second))
 		{
 			return BuildImage(items);
 		}
-		if ((object)BitmapSymbol == (object)first && (object)ExtentSymbol == (object)second)
+		if (BitmapSymbol.Equals(first) && ExtentSymbol.Equals(second))
 		{
 			return BuildBitmap(items);
 		}
@@ -180,7 +180,7 @@ internal class LispReader : StObject
 	{
 		LispObject first = items[0];
 		_ = items[1];
-		if ((object)ByteArraySymbol != (object)first && (object)FromPackedStringSymbol != (object)first)
+		if (!ByteArraySymbol.Equals(first) && !FromPackedStringSymbol.Equals(first))
 		{
 			throw new Exception("unexpected error");
 		}
@@ -190,7 +190,7 @@ internal class LispReader : StObject
 	protected LispImage BuildImage(ItemList<LispObject> items)
 	{
 		LispObject first = items[0];
-		if ((object)ImageSymbol == (object)first)
+		if (ImageSymbol.Equals(first))
 		{
 			return DecodeImageBits(items);
 		}
@@ -200,7 +200,7 @@ internal class LispReader : StObject
 	protected LispImage BuildBitmap(ItemList<LispObject> items)
 	{
 		LispObject first = items[0];
-		if ((object)BitmapSymbol == (object)first)
+		if (BitmapSymbol.Equals(first))
 		{
 			return DecodeImageBits(items);
 		}
@@ -282,9 +282,9 @@ internal class LispReader : StObject
 			Fail("unexpected error");
 			return null;
 		}
-		if ((object)PointSymbol != (object)first && (object)Ge2dPointSymbol != (object)first)
+		if (!PointSymbol.Equals(first) && !Ge2dPointSymbol.Equals(first))
 		{
-			if ((object)Ge3dPointSymbol == (object)first)
+			if (Ge3dPointSymbol.Equals(first))
 			{
 				return new Lisp3dPoint(((LispNumber)items[2]).doubleValue(), ((LispNumber)items[4]).doubleValue(), ((LispNumber)items[6]).doubleValue());
 			}
@@ -352,7 +352,7 @@ internal class LispReader : StObject
 					Fail("8-bit integer or right bracket");
 					return;
 				}
-				builder.Append(tokenValue.ToString());
+				builder.Append((char)((LispNumber)value).intValue());
 				NextToken();
 			}
 			while (tokenType != (string)RightBracketSymbol);
@@ -391,7 +391,7 @@ internal class LispReader : StObject
 		}
 		if ((string)StringSymbol != tokenType && (string)NumberSymbol != tokenType && (string)CharacterSymbol != tokenType)
 		{
-			if ((object)MinusSymbol == (object)tokenValue)
+			if (MinusSymbol.Equals(tokenValue))
 			{
 				char next = currentChar;
 				if (next != 0 && Module1.h(next) != 0)
@@ -483,7 +483,7 @@ internal class LispReader : StObject
 		else
 		{
 			SymbolTable classes = charClasses;
-			if ((object)MinusSymbol == (object)tokenValue)
+			if (MinusSymbol.Equals(tokenValue))
 			{
 				char next = currentChar;
 				if (next != 0 && (LispString)DigitClassSymbol == (LispString)classes[next])
@@ -924,7 +924,7 @@ internal class LispReader : StObject
 			{
 				digit = -1;
 			}
-			if (digit < 0 && radix - 1 < digit)
+			if (digit < 0 || radix - 1 < digit)
 			{
 				input.skip(-1);
 				return radix;

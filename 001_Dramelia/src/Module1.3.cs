@@ -41,7 +41,7 @@ internal partial class Module1
 			if (num == 1)
 			{
 				Ge3dPolyline ge3dPolyline = new Ge3dPolyline(outlines[0]);
-				ge3dPolyline.transformBy(text.l);
+				ge3dPolyline.transformBy(text.position);
 				list.Add(ge3dPolyline);
 				result = list;
 			}
@@ -89,7 +89,7 @@ internal partial class Module1
 					if (ge2dPolyline2 != null)
 					{
 						Ge3dPolyline ge3dPolyline2 = new Ge3dPolyline(ge2dPolyline2);
-						ge3dPolyline2.transformBy(text.l);
+						ge3dPolyline2.transformBy(text.position);
 						list2.Add(ge3dPolyline2);
 					}
 				}

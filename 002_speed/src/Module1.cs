@@ -140,7 +140,7 @@ namespace speed
                         // The archive type and the saved object are set on the model so that they
                         // are serialized with it; both are reset once the file is written so the
                         // model goes back to a normal archive.
-                        model.archiveType = ArchiveType.eMaterialArchive;
+                        model.archiveType = ArchiveType.MasterSurface;
                         model.archiveMasterSurface = masterMaterial;
                         using (MemoryStream memoryStream = new MemoryStream(1048576))
                         {
@@ -175,7 +175,7 @@ namespace speed
                             value.Write(num);
                             value.Write(array);
                             value.Flush();
-                            model.archiveType = ArchiveType.eNormalArchive;
+                            model.archiveType = ArchiveType.Document;
                             model.archiveMasterSurface = null;
                         }
                     }
@@ -212,7 +212,7 @@ namespace speed
                         num = 0;
                         // As with materials, the block is attached to the model only so that it is
                         // serialized with it.
-                        model.archiveType = ArchiveType.eBlockArchive;
+                        model.archiveType = ArchiveType.Block;
                         model.archiveBlock = block;
                         using (MemoryStream memoryStream = new MemoryStream(1048576))
                         {
@@ -241,7 +241,7 @@ namespace speed
                             value.Write(num);
                             value.Write(array);
                             value.Flush();
-                            model.archiveType = ArchiveType.eNormalArchive;
+                            model.archiveType = ArchiveType.Document;
                             model.archiveMasterSurface = null;
                         }
                     }

@@ -712,21 +712,21 @@ internal class DashPatternTable
     {
         switch ( style )
         {
-            case Dramelia.PenStyle.Dashed:
+            case Dramelia.PenStyle.Dash:
                 return dashedPattern;
-            case Dramelia.PenStyle.Dotted:
+            case Dramelia.PenStyle.Dot:
                 return dottedPattern;
-            case Dramelia.PenStyle.DashedDot:
+            case Dramelia.PenStyle.DashDot:
                 return dashedDotPattern;
-            case Dramelia.PenStyle.DashedDoubleDot:
+            case Dramelia.PenStyle.DashDotDot:
                 return dashedDoubleDotPattern;
-            case Dramelia.PenStyle.Phantom:
+            case Dramelia.PenStyle.Dash2:
                 return phantomPattern;
-            case Dramelia.PenStyle.PhantomX2:
+            case Dramelia.PenStyle.Dot2:
                 return phantomX2Pattern;
-            case Dramelia.PenStyle.UserDefinedPattern1:
+            case Dramelia.PenStyle.DashDot2:
                 return userDefinedPattern1;
-            case Dramelia.PenStyle.UserDefinedPattern2:
+            case Dramelia.PenStyle.DashDotDot2:
                 return userDefinedPattern2;
             // Solid, and any style not listed above, lands here: a debug assert fires and the
             // dashed pattern is returned.

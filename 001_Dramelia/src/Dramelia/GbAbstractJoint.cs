@@ -192,8 +192,16 @@ namespace Dramelia
             return getJointMatrix(projection, m, 1.0);
         }
 
+        /// <summary>
+        /// Starts timed playback of one animation step: the clock starts now, the step's start
+        /// time is its offset and times its length (ms). Only a joint set to animate plays.
+        /// </summary>
         public virtual void initAnimate(string animationName, GbAnimateElement animateElement)
         {
+            m_animateElement = animateElement;
+            m_animateStart = Environment.TickCount;
+            m_isPlayAnimation = animateElement != null && isAnimate;
+            if (m_isPlayAnimation) setAnimateAlpha(animateElement.isPositiveDirection ? 0.0 : 1.0);
         }
 
         public virtual Ge3dMatrix getAnimateMatrix(double parameter)
@@ -201,13 +209,48 @@ namespace Dramelia
             return null;
         }
 
+        /// <summary>
+        /// Moves the joint to the pose for the time elapsed since initAnimate: 0 before the
+        /// offset, then elapsed/times up to 1 (a repeating step starts again from 0), mirrored
+        /// for the negative direction. Example: offset 500, length 2000, 1500 ms elapsed: 0.5.
+        /// </summary>
         public virtual void doAnimate()
+        {
+            if (!m_isPlayAnimation || m_animateElement == null) return;
+            setAnimateAlpha(animateParameter(Environment.TickCount - m_animateStart));
+        }
+
+        /// <summary>Ends playback; the joint returns to its stored value.</summary>
+        public virtual void stopAnimate()
+        {
+            m_isPlayAnimation = false;
+            m_animateElement = null;
+        }
+
+        /// <summary>Playback parameter 0..1 after elapsed milliseconds.</summary>
+        public double animateParameter(int elapsed)
+        {
+            GbAnimateElement e = m_animateElement;
+            if (e == null) return 0.0;
+            double t = elapsed - e.startTime;
+            if (t <= 0) t = 0.0;
+            else if (e.times <= 0) t = 1.0;
+            else
+            {
+                t /= e.times;
+                if (e.isRepeat) t -= Math.Floor(t);
+                else if (t > 1.0) t = 1.0;
+            }
+            return e.isPositiveDirection ? t : 1.0 - t;
+        }
+
+        /// <summary>Sets the playback rate getJointMatrix uses; joints without animation ignore it.</summary>
+        protected virtual void setAnimateAlpha(double alpha)
         {
         }
 
-        public virtual void stopAnimate()
-        {
-        }
+        protected GbAnimateElement m_animateElement;
+        protected int m_animateStart;
 
         /// <summary>
         /// With no animation, the base class always reports it as finished, so callers waiting on
@@ -216,11 +259,15 @@ namespace Dramelia
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool isAnimateFinish()
         {
-            return true;
+            GbAnimateElement e = m_animateElement;
+            if (!isPlayAnimation || e == null) return true;
+            return !e.isRepeat && Environment.TickCount - m_animateStart >= e.startTime + e.times;
         }
 
+        /// <summary>Drops the scene-graph animation handle.</summary>
         public virtual void removeSGAnimate()
         {
+            m_sgAnimate = IntPtr.Zero;
         }
     }
 }

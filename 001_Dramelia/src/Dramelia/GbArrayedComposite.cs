@@ -15,9 +15,10 @@ namespace Dramelia
     /// 
     /// オブジェクトの移動、複写、削除の処理は、レイヤ・レイヤクラス・ブックマークで実行します。
     /// </summary>
-    [DefaultMember("Item")]
     public class GbArrayedComposite : GbComposite
     {
+        protected List<GbObject> m_list; // 子の並び
+
         /// <summary>
         /// オブジェクトをディープコピーします。
         /// </summary>

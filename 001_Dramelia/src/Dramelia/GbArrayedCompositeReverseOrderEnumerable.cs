@@ -8,6 +8,8 @@ namespace Dramelia
 	/// </summary>
 	public partial class GbArrayedCompositeReverseOrderEnumerable : IEnumerable<GbObject>
 	{
+		protected GbArrayedComposite m_arrayed;
+
 		public GbArrayedCompositeReverseOrderEnumerable(GbArrayedComposite o)
 		{
 			m_arrayed = o;

@@ -11,6 +11,8 @@ namespace Dramelia
 	[DefaultMember("Item")]
 	public class GbArrayedLayer : GbArrayedComposite
 	{
+		protected int m_numericID; // 数値レイヤ名
+
 		/// <summary>
 		/// オブジェクトの複製を作成します。
 		/// </summary>

@@ -95,7 +95,7 @@ namespace Dramelia
                     ge3dMatrix.product(m);
                 }
 
-                return GetBillboardMatrix(this, ge3dMatrix, projection);
+                return ComputeBillboardMatrix(this, ge3dMatrix, projection);
             }
 
             return new Ge3dMatrix();
@@ -129,7 +129,7 @@ namespace Dramelia
         public override bool oSnap(GbView view, Point point, ref Ge3dPoint snapPoint)
         {
             GbGraphicsWork graphicsWork = view.model.graphicsWork;
-            Ge3dLine[] billboardBorder = GetBillboardBorder(this, view.projection);
+            Ge3dLine[] billboardBorder = GetBillboardJointLines(this, view.projection);
             for (int num = 0; num < billboardBorder.Length; num++)
             {
                 Ge3dLine ge3dLine = billboardBorder[num];
@@ -156,7 +156,7 @@ namespace Dramelia
             if (isSelected() || gc.View.getGraphicsMode() == FrameBufferMode.Secondary)
             {
                 int num = 0;
-                Ge3dLine[] billboardBorder = GetBillboardBorder(this, gc.projection);
+                Ge3dLine[] billboardBorder = GetBillboardJointLines(this, gc.projection);
                 GraphicsPen pen = drawingPen(gc);
                 if (0 < billboardBorder.Length)
                 {
@@ -175,7 +175,7 @@ namespace Dramelia
         {
             base.renderEdge(rc, buffer, pen, enableBreak);
             int num = 0;
-            Ge3dLine[] billboardBorder = GetBillboardBorder(this, rc.projection);
+            Ge3dLine[] billboardBorder = GetBillboardJointLines(this, rc.projection);
             if (0 < billboardBorder.Length)
             {
                 do

@@ -108,13 +108,13 @@ namespace Dramelia {
                 // The selection colours are read from system variables each time the property is
                 // accessed, so changing a variable affects later calls. The stored integer is
                 // taken as a packed ARGB value.
-                Color color = Color.FromArgb(GbSystemVariable.GetInt32((int)GbSystemVariableId.System__SelectionColor_1));
+                Color color = Color.FromArgb(GbSystemVariable.GetInt32((int)VReg.HighlightColor));
                 return new GbBrush(BrushStyle.Solid, color);
             }
         }
         public static GbBrush Selection2 {
             get {
-                Color color = Color.FromArgb(GbSystemVariable.GetInt32((int)GbSystemVariableId.System__SelectionColor_2));
+                Color color = Color.FromArgb(GbSystemVariable.GetInt32((int)VReg.HighlightColor2));
                 return new GbBrush(BrushStyle.Solid, color);
             }
         }

@@ -604,12 +604,12 @@ namespace Dramelia
                             }
                             // Both ends are computed in text-local coordinates first and only then
                             // mapped through the parent's l, so they get the same transform.
-                            parentText.l.applyToPoint(ref point1);
-                            parentText.l.applyToPoint(ref ptEnd);
+                            parentText.position.applyToPoint(ref point1);
+                            parentText.position.applyToPoint(ref ptEnd);
                             // Each stroke adds exactly two points: a Normal start and an
                             // SInvisible end.
                             buffer.addPoint(ref point1, VertexType.Normal);
-                            buffer.addPoint(ref ptEnd, VertexType.SInvisible);
+                            buffer.addPoint(ref ptEnd, VertexType.Break);
                         }
                     }
                 }
@@ -654,10 +654,10 @@ namespace Dramelia
                                 ptEnd.y = ptEnd.y + dUnderline1;
                                 ptEnd.x += this.calcWidthMM();
                             }
-                            parentText.l.applyToPoint(ref point1);
-                            parentText.l.applyToPoint(ref ptEnd);
+                            parentText.position.applyToPoint(ref point1);
+                            parentText.position.applyToPoint(ref ptEnd);
                             buffer.addPoint(ref point1, VertexType.Normal);
-                            buffer.addPoint(ref ptEnd, VertexType.SInvisible);
+                            buffer.addPoint(ref ptEnd, VertexType.Break);
                         }
                     }
                 }
@@ -924,9 +924,9 @@ namespace Dramelia
             Ge2dPoint gE2dPoint1 = this.c(ge2dPointArray[0], pfont, center);
             this.AddVertex(false, pts, gE2dPoint1, VertexType.Normal);
             Ge2dPoint gE2dPoint2 = this.c(ge2dPointArray[1], pfont, center);
-            this.AddVertex(false, pts, gE2dPoint2, VertexType.SVisible);
+            this.AddVertex(false, pts, gE2dPoint2, VertexType.Bezier);
             Ge2dPoint gE2dPoint3 = this.c(ge2dPointArray[2], pfont, center);
-            this.AddVertex(false, pts, gE2dPoint3, VertexType.SVisible);
+            this.AddVertex(false, pts, gE2dPoint3, VertexType.Bezier);
             Ge2dPoint gE2dPoint4 = this.c(ge2dPointArray[3], pfont, center);
             this.AddVertex(false, pts, gE2dPoint4, VertexType.Normal);
         }

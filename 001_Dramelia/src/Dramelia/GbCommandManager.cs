@@ -55,10 +55,10 @@ namespace Dramelia
             // A command always needs a model before it starts.
             cmd.model = currentModel; // 始める前に必ずモデルは必要
             cmd.nextStep = 0;
-            cmd.step = 0;
-            switch (cmd.type)
+            cmd.Step = 0;
+            switch (cmd.CommandKind)
             {
-                case GbCommandType.Normal:
+                case GbCommandType.Single:
                     cmd.doCommand();
                     // doCommand may itself start or end commands; the popped entry is only
                     // disposed when this command is still on top.
@@ -97,14 +97,14 @@ namespace Dramelia
                 p = peek();
                 // A step of -2 means the command has finished; it is popped and the command
                 // beneath it is reactivated.
-                if (p.step != -2)
+                if (p.Step != -2)
                 {
                     int n = p.doCommand();
-                    p.step = n;
+                    p.Step = n;
                     p.nextStep = n;
                     p.UpdatePrompt();
                 }
-                if (p.step == -2)
+                if (p.Step == -2)
                 {
                     exit();
                     p = peek();
@@ -119,9 +119,9 @@ namespace Dramelia
         {
             if (commandStack.Count == 0) return;
             GbCommand p;
-            switch (newCmd.type)
+            switch (newCmd.CommandKind)
             {
-                case GbCommandType.Normal:
+                case GbCommandType.Single:
                 case GbCommandType.Interrupt:
                     p = peek();
                     if (p != null)
@@ -129,7 +129,7 @@ namespace Dramelia
                         // A Normal or Interrupt command pops every non-Continue command above it
                         // that is Normal, and an Interrupt also pops interrupts of the same or
                         // higher level; a Continue command always stops the unwinding.
-                        while (p.type != GbCommandType.Continue && (p.type == GbCommandType.Normal || (newCmd.level <= p.level && newCmd.type == GbCommandType.Interrupt)))
+                        while (p.CommandKind != GbCommandType.Continue && (p.CommandKind == GbCommandType.Single || (newCmd.level <= p.level && newCmd.CommandKind == GbCommandType.Interrupt)))
                         {
                             p.cancel();
                             exit();
@@ -146,7 +146,7 @@ namespace Dramelia
                         {
                             // A Continue command pops everything down to the first non-Normal
                             // command whose level is lower than its own.
-                            if (p.type != GbCommandType.Normal && newCmd.level > p.level) break;
+                            if (p.CommandKind != GbCommandType.Single && newCmd.level > p.level) break;
                             p.cancel();
                             exit();
                             p = peek();

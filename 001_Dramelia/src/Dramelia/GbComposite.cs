@@ -273,7 +273,7 @@ namespace Dramelia
                     break;
                 }
                 DrawStatus drawStatus = o.testShowing(view.projection);
-                if (drawStatus == DrawStatus.None) continue;
+                if (drawStatus == DrawStatus.Invisible) continue;
 
                 // OSMODE bit 2 skips children that are already selected.
                 if ((GbSystemVariable.GetInt32(SystemVariableInt.OSMODE) & 2) != 0)
@@ -286,7 +286,7 @@ namespace Dramelia
                 // OSMODE bit 4 skips children whose draw status is greater than Projection.
                 if (((GbSystemVariable.GetInt32(SystemVariableInt.OSMODE) & 4) != 0))
                 {
-                    if ((int)drawStatus > (int)DrawStatus.Projection)
+                    if ((int)drawStatus > (int)DrawStatus.Visible)
                     {
                         continue;
                     }
@@ -449,7 +449,7 @@ namespace Dramelia
             base.setVisibleSGMesh(rc, drawStatus);
             // A visible group tests each child against the projection. A hidden group passes None
             // to every child, which hides them all.
-            if (drawStatus != DrawStatus.None)
+            if (drawStatus != DrawStatus.Invisible)
             {
                 foreach (GbObject o in this)
                 {
@@ -469,7 +469,7 @@ namespace Dramelia
         public override void setVisibleSGEdge(GlRenderingContext rc, DrawStatus drawStatus)
         {
             base.setVisibleSGEdge(rc, drawStatus);
-            if (drawStatus != DrawStatus.None)
+            if (drawStatus != DrawStatus.Invisible)
             {
                 foreach (GbObject o in this)
                 {
@@ -489,7 +489,7 @@ namespace Dramelia
         public override void setVisibleSGShape(GlRenderingContext rc, DrawStatus drawStatus)
         {
             base.setVisibleSGShape(rc, drawStatus);
-            if (drawStatus != DrawStatus.None)
+            if (drawStatus != DrawStatus.Invisible)
             {
                 foreach (GbObject o in this)
                 {

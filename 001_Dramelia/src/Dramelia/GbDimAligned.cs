@@ -98,7 +98,7 @@ namespace Dramelia
         {
             m_text.textLocation = pt;
 
-            if (movementMeans == GbDimPosMeans.TEXT_POS)
+            if (movementMeans == DimMove.LineWithText)
             {
                 control[2] = pt;
             }

@@ -5,7 +5,7 @@ namespace Dramelia
     /// <summary>
 	/// Angular dimension entity.
 	/// </summary>
-	public class GbDimAngular : GbDimension
+	public partial class GbDimAngular : GbDimension
 	{
 		/// <summary>
 		/// Tolerance used for point equality, minimum lengths and angle comparisons.
@@ -268,7 +268,7 @@ namespace Dramelia
 		public override void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
 		{
 			int dimStyle;
-			dimStyle = GbSystemVariable.GetInt32(GbSystemVariableKind.DimStyle);
+			dimStyle = GbSystemVariable.GetInt32(8218);
 			// Bit 2 of the DimStyle system variable switches angular dimensions on or off.
 			// renderEdge uses the same test.
 			if ((dimStyle & 2) != 0 && isShowing(gc.projection))
@@ -295,7 +295,7 @@ namespace Dramelia
 		public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, bool enableBreak)
 		{
 			int dimStyle;
-			dimStyle = GbSystemVariable.GetInt32(GbSystemVariableKind.DimStyle);
+			dimStyle = GbSystemVariable.GetInt32(8218);
 			if ((dimStyle & 2) != 0 && isShowing(rc.projection))
 			{
 				base.renderEdge(rc, buffer, pen, enableBreak);
@@ -820,7 +820,7 @@ namespace Dramelia
                         }
                         return;
                     }
-                    else if (alignV == DimAlignV.Inside)
+                    else if (alignV == DimAlignV.VertCentered)
                     {
                         m_text.align = TextAlign.Center | TextAlign.Middle;
                     }
@@ -984,7 +984,7 @@ namespace Dramelia
 
                     Ge3dPoint ptx;
                     //文字位置
-                    GbTextBase myText = m_text;
+                    GbDimTextUnit myText = m_text;
                     if (alignV == DimAlignV.Outside)
                     {
                         myText.align = (myText.align & ~(TextAlign.Middle | TextAlign.Bottom)) | TextAlign.Bottom;
@@ -1324,7 +1324,7 @@ namespace Dramelia
 				tMatrix3.u = ptX;
 				tMatrix3.v = pt0;
 				tMatrix3.w = tMatrix3.u;
-				tMatrix3.w.crossProduct(ref tMatrix3.v);
+				tMatrix3.w = tMatrix3.u.crossProduct(ref tMatrix3.v);
 				if (isTextMove())
 				{
 					Ge3dPoint ptt = m_text.textLocation;

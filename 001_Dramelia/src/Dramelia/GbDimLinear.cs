@@ -640,11 +640,11 @@ namespace Dramelia
 			}
 			// An extension line is made only when it is not suppressed and its control point is
 			// farther than offset from the dimension line.
-			if ((this.suppressLine & DimLine.First) == DimLine.None && new Ge3dLine(ref work.m_control[0], ref work.m_points[0]).length() > this.offset)
+			if ((this.suppressLine & DimLineSuppress.ExtLine0Suppress) == DimLineSuppress.Null && new Ge3dLine(ref work.m_control[0], ref work.m_points[0]).length() > this.offset)
 			{
 				this.extendSuppressPoints(work.m_control[0], work.m_points[0]);
 			}
-			if ((this.suppressLine & DimLine.Second) == DimLine.None && new Ge3dLine(ref work.m_control[1], ref work.m_points[1]).length() > this.offset)
+			if ((this.suppressLine & DimLineSuppress.ExtLine1Suppress) == DimLineSuppress.Null && new Ge3dLine(ref work.m_control[1], ref work.m_points[1]).length() > this.offset)
 			{
 				this.extendSuppressPoints(work.m_control[1], work.m_points[1]);
 			}
@@ -664,7 +664,7 @@ namespace Dramelia
 		protected override void movementPoint(Ge3dPoint pt)
 		{
 			this.m_text.textLocation = pt;
-			if (this.movementMeans == DimMove.MoveTextNone)
+			if (this.movementMeans == DimMove.LineWithText)
 			{
 				Ge3dPoint control = this.control[2] + this.ocs.v;
 				Ge3dLine ge3dLine = new Ge3dLine(ref this.control[2], ref control);
@@ -769,7 +769,7 @@ namespace Dramelia
 		/// </summary>
 		protected override void postTextLocationEx(TextAlign align, Ge3dPoint location, Ge3dPoint center)
 		{
-			if (this.movementMeans == DimMove.MoveTextNone)
+			if (this.movementMeans == DimMove.LineWithText)
 			{
 				Ge3dPoint ge3dPoint = default(Ge3dPoint);
 				Ge3dPoint ge3dPoint2 = default(Ge3dPoint);
@@ -964,7 +964,7 @@ namespace Dramelia
 				}
 				// Only MoveTextNone pulls the text onto the dimension line before crossings are
 				// found.
-				if (this.movementMeans == DimMove.MoveTextNone)
+				if (this.movementMeans == DimMove.LineWithText)
 				{
 					this.upDatePointLocationInDimLine(work.m_points, ref array, ref list, true);
 				}
@@ -972,7 +972,7 @@ namespace Dramelia
 				{
 					this.upDatePointLocationInDimLine(work.m_points, ref array, ref list, false);
 				}
-				if (this.movementMeans == DimMove.MoveTextNone)
+				if (this.movementMeans == DimMove.LineWithText)
 				{
 					short num5 = this.feasibleArrowLength(work.m_points, list);
 					Ge3dPolyline textPolygon = work.textPolygon;
@@ -1030,7 +1030,7 @@ namespace Dramelia
 					{
 					case 1:
 					case 3:
-						if ((this.style & DimTextStyle.InBoxed) != 0)
+						if ((this.style & DimStyle.ForceLineInside) != 0)
 						{
 							Ge3dPoint[] points5 = work.m_points;
 							this.createDimension(points5[0], points5[1], 3, arrowLength, arrowLength2);
@@ -1059,9 +1059,9 @@ namespace Dramelia
 						array2[1] = textLocation;
 						// Text not centred vertically gets a tail as long as the text width, along
 						// the text's horizontal.
-						if (this.alignV != DimAlignV.Center)
+						if (this.alignV != DimAlignV.VertCentered)
 						{
-							this.m_text.align = (this.m_text.align & ~(TextAlign.Middle2 | TextAlign.Outside)) | TextAlign.Outside;
+							this.m_text.align = (this.m_text.align & ~(TextAlign.Middle | TextAlign.Bottom)) | TextAlign.Bottom;
 							Ge3dPoint ge3dPoint = work.m_vectorX;
 							if (this.textInclination != 0)
 							{
@@ -1130,7 +1130,7 @@ namespace Dramelia
 						this.m_arrowE.makingArrow(ref points9[1], ref points9[0], this.m_arrowSize);
 						return;
 					}
-					if ((this.style & DimTextStyle.InBoxed) != 0)
+					if ((this.style & DimStyle.ForceLineInside) != 0)
 					{
 						Ge3dPoint[] points10 = work.m_points;
 						this.createDimension(points10[0], points10[1], 3, arrowLength, arrowLength2);
@@ -1467,7 +1467,7 @@ namespace Dramelia
 			Ge3dLine ge3dLine = new Ge3dLine(ref points[0], ref points[1]);
 			Ge3dPoint textLocation = this.m_text.textLocation;
 			double ext = 0.0;
-			if (this.textInclination != 0 && (this.m_text.align & TextAlign.Middle2) != 0)
+			if (this.textInclination != 0 && (this.m_text.align & TextAlign.Middle) != 0)
 			{
 				Ge3dPoint ge3dPoint = work.textPolygon.balancePoint(ref ext);
 				Ge3dPoint value = this.m_text.position.u * this.m_text.width;
@@ -1609,7 +1609,7 @@ namespace Dramelia
 			Ge3dPoint ge3dPoint2 = default(Ge3dPoint);
 			Ge3dPoint value = default(Ge3dPoint);
 			drRintDim.upDateCenterDimLine(array, ref ge3dPoint2, ref value);
-			if (drRintDim.dimType == DimType.Rotated)
+			if (drRintDim.dimType == DimType.Linear)
 			{
 				Ge3dMatrix ge3dMatrix = drRintDim.m_text.position;
 				ge3dMatrix = ge3dMatrix * work.m_icsMatrix;
@@ -1735,7 +1735,7 @@ namespace Dramelia
 		{
 			Ge3dLine supresspline = this.switchFitNone(work, true);
 			this.addSupressObject(work, supresspline, ext);
-			if ((this.style & DimTextStyle.InBoxed) != 0)
+			if ((this.style & DimStyle.ForceLineInside) != 0)
 			{
 				Ge3dPoint[] points = work.m_points;
 				this.createDimension(points[0], points[1], 0, 0.0, 0.0);
@@ -1750,14 +1750,14 @@ namespace Dramelia
 		{
 			switch (this.fitMeans)
 			{
-			case DimFit.Text:
-			case DimFit.Arrow:
+			case DimFit.TextFitOnly:
+			case DimFit.ArrowFitOnly:
 				this.supressArrow(work, ext);
 				return;
 			case DimFit.OutsideFit:
 			case DimFit.None:
-			case DimFit.Middle:
-			case DimFit.MostLeft:
+			case DimFit.TextAndArrow:
+			case DimFit.BestFit:
 				this.supressFitNone(work, textRegion);
 				return;
 			}
@@ -1768,14 +1768,14 @@ namespace Dramelia
 		{
 			switch (this.fitMeans)
 			{
-			case DimFit.Text:
+			case DimFit.TextFitOnly:
 			case DimFit.OutsideFit:
 				this.supressArrow(work, ext);
 				return;
-			case DimFit.Arrow:
+			case DimFit.ArrowFitOnly:
 			case DimFit.None:
-			case DimFit.Middle:
-			case DimFit.MostLeft:
+			case DimFit.TextAndArrow:
+			case DimFit.BestFit:
 				this.supressFitArrow(work, ext);
 				return;
 			default:
@@ -1797,16 +1797,16 @@ namespace Dramelia
 			}
 			switch (this.fitMeans)
 			{
-			case DimFit.Text:
+			case DimFit.TextFitOnly:
 				this.supressArrow(work, ext);
 				return;
-			case DimFit.Arrow:
+			case DimFit.ArrowFitOnly:
 				this.supressFitArrow(work, ext);
 				return;
 			case DimFit.OutsideFit:
 			case DimFit.None:
-			case DimFit.Middle:
-			case DimFit.MostLeft:
+			case DimFit.TextAndArrow:
+			case DimFit.BestFit:
 				this.supressFitNone(work, textRegion);
 				return;
 			default:
@@ -1875,9 +1875,9 @@ namespace Dramelia
 		private void supressFitNone(GbDimension.GbDimWork work, List<Ge3dPoint> textRegion)
 		{
 			this.supressArrow(work);
-			if ((this.style & DimTextStyle.InBoxed) != 0 && textRegion.Count == 4)
+			if ((this.style & DimStyle.ForceLineInside) != 0 && textRegion.Count == 4)
 			{
-				if ((this.m_text.align & TextAlign.Middle2) != 0)
+				if ((this.m_text.align & TextAlign.Middle) != 0)
 				{
 					Ge3dPoint item = textRegion[1];
 					Ge3dPoint item2 = textRegion[0];
@@ -1904,7 +1904,7 @@ namespace Dramelia
 			double num2 = this.m_arrowS.arrowLenEx(num, 0);
 			double num3 = this.m_arrowSize;
 			double num4 = this.m_arrowE.arrowLenEx(num3, 0);
-			if (this.alignV != DimAlignV.Outside && (this.m_text.align & TextAlign.Middle2) != 0 && textRegion.Count == 4)
+			if (this.alignV != DimAlignV.Outside && (this.m_text.align & TextAlign.Middle) != 0 && textRegion.Count == 4)
 			{
 				Ge3dPoint item = textRegion[1];
 				Ge3dPoint item2 = textRegion[0];
@@ -1942,19 +1942,19 @@ namespace Dramelia
 			Ge3dPoint ge3dPoint = supresspline.endPoint;
 			// Text centred on the line (Middle2) is moved off it: to Outside for Above, and for
 			// Outside only when it is right-aligned.
-			if ((this.m_text.align & TextAlign.Middle2) != 0)
+			if ((this.m_text.align & TextAlign.Middle) != 0)
 			{
 				if (this.alignV == DimAlignV.Above)
 				{
-					TextAlign value = this.m_text.align & ~(TextAlign.Middle2 | TextAlign.Outside);
-					this.m_text.align = (value | TextAlign.Outside);
+					TextAlign value = this.m_text.align & ~(TextAlign.Middle | TextAlign.Bottom);
+					this.m_text.align = (value | TextAlign.Bottom);
 				}
 				else if (this.alignV == DimAlignV.Outside)
 				{
-					TextAlign value2 = this.m_text.align & ~(TextAlign.Middle2 | TextAlign.Outside);
+					TextAlign value2 = this.m_text.align & ~(TextAlign.Middle | TextAlign.Bottom);
 					if ((this.m_text.align & TextAlign.Right) != 0)
 					{
-						this.m_text.align = (value2 | TextAlign.Outside);
+						this.m_text.align = (value2 | TextAlign.Bottom);
 					}
 					else
 					{
@@ -1972,7 +1972,7 @@ namespace Dramelia
 				Ge3dPoint[] array = new Ge3dPoint[3];
 				array[0] = startPoint;
 				array[1] = ge3dPoint;
-				if ((this.m_text.align & TextAlign.Middle2) == 0)
+				if ((this.m_text.align & TextAlign.Middle) == 0)
 				{
 					Ge3dPoint right = this.horizontalMatrix.u;
 					work.m_icsMatrix.applyToVector(ref right);
@@ -2023,7 +2023,7 @@ namespace Dramelia
 			}
 			// Without inclination, text off the line lengthens the leader by the text width ext,
 			// so the leader runs under the text.
-			if ((this.m_text.align & TextAlign.Middle2) == 0)
+			if ((this.m_text.align & TextAlign.Middle) == 0)
 			{
 				supresspline.setLength(supresspline.length() + ext);
 				ge3dPoint = supresspline.endPoint;
@@ -2051,7 +2051,7 @@ namespace Dramelia
 				Ge3dPoint[] array = new Ge3dPoint[3];
 				array[0] = startPoint;
 				array[1] = ge3dPoint;
-				if ((this.m_text.align & TextAlign.Middle2) == 0)
+				if ((this.m_text.align & TextAlign.Middle) == 0)
 				{
 					Ge3dPoint right = this.horizontalMatrix.u;
 					work.m_icsMatrix.applyToVector(ref right);
@@ -2099,7 +2099,7 @@ namespace Dramelia
 				this.insertObject(entity);
 				return;
 			}
-			if ((this.m_text.align & TextAlign.Middle2) == 0)
+			if ((this.m_text.align & TextAlign.Middle) == 0)
 			{
 				supresspline.setLength(supresspline.length() + ext);
 				ge3dPoint = supresspline.endPoint;

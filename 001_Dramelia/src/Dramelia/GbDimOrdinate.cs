@@ -50,8 +50,8 @@ namespace Dramelia
             return new GbDimOrdinate();
         }
 
-        public override GbBaseObject.ObjectType objectType { get { return ObjectType.DimOrdinate; } }
-        public override GbDimension.DimType dimType { get { return DimType.Ordinate; } }
+        public override ObjectType objectType { get { return ObjectType.DimOrdinate; } }
+        public override DimType dimType { get { return DimType.Ordinate; } }
 
         protected override void setDimText(double value)
         {
@@ -187,7 +187,7 @@ namespace Dramelia
             double angle = ordinateSuppressExAngle(position, ref textAlign, ref outVx, ref outVy);
 
             // テキスト長さ
-            if ((style & DimSuppress.DimText) == 0)
+            if ((style & DimStyle.Text_Edit) == 0)
             {
                 setDimText(dimension);
             }

@@ -249,7 +249,7 @@ namespace Dramelia
          {
             this.textObject.position = value;
          }
-         get { return this.textObject.l; }
+         get { return this.textObject.position; }
       }
       /// <summary>
       /// 文本插入位置设置
@@ -261,8 +261,8 @@ namespace Dramelia
       {
          // Changes only the translation part of the text's matrix and keeps its rotation and
          // scale.
-         set { this.textObject.l.Translation = value; }
-         get { return this.textObject.l.Translation; }
+         set { this.textObject.position.t = value; }
+         get { return this.textObject.position.t; }
       }
       /// <summary>
       /// 平面矩阵设置
@@ -395,10 +395,10 @@ namespace Dramelia
                   case DimType.Angular:
                      addAngleFormatString();
                      break;
-                  case DimType.Radial:
+                  case DimType.Radius:
                      addRadiusFormatString();
                      break;
-                  case DimType.Diametric:
+                  case DimType.Diameter:
                      addDiameterFormatString();
                      break;
                   default:
@@ -492,7 +492,7 @@ namespace Dramelia
       /// <summary>
       /// 钢笔
       /// </summary>
-      public override GbPen pen
+      public override GraphicsPen pen
       {
          // Gets null and ignores sets when there is no text object.
          get { return this.textObject == null ? null : this.textObject.pen; }
@@ -531,7 +531,7 @@ namespace Dramelia
             // has no characters.
             if (text != null && ((text.m_state >> 2) & 1) == 0 && text.charCount(-1) > 0)
             {
-               return this.textObject.q;
+               return this.textObject.height;
             }
             else
             {
@@ -551,7 +551,7 @@ namespace Dramelia
             // 0.0.
             if (text != null && ((text.m_state >> 2) & 1) == 0 && text.charCount(-1) > 0)
             {
-               return this.textObject.p;
+               return this.textObject.width;
             }
             else { return 0.0; }
          }
@@ -661,7 +661,7 @@ namespace Dramelia
       /// 显示在指定的缓冲区
       /// </summary>
       public virtual void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer
-         ,GbPen pen, GbBrush brush)
+         ,GraphicsPen pen, GbBrush brush)
       {
          this.textObject.displayOn(gc, buffer, pen, brush);
       }
@@ -681,7 +681,7 @@ namespace Dramelia
       /// 渲染
       /// </summary>
       public override void renderEdge(GlRenderingContext rc,
-         GbGraphicsWork buffer, GbPen pen, [MarshalAs(UnmanagedType.U1)]bool enableBreak)
+         GbGraphicsWork buffer, GraphicsPen pen, [MarshalAs(UnmanagedType.U1)]bool enableBreak)
       {
          this.textObject.renderEdge(rc, buffer, pen, enableBreak);
       }

@@ -4,7 +4,7 @@ using Dramelia.StPL;
 using System.Runtime.InteropServices;
 
 namespace Dramelia{
-    public class GbDimTextUnit: GbObject{
+    public partial class GbDimTextUnit: GbObject{
         protected GbDimText         m_text;      //!< Stock of Text.
         protected GbDimTolerance    m_tolerance; //!< Stock of Tolerance.
         protected Ge3dPolyline      m_polygon;   //!< Extent polygon of the unit.
@@ -89,20 +89,20 @@ namespace Dramelia{
         /// </summary>
         /// <returns></returns>
         [return: MarshalAs(UnmanagedType.U1)]
-        public bool     hasTolerance()        { return (m_tolerance!=null && m_tolerance.l!=null)?true:false; }
+        public bool     hasTolerance()        { return (m_tolerance!=null && m_tolerance.objectText!=null)?true:false; }
         /// <summary>
         /// Question whether to have any prefix object. 
         /// True - Available. False - unavailable.
         /// </summary>
         /// <returns></returns>
         [return: MarshalAs(UnmanagedType.U1)]
-        public bool     hasPrefix()        { return (m_text.c != null)?true:false; }
+        public bool     hasPrefix()        { return (m_text.prefixObject != null)?true:false; }
         /// <summary>
         /// Question whether to have any suffix object. 
         /// </summary>
         /// <returns></returns>
         [return: MarshalAs(UnmanagedType.U1)]
-        public bool     hasSuffix()        { return (m_text.d != null)?true:false; }
+        public bool     hasSuffix()        { return (m_text.suffixObject != null)?true:false; }
         /// <summary>
         /// Question whether to have any extent polygon. 
         /// True - Available. False - unavailable.
@@ -123,8 +123,8 @@ namespace Dramelia{
         /// </summary>
         public GbObject parentObject{
             set{
-                if(m_text!=null)        m_text.dimension = value;
-                if(m_tolerance!=null)   m_tolerance.dimension = value;
+                if(m_text!=null)        m_text.parentObject = value;
+                if(m_tolerance!=null)   m_tolerance.parentObject = value;
             }
         }
         /// <summary>
@@ -235,7 +235,7 @@ namespace Dramelia{
             // would not match the placed text.
             if (gap < 1e-06) gg = gap * 2;
             else gg = gap;
-            if (((GbDimension)tx.dimension).isGapPile) { gg = m_text.gap; }
+            if (((GbDimension)tx.parentObject).isGapPile) { gg = m_text.gap; }
             double te;
             if (gg < 0) { te = -gg; }
             else { te = gg; }
@@ -273,7 +273,7 @@ namespace Dramelia{
             Ge3dPoint d = n;
             double h;
             Ge3dPoint h1;
-            DimTol_Direction j = pTol.f;
+            DimTol_Direction j = pTol.justification;
             switch (j)
             {
                 case DimTol_Direction.Middle://!< Middle Justification
@@ -281,7 +281,7 @@ namespace Dramelia{
                     h1 = d * h;
                     org += h1;
                     break;
-                case DimTol_Direction.Lower://!< Bottom Justification
+                case DimTol_Direction.Bottom://!< Bottom Justification
                     h = (pTol.height - this.m_text.height);
                     h1 = d * h;
                     org += h1;
@@ -326,7 +326,7 @@ namespace Dramelia{
             // With no prefix, value, tolerance or suffix, the origin is the default point rather
             // than a position derived from m_position.
             Ge3dPoint org = default(Ge3dPoint);
-            if(m_text.c == null && m_text.l == null && !this.hasTolerance() && m_text.d == null)
+            if(m_text.prefixObject == null && m_text.objectText == null && !this.hasTolerance() && m_text.suffixObject == null)
             {
                 return org;
             }
@@ -450,7 +450,7 @@ namespace Dramelia{
         {
             if (m_text == null && !hasTolerance()) { return; }
             double gap;
-            if (m_text.dimension != null)
+            if (m_text.parentObject != null)
             {
                 // A negative font size means the parts take their size from the scale read from
                 // the model. Each part then gets that scale and is recalculated with it before any
@@ -459,12 +459,12 @@ namespace Dramelia{
                 if (this.m_text.fontSize < 0)
                 {
                     double dsc;
-                    if (m_text.dimension.model != null){ dsc = m_text.dimension.model.getVDouble(4104); }
+                    if (m_text.parentObject.model != null){ dsc = m_text.parentObject.model.getVDouble(4104); }
                     else { dsc = 1; }
-                    if (m_text.l != null) { m_text.l.scaleFactor = dsc; m_text.l.calculate(dsc); }
-                    if (m_text.c != null) { m_text.c.scaleFactor = dsc; m_text.c.calculate(dsc); }
-                    if (m_text.d != null) { m_text.d.scaleFactor = dsc; m_text.d.calculate(dsc); }
-                    if (m_tolerance.l != null) { m_tolerance.l.scaleFactor = dsc; m_tolerance.l.calculate(dsc); }
+                    if (m_text.objectText != null) { m_text.objectText.scaleFactor = dsc; m_text.objectText.calculate(dsc); }
+                    if (m_text.prefixObject != null) { m_text.prefixObject.scaleFactor = dsc; m_text.prefixObject.calculate(dsc); }
+                    if (m_text.suffixObject != null) { m_text.suffixObject.scaleFactor = dsc; m_text.suffixObject.calculate(dsc); }
+                    if (m_tolerance.objectText != null) { m_tolerance.objectText.scaleFactor = dsc; m_tolerance.objectText.calculate(dsc); }
                 }
                 // The plane must be pushed to text and tolerance before textOrigin, because height
                 // and width are read from parts laid on that plane.
@@ -476,7 +476,7 @@ namespace Dramelia{
                 // v for the tolerance then brings it back, so the value and tolerance line up as
                 // justified. For example, with tolerance height 5, text height 3 and Middle, the
                 // start drops by 1 and the tolerance rises by 1.
-                if (this.hasTolerance() && m_tolerance.l.charCount(-1) > 0 && m_text.height < m_tolerance.height)
+                if (this.hasTolerance() && m_tolerance.objectText.charCount(-1) > 0 && m_text.height < m_tolerance.height)
                 {
                     Ge3dPoint vv = m_position.v;
                     vv.negate();
@@ -490,7 +490,7 @@ namespace Dramelia{
                 // offset of 1.0, while gap 0.5 gives 0.5. Only the size is used.
                 if(gap < 1e-06)gg = gap*2;
                 else gg = gap;
-                if (((GbDimension)m_text.dimension).isGapPile) { gg = m_text.gap; }
+                if (((GbDimension)m_text.parentObject).isGapPile) { gg = m_text.gap; }
                 double te;
                 if (gg < 0) { te = -gg; }
                 else { te = gg; }
@@ -500,34 +500,34 @@ namespace Dramelia{
                 bool has = false;
                 // The prefix goes only where it has characters. exT then starts after its advance
                 // p, so the value begins where the prefix ends.
-                if (m_text.c != null && m_text.c.charCount(-1) > 0)
+                if (m_text.prefixObject != null && m_text.prefixObject.charCount(-1) > 0)
                 {
                     m_text.prefixLocation = exP;
-                    Ge3dPoint un = m_position.u * m_text.c.p;
+                    Ge3dPoint un = m_position.u * m_text.prefixObject.width;
                     exT = exP + un;
                     has = true;
                 }
                 // The value is skipped when bit 2 of its m_state is set. text() uses the same
                 // test, so placement and output agree on when the value is shown.
-                if (m_text.l != null && (((uint)m_text.l.m_state >> 2 & 1U) == 0U) && m_text.l.charCount(-1) > 0)
+                if (m_text.objectText != null && (((uint)m_text.objectText.m_state >> 2 & 1U) == 0U) && m_text.objectText.charCount(-1) > 0)
                 {
                     m_text.textLocation = exT;
-                    Ge3dPoint un = m_position.u * m_text.l.p;
+                    Ge3dPoint un = m_position.u * m_text.objectText.width;
                     exT = exT + un;
                     has = true;
                 }
 
-                if (this.hasTolerance() && m_tolerance.l.charCount(-1) > 0)
+                if (this.hasTolerance() && m_tolerance.objectText.charCount(-1) > 0)
                 {
                     Ge3dPoint rp = justifyTolerance(exT, m_position.v);
                     m_tolerance.location = rp;
-                    Ge3dPoint un = m_position.u * m_tolerance.l.p;
+                    Ge3dPoint un = m_position.u * m_tolerance.objectText.width;
                     exT = exT + un;
                     has = true;   
                 }
                 // The suffix takes whatever point the earlier parts advanced to. With no suffix
                 // and no other part placed, the method leaves m_center and m_polygon as they were.
-                if(m_text.d != null && m_text.d.charCount(-1) > 0){ m_text.suffixLocation = exT; }
+                if(m_text.suffixObject != null && m_text.suffixObject.charCount(-1) > 0){ m_text.suffixLocation = exT; }
                 else if(!has) { return; }
 
                 // The plane is set again after the locations change, so that boundingBox measures
@@ -544,8 +544,8 @@ namespace Dramelia{
             m_text.update();
             // The value text is hidden when the tolerance is of type Limits. The tolerance also
             // takes the text's font after both parts are updated.
-            int num = ((m_tolerance.e == DimTol_Flag.Limits)?0:1);
-            m_text.l.isVisible = (num != 0);
+            int num = ((m_tolerance.display == DimTol_Flag.Limits)?0:1);
+            m_text.objectText.isVisible = (num != 0);
             m_tolerance.update();
             string value = m_text.fontName;
             m_tolerance.fontName = value;
@@ -609,14 +609,14 @@ namespace Dramelia{
         /// Dimension prefix string.
         /// </summary>
         public string prefix{
-            get{ return (m_text.c != null)?m_text.prefix:null; }
+            get{ return (m_text.prefixObject != null)?m_text.prefix:null; }
             set{ m_text.prefix = value; }
         }
         /// <summary>
         /// Dimension suffix string.
         /// </summary>
         public string suffix{
-            get{ return (m_text.d != null)?m_text.suffix:null; }
+            get{ return (m_text.suffixObject != null)?m_text.suffix:null; }
             set{ m_text.suffix = value; }
         }
         /// <summary>
@@ -833,14 +833,14 @@ namespace Dramelia{
             // Returns clones of up to four parts in the order prefix, value, tolerance, suffix.
             // Each clone takes its pen, brush and character colour from the parent dimension, so
             // the result does not change the stored parts.
-            GbEntity       parent = m_text.dimension;
+            GbEntity       parent = (GbEntity)m_text.parentObject;
             List<GbText>        texts  = new List<GbText>(4);
             GbText              tx;
             GbText              tol;
             GbText              pre;
             GbText              sur;
-            if(m_text.c != null && m_text.c.charCount(-1) > 0){
-                pre = (GbText)m_text.c.Clone();
+            if(m_text.prefixObject != null && m_text.prefixObject.charCount(-1) > 0){
+                pre = (GbText)m_text.prefixObject.Clone();
                 GbColor col, bcol;
                 GbColor pcol = parent.pen.color;
                 pre.pen.color = pcol;
@@ -850,7 +850,7 @@ namespace Dramelia{
                 pre.setCharColor(col,-1,-2);
                 texts.Add(pre);
             }
-            tx = m_text.l;
+            tx = m_text.objectText;
             if(tx!=null && (((uint)tx.m_state >> 2 & 1U) == 0U)) {
                 tol = (GbText)tx.Clone();
                 GbColor pcol2 = parent.pen.color;
@@ -862,8 +862,8 @@ namespace Dramelia{
                 tol.setCharColor(col2,-1,-2);
                 texts.Add(tol);
             }
-            if(hasTolerance() && m_tolerance.l.charCount(-1) > 0){
-                sur = (GbText)m_tolerance.l.Clone();
+            if(hasTolerance() && m_tolerance.objectText.charCount(-1) > 0){
+                sur = (GbText)m_tolerance.objectText.Clone();
                 GbColor pcol = parent.pen.color;
                 sur.pen.color = pcol;
                 GbColor col, bcol;
@@ -874,8 +874,8 @@ namespace Dramelia{
                 texts.Add(sur);
 
             }
-            if(m_text.d != null && m_text.d.charCount(-1) > 0){
-                tol = (GbText)m_text.d.Clone();
+            if(m_text.suffixObject != null && m_text.suffixObject.charCount(-1) > 0){
+                tol = (GbText)m_text.suffixObject.Clone();
                 GbColor pcol = parent.pen.color;
                 tol.pen.color = pcol;
                 GbColor col, bcol;
@@ -915,8 +915,8 @@ namespace Dramelia{
             // by side. For example, 3 and 5 give 5.
             get{ 
                 double num = 0.0;
-                if (this.m_text.l != null){ num = this.m_text.height; }
-                if (this.hasTolerance() && this.m_tolerance.l.charCount(-1) > 0)
+                if (this.m_text.objectText != null){ num = this.m_text.height; }
+                if (this.hasTolerance() && this.m_tolerance.objectText.charCount(-1) > 0)
                 {
                     num = ((num > this.m_tolerance.height) ? num : this.m_tolerance.height);
                 }
@@ -931,8 +931,8 @@ namespace Dramelia{
             // side. For example, 10 and 4 give 14. The prefix and suffix are not counted.
             get{
                 double num = 0.0;
-                if (this.m_text.l != null) { num = this.m_text.width; }
-                if (this.hasTolerance() && this.m_tolerance.l.charCount(-1) > 0) { num = m_tolerance.width + num; }
+                if (this.m_text.objectText != null) { num = this.m_text.width; }
+                if (this.hasTolerance() && this.m_tolerance.objectText.charCount(-1) > 0) { num = m_tolerance.width + num; }
                 return num;
             }
         }

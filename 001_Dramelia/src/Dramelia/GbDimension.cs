@@ -93,7 +93,7 @@ public abstract partial class GbDimension : GbEntity
 			m_text = GbDimTextUnit.New(this);
 			alignV = DimAlignV.Above;
 			alignH = DimAlignH.HorzCentered;
-			m_geomList = null;
+			m_geomList = new List<GeCurve>();
 			isSuccess = true;
 		}
 		finally
@@ -206,7 +206,7 @@ public abstract partial class GbDimension : GbEntity
 	/**
 	 * 属性接口:几何控制点
 	 */
-	public Ge3dPoint[] control
+	public virtual Ge3dPoint[] control
 	{
 		get
 		{
@@ -477,7 +477,7 @@ public abstract partial class GbDimension : GbEntity
 		{
 			if (value)
 			{
-				this.suppressLine = this.suppressLine | DimLineSuppress.Ext1 | DimLineSuppress.Ext2;
+				this.suppressLine = this.suppressLine | DimLineSuppress.ExtLine0Suppress | DimLineSuppress.ExtLine1Suppress;
 			}
 			else
 			{
@@ -1585,7 +1585,7 @@ public abstract partial class GbDimension : GbEntity
 			GbEntity val = null;
 			if (m_geom.isCircle())
 			{
-				val = new Gb3dCircle((GeCurve)m_geom.Clone());
+				val = new Gb3dCircle((Ge3dCircle)m_geom.Clone());
 			}
 			else if (m_geom.isPolyline() || m_geom.isLine())
 			{
@@ -2190,16 +2190,16 @@ public abstract partial class GbDimension : GbEntity
 				// dimension direction is parallel to horizontal. Otherwise it is centred.
 				if (work.m_vectorX.isParallel(ref u))
 				{
-					m_text.align = TextAlign.BottomCenter;
+					m_text.align = TextAlign.Middle_Bottom;
 				}
 				else
 				{
-					m_text.align = TextAlign.MiddleCenter;
+					m_text.align = TextAlign.Middle_Middle;
 				}
 			}
 			else
 			{
-				m_text.align = TextAlign.MiddleCenter;
+				m_text.align = TextAlign.Middle_Middle;
 			}
 			return;
 		}
@@ -2208,16 +2208,16 @@ public abstract partial class GbDimension : GbEntity
 		{
 			// The mask 220 clears the horizontal bits (1, 2 and 0x20) before the centre bit is
 			// set.
-			TextAlign align2 = getDimTextAlign(work) & (TextAlign)220 | TextAlign.HorizCenter;
+			TextAlign align2 = getDimTextAlign(work) & (TextAlign)220 | TextAlign.Center;
 			m_text.align = align2;
 		}
-		else if (m_alignV == DimAlignV.None)
+		else if (m_alignV == DimAlignV.JIS)
 		{
-			m_text.align = TextAlign.TopCenter;
+			m_text.align = TextAlign.Middle_Top;
 		}
 		else
 		{
-			m_text.align = TextAlign.TopLeft;
+			m_text.align = TextAlign.Left_Top;
 		}
 	}
 
@@ -2235,7 +2235,7 @@ public abstract partial class GbDimension : GbEntity
 		// multiples of π/2 are handled first, and the quadrant ranges after them.
 		if (angleX < 1E-06)
 		{
-			result = ((!(angleY < Math.PI)) ? TextAlign.Center : TextAlign.TopLeft);
+			result = ((!(angleY < Math.PI)) ? TextAlign.Center : TextAlign.Left_Top);
 		}
 		else
 		{
@@ -2243,7 +2243,7 @@ public abstract partial class GbDimension : GbEntity
 			double num2 = ((!(num < 0.0)) ? num : (0.0 - num));
 			if (num2 < 1E-06)
 			{
-				result = ((!(angleY > Math.PI)) ? TextAlign.TopLeft : TextAlign.Center);
+				result = ((!(angleY > Math.PI)) ? TextAlign.Left_Top : TextAlign.Center);
 			}
 			else
 			{
@@ -2251,13 +2251,13 @@ public abstract partial class GbDimension : GbEntity
 				double num4 = ((!(num3 < 0.0)) ? num3 : (0.0 - num3));
 				if (!(num4 < 1E-06))
 				{
-					double num5 = num + Math.PI / 2.0;
+					double num5 = num - Math.PI / 2.0;
 					double num6 = ((!(num5 < 0.0)) ? num5 : (0.0 - num5));
 					if (!(num6 < 1E-06))
 					{
 						if (angleX > Tolerance2.ATol && angleX < Math.PI / 2.0)
 						{
-							result = ((!(angleY > Tolerance2.ATol + Math.PI / 2.0) || !(angleY < Math.PI)) ? TextAlign.Left : TextAlign.RightBottom);
+							result = ((!(angleY > Tolerance2.ATol + Math.PI / 2.0) || !(angleY < Math.PI)) ? TextAlign.Left : TextAlign.Right_Bottom);
 						}
 						else if (angleX > Tolerance2.ATol + Math.PI / 2.0 && angleX < Math.PI)
 						{
@@ -2265,7 +2265,7 @@ public abstract partial class GbDimension : GbEntity
 						}
 						else if (angleX > Tolerance2.ATol + Math.PI / 2.0 && angleX < 4.71238898038469)
 						{
-							result = ((!(angleY > Tolerance2.ATol + 4.71238898038469) || !(angleY < 6.283185307179586)) ? TextAlign.RightBottom : TextAlign.Left);
+							result = ((!(angleY > Tolerance2.ATol + 4.71238898038469) || !(angleY < 6.283185307179586)) ? TextAlign.Right_Bottom : TextAlign.Left);
 						}
 						else if (angleX > Tolerance2.ATol + 4.71238898038469 && angleX < 6.283185307179586)
 						{
@@ -2278,7 +2278,7 @@ public abstract partial class GbDimension : GbEntity
 						return result;
 					}
 				}
-				result = ((!(angleY < 1E-06)) ? ((m_textInclination != 0) ? TextAlign.BottomMiddle : TextAlign.TopLeft) : ((m_textInclination != 0) ? TextAlign.Middle : TextAlign.Center));
+				result = ((!(angleY < 1E-06)) ? ((m_textInclination != 0) ? TextAlign.Middle_Bottom : TextAlign.Left_Top) : ((m_textInclination != 0) ? TextAlign.Middle : TextAlign.Center));
 			}
 		}
 		return result;

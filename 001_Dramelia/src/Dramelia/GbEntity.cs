@@ -224,7 +224,7 @@ namespace Dramelia
             {
                 // マスターサーフェスを取得
                 if (m_masterSurfaceId != null && m_masterSurfaceId.model!=null)
-                    return m_masterSurfaceId.obj;
+                    return m_masterSurfaceId.obj as GbMasterSurface;
 
                 return null;
             }
@@ -1128,7 +1128,7 @@ namespace Dramelia
                     GbColor.RGBtoHSV(r, ref h, ref s, ref v);
                     // Value is scaled by 0.9. For example v=1.0 becomes 0.9, which darkens the
                     // colour a little.
-                    r = GbColor.HSVtoRGB(h, s, v * 0.9);
+                    r = GbColor.HSBtoRGB(h / 360.0, s, v * 0.9);
                 }
             }
 
@@ -1184,7 +1184,7 @@ namespace Dramelia
                     // 明度を下げる
                     Double h = 0, s = 0, v = 0;
                     GbColor.RGBtoHSV(r, ref h, ref s, ref v);
-                    return GbColor.HSVtoRGB(h, s, v * 0.9);
+                    return GbColor.HSBtoRGB(h / 360.0, s, v * 0.9);
                 }
             }
 

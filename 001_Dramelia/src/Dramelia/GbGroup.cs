@@ -12,6 +12,7 @@ namespace Dramelia
     {
         private bool m_smooth;
         private HashSet<GbObject> m_cachedObjects;
+        private void deleteRenderingCache2() { m_cachedObjects = null; } // the group's own cache only, children keep theirs
         public new GbGroup copy()
         {
             return (GbGroup)Clone();

@@ -332,8 +332,8 @@ namespace Dramelia
 					Ge2dPoint mid = pe;
 					if (Ge2dInside.Test((ps + pe) * 0.5, poly2D) == 1)
 					{
-						buffer.addPoint(ref ps, VertexType.kVertexLineTo);
-						buffer.addPoint(ref mid, VertexType.kVertexMoveTo);
+						buffer.addPoint(ref ps, VertexType.Normal);
+						buffer.addPoint(ref mid, VertexType.Break);
 					}
 				}
 			}

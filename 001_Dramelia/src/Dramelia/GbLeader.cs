@@ -30,7 +30,7 @@ namespace Dramelia
 				this.m_arrow = new GbDimArrow();
 				this.m_annotation = null;
 				this.m_gap = 0.0;
-				this.m_geomList = null;
+				this.m_geomList = new List<GeCurve>();
 			}
 			catch (Exception)
 			{
@@ -222,7 +222,7 @@ namespace Dramelia
 		{
 			if (this.m_annotation != null)
 			{
-				Ge3dMatrix position = this.m_annotation.l;
+				Ge3dMatrix position = this.m_annotation.position;
 				position.t = pt;
 				this.m_annotation.position = position;
 				// Moving the label by hand sets Text_Move, so a later reset leaves the label where
@@ -462,7 +462,7 @@ namespace Dramelia
 					GbEntity gbEntity = null;
 					if (current.isCircle())
 					{
-						gbEntity = new Gb3dCircle((GeCurve)((GeCurve)current.Clone()));
+						gbEntity = new Gb3dCircle((Ge3dCircle)((GeCurve)current.Clone()));
 					}
 					else if (current.isPolyline() || current.isLine())
 					{
@@ -703,7 +703,7 @@ namespace Dramelia
 			GbText gbText = this.m_annotation;
 			if (gbText != null)
 			{
-				Ge3dPoint t = gbText.l.t;
+				Ge3dPoint t = gbText.position.t;
 				list.Add(t);
 			}
 			return list.ToArray();
@@ -721,7 +721,7 @@ namespace Dramelia
 				Ge3dPoint[] array = new Ge3dPoint[num];
 				Array.Copy(points, array, num);
 				Ge3dPoint t = points[num];
-				this.m_annotation.l.t = t;
+				this.m_annotation.position.t = t;
 				this.control = array;
 			}
 			else
@@ -823,7 +823,7 @@ namespace Dramelia
 				{
 					n13 = 1.0;
 				}
-				this.m_annotation.m = n13;
+				this.m_annotation.scaleFactor = n13;
 				this.m_annotation.calculate(n13);
 			}
 			// This overwrites every other style bit, not just Text_Move.
@@ -908,7 +908,7 @@ namespace Dramelia
 						ge3dLine.setLength(num);
 						Ge3dPoint endPoint = ge3dLine.endPoint;
 						ge3dPolyline.addPoint(endPoint);
-						n2 = TextAlign.BottomRight;
+						n2 = TextAlign.Right_Bottom;
 					}
 					else
 					{
@@ -952,7 +952,7 @@ namespace Dramelia
 						unity.t = ge3dPoint2;
 						unity.t.y = unity.t.y + this.m_gap;
 						this.m_annotation.position = unity;
-						this.m_annotation.a = n2;
+						this.m_annotation.align = n2;
 					}
 				}
 			}

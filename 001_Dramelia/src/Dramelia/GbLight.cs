@@ -213,7 +213,7 @@ namespace Dramelia
 					return null;
 				}
 				// Only the ID is held; the fixture is resolved on each access.
-				return m_illuminantID.Target;
+				return m_illuminantID.Target as GbIlluminant;
 			}
 			set
 			{

@@ -39,7 +39,7 @@ namespace Dramelia
 	    protected GbComposite m_currentGroup;
 	    protected GbClass  m_currentClass;
 	    protected GbParts  m_currentParts;
-	    protected GbPen m_currentPen;
+	    protected GraphicsPen m_currentPen;
 	    protected GbBrush m_currentBrush; 
 
         protected Bitmap m_backdropImage;
@@ -659,7 +659,7 @@ namespace Dramelia
             set { m_currentView = value; }
         }
 
-        public GbPen currentPen
+        public GraphicsPen currentPen
         {
             get { return m_currentPen; }
             set { m_currentPen = value; }
@@ -958,17 +958,17 @@ namespace Dramelia
 
         public virtual void renderOn(GlRenderingContext rc)//Model 
         {
-            rc.c(m_graphicsWork, m_currentGroup);
+            rc.renderComposite(m_graphicsWork, m_currentGroup);
         }
 
-        public virtual void renderEdge(GlRenderingContext rc, GbPen pen, bool enableBreak)//Model 
+        public virtual void renderEdge(GlRenderingContext rc, GraphicsPen pen, bool enableBreak)//Model 
         {
-            rc.c(m_graphicsWork, m_currentGroup, pen, enableBreak);
+            rc.renderCompositeEdge(m_graphicsWork, m_currentGroup, pen, enableBreak);
         }
 
         public virtual void renderEdge(GlRenderingContext rc, bool enableBreak)//Model 
         {
-            rc.c(m_graphicsWork, m_currentGroup, enableBreak);
+            rc.renderCompositeEdge(m_graphicsWork, m_currentGroup, enableBreak);
         }
 
         /// <summary>
@@ -1009,7 +1009,7 @@ namespace Dramelia
             PresentationType ops = rc.presentation;
             // Picking and the wireframe-shading, paint, monochrome and hidden-line modes run
             // unlit. The two-side value is 1 only when lit with face culling off.
-            if (!rc.isPicking && ops != PresentationType.WireframeShadingRendering
+            if (!rc.isPicking && ops != PresentationType.Wireframe
                 && ops != PresentationType.PaintRendering && ops != PresentationType.MonochromeRendering
                 && ops != PresentationType.HiddenlineRendering)
             {
@@ -1728,7 +1728,7 @@ namespace Dramelia
 
                 if (reader.readBoolean())
                 {
-                    m_currentPen = reader.read() as GbPen;
+                    m_currentPen = reader.read() as GraphicsPen;
                 }
 
                 if (reader.readBoolean())
@@ -1859,7 +1859,7 @@ namespace Dramelia
         protected void writeOneMasterSurfaceList(ObjectWriter writer, GbObject o)
         {
             GbLinkedComposite ot = new GbLinkedComposite("masterSurfaceList");
-            ot.add(o);
+            ot.list().AddLast(o);
             writer.write(ot, true);
             ot.list().Clear();
         }
@@ -2208,7 +2208,7 @@ namespace Dramelia
                 {
                     ot.do_(map1);
                     GbComposite copy = ot.CreateCopy();
-                    ((GbBlock)copy).copyRefList(ot);
+                    ((GbBlock)copy).copyRefList((GbBlock)ot);
                     copy.model = this;
                     newTables.Add(copy);
                     copy.do_(map2);

@@ -151,7 +151,7 @@ namespace Dramelia
         {
             bool ret = false;
             // A freeze flag on this motion or on any descendant (see isTurnable) blocks turning.
-            if ((parametricFlag & (byte)GbParametricFlag.FreezeElements) == 0)
+            if ((parametricFlag & (byte)ParametricFlag.NoTurn) == 0)
                 ret = isTurnable(this);
             return ret;
         }
@@ -380,7 +380,7 @@ namespace Dramelia
                     Ge3dMatrix m = new Ge3dMatrix();
                     switch (element.mode)
                     {
-                        case Motion.Translate:      // 平行移動
+                        case Motion.Slide:          // 平行移動
                             {
                                 // Example: start (0,0,0), end (10,0,0) at frame 50 gives an offset
                                 // of (5,0,0).
@@ -401,7 +401,7 @@ namespace Dramelia
                                 m.product(Ge3dMatrix.Rotate(ref startPoint, ref axis, dRad));
                                 break;
                             }
-                        case Motion.Reverse:        // 折返し
+                        case Motion.Bend:           // 折返し
                             {
                                 double dRad = element.increase * fc;
                                 Ge3dPoint xVector = element.xVector;
@@ -525,7 +525,7 @@ namespace Dramelia
                         return false;
             }
             GbEntity oe = go as GbEntity;
-            if ((oe != null) && ((oe.parametricFlag & (byte)GbParametricFlag.FreezeElements) != 0))
+            if ((oe != null) && ((oe.parametricFlag & (byte)ParametricFlag.NoTurn) != 0))
                 return false;
             return true;
         }

@@ -351,7 +351,7 @@ namespace Dramelia
 			Ge3dNurbsSurface ge3dNurbsSurface = null;
 			if (obj.isNurbsSurface())
 			{
-				ge3dNurbsSurface = ((GbGeometry)obj).geometry;
+				ge3dNurbsSurface = (Ge3dNurbsSurface)((GbGeometry)obj).geometry;
 			}
 			else
 			{

@@ -75,6 +75,9 @@ namespace Dramelia
             set { m_object = value; }
         }
 
+        // Same as Target (callers use both names).
+        public GbObject obj { get { return m_object; } set { m_object = value; } }
+
         public int number
         {
             get { return m_number; }

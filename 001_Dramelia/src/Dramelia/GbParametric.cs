@@ -252,7 +252,7 @@ namespace Dramelia
 			Debug.Assert( 0 <= dir && dir <= 2 );
 
 			// 基準点及び大きさをパーツに変換しておく
-			Ge3dMatrix transpose = m_symbol.position;
+			Ge3dMatrix transpose = (Ge3dMatrix)m_symbol.position.Clone();
 			Ge3dMatrix reset = transpose.transposedCopy();
 
 			// point is converted with the same matrix, so baseCoord is in parts coordinates.

@@ -428,7 +428,7 @@ namespace Dramelia
             {
                 do
                 {
-                    new GbParametric(switchPredicate).deleteRepeated();
+                    new GbParametric((GbSymbol)switchPredicate).deleteRepeated();
                     ((GbSymbol)switchPredicate).parts().moveChildren(part);
                     switchPredicate.remove();
                     switchPredicate = part.findType(typeof(GbSymbol));

@@ -169,7 +169,7 @@ namespace Dramelia
 		{
 			base.doTurn(m);
 			// Control points follow the turn only when the Position parametric flag is clear.
-			if ((this.parametricFlag & GbEntity.ParametricFlagType.Position) == GbEntity.ParametricFlagType.Default)
+			if ((this.parametricFlag & (byte)ParametricFlag.NoTurn) == 0)
 			{
 				int _return = 0;
 				int _count = this.ControlPoints.Length;
@@ -186,7 +186,7 @@ namespace Dramelia
 		public override void doTurn(Ge2dMatrix m)
 		{
 			base.doTurn(m);
-			if ((this.parametricFlag & GbEntity.ParametricFlagType.Position) == GbEntity.ParametricFlagType.Default)
+			if ((this.parametricFlag & (byte)ParametricFlag.NoTurn) == 0)
 			{
 				int i = 0;
 				int length = this.ControlPoints.Length;

@@ -120,7 +120,7 @@ namespace Dramelia
                 }
                 else
                 {
-                    resultList.Add(obj.CreateCopy());
+                    resultList.Add(obj.copy());
                 }
             }
             return (resultList.Count == 0) ? null : resultList;
@@ -204,7 +204,7 @@ namespace Dramelia
                         tmp = pitch;
                         slen = adjustPitch(len, tmp);
                     }
-                    for (tmp = slen; Math.Abs(tmp) < Math.Abs(len); tmp += slen)
+                    for (tmp = slen; Math.Abs(slen) > 1E-6 && Math.Abs(tmp) < Math.Abs(len); tmp += slen)
                     {
                         double f = Math.Abs(len) - Math.Abs(tmp);
                         if (f <= 1E-6) break;
@@ -219,7 +219,7 @@ namespace Dramelia
                     break;
                 #endregion
                 #region EnumRepeatMode
-                case RepeatMode.Number:
+                case RepeatMode.Num:
                     pitch = len / m_count;
                     m_pitch = pitch;
                     for (int i = 0; i < m_count; i++)
@@ -346,7 +346,7 @@ namespace Dramelia
             GbGroup result = new GbGroup();
             foreach (GbObject obj in this)
             {
-                result.add(obj.CreateCopy());
+                result.add(obj.copy());
             }
             return result;
         }

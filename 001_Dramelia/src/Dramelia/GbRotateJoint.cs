@@ -356,7 +356,7 @@ namespace Dramelia
             GbGraphicsWork work = view.model.graphicsWork;
 
             //calculate a circle using parallel projection.
-            Ge3dCircle c =  this.calcCircle(view.projection);
+            Ge3dCircle c =  Module1.GetRotateJointCircle(this, view.projection);
 
             GbProjection global = view.projection;
 
@@ -390,7 +390,7 @@ namespace Dramelia
             {
                 GraphicsPen pen = (GraphicsPen)this.drawingPen(gc);
 
-                this.calcCircle(gc.projection).displayOn(gc, buffer, pen, null);
+                Module1.GetRotateJointCircle(this, gc.projection).displayOn(gc, buffer, pen, null);
 
                 // The pen is created per call, so it is disposed here when it is disposable.
                 if (pen is IDisposable)
@@ -408,7 +408,7 @@ namespace Dramelia
         public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, bool enableBreak)
         {
             base.renderEdge(rc, buffer, pen, enableBreak);
-            ((GeCurve)this.calcCircle(rc.projection)).renderEdge(rc, buffer, pen, enableBreak);
+            ((GeCurve)Module1.GetRotateJointCircle(this, rc.projection)).renderEdge(rc, buffer, pen, enableBreak);
         }
 
         /// <summary>

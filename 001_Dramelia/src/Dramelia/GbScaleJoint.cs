@@ -230,7 +230,7 @@ namespace Dramelia
             GbGraphicsWork work = view.model.graphicsWork;
 
             //calculate a line using parallel projection.
-            Ge3dLine l = this.calcLine(view.projection);
+            Ge3dLine l = Module1.GetScaleJointLine(this, view.projection);
 
             GbProjection global = view.projection;
 
@@ -262,7 +262,7 @@ namespace Dramelia
             {
                 GraphicsPen pen = (GraphicsPen)this.drawingPen(gc);
 
-                ((GeCurve)this.calcLine(gc.projection)).displayOn(gc, buffer, pen, null);
+                ((GeCurve)Module1.GetScaleJointLine(this, gc.projection)).displayOn(gc, buffer, pen, null);
 
                 // The pen is created per call, so it is disposed here when it is disposable.
                 if (pen is IDisposable)
@@ -281,7 +281,7 @@ namespace Dramelia
         public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, bool enableBreak)
         {
             base.renderEdge(rc, buffer, pen, enableBreak);
-            ((GeCurve)this.calcLine(rc.projection)).renderEdge(rc, buffer, pen, enableBreak);
+            ((GeCurve)Module1.GetScaleJointLine(this, rc.projection)).renderEdge(rc, buffer, pen, enableBreak);
         }
 
         /// <summary>

@@ -72,10 +72,10 @@ namespace Dramelia
 			writer.write7BitEncodedInt(0);
 
 			// オブジェクトが存在する場合のみ
-			if (m_jointID != null && m_jointID.obj!=null && m_jointID.obj.m_parent!=null)
+			if (m_jointID != null && m_jointID.Target!=null && m_jointID.Target.m_parent!=null)
 			{
 				writer.write(true);
-				writer.write(m_jointID.obj);
+				writer.write(m_jointID.Target);
 				writer.write(m_weight);
 			}
 			else

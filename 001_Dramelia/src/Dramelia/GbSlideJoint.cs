@@ -8,7 +8,7 @@ using Dramelia.StPL;
 namespace Dramelia
 {
     [DefaultMember("Item")]
-    public class GbSlideJoint : GbAbstractJoint
+    public partial class GbSlideJoint : GbAbstractJoint
     {
         protected Ge3dPoint m_startPoint;
         protected Ge3dPoint m_endPoint;
@@ -299,7 +299,7 @@ namespace Dramelia
             GbGraphicsWork graphicsWork = view.model.graphicsWork;
             // The helper line is added to the shared graphics work, widened by the pixel accuracy,
             // so that a snap near the joint line picks this joint before the base test is tried.
-            Ge3dLine ge3dLine = Module1.a(this, view.projection);
+            Ge3dLine ge3dLine = Module1.GetSlideJointLine(this, view.projection);
             GbProjection projection = view.projection;
             ge3dLine.expand(graphicsWork, 0, projection.m_pixelAccuracy);
             if (graphicsWork.oSnap(view, point, ref snapPoint))
@@ -318,7 +318,7 @@ namespace Dramelia
             if (isSelected() || gc.View.getGraphicsMode() == FrameBufferMode.Secondary)
             {
                 GraphicsPen gbPen = drawingPen(gc);
-                ((GeCurve)Module1.a(this, gc.projection)).displayOn(gc, buffer, gbPen, null);
+                ((GeCurve)Module1.GetSlideJointLine(this, gc.projection)).displayOn(gc, buffer, gbPen, null);
                 IDisposable disposable = gbPen as IDisposable;
                 if (disposable != null)
                 {
@@ -331,7 +331,7 @@ namespace Dramelia
         {
             base.renderEdge(rc, buffer, pen, enableBreak);
             GbProjection projection = rc.projection;
-            ((GeCurve)Module1.a(this, projection)).renderEdge(rc, buffer, pen, enableBreak);
+            ((GeCurve)Module1.GetSlideJointLine(this, projection)).renderEdge(rc, buffer, pen, enableBreak);
         }
 
         /// <summary>

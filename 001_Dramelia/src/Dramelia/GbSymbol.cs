@@ -5,7 +5,6 @@ using System.Linq;
 
 using Dramelia.StPL;
 
-using GCTrace = Dramelia.GbConfTrace;
 
 namespace Dramelia
 {
@@ -724,7 +723,7 @@ namespace Dramelia
 				{
 					List<GbMaterial> oldMaterial = new List<GbMaterial>();
 					List<GbMaterial> nowMaterial = new List<GbMaterial>();
-					Module1.CollectMaterials( m_partsID.Target, oldMaterial );
+					Module1.CollectMaterials( ( GbEntity )m_partsID.Target, oldMaterial );
 					Module1.CollectMaterials( parts(), nowMaterial );
 
 					if( oldMaterial.Count != nowMaterial.Count )
@@ -936,7 +935,7 @@ namespace Dramelia
 			if( id != null
 			 && this.m_byReference )
 			{
-				loadFromParts( m_partsID.Target );
+				loadFromParts( ( GbParts )m_partsID.Target );
 			}
 		}
 
@@ -985,7 +984,7 @@ namespace Dramelia
 						{
 							if( cs[csn].isShowing( rc.projection ) )
 							{
-								billboardCopyAttribute( cos[csn], cs[csn], rc );
+								billboardCopyAttribute( ( GbEntity )cos[csn], ( GbEntity )cs[csn], rc );
 							}
 							else
 							{

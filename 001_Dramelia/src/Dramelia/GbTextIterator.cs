@@ -47,11 +47,11 @@ namespace Dramelia
         {
             // m_pos.X is the character index and m_pos.Y the row index. m_topleft is in text-local
             // coordinates. Horizontal text advances characters along +x and rows along −y.
-            // Vertical text advances characters along −y and rows along −x, starting from pText.q.
+            // Vertical text advances characters along −y and rows along −x, starting from pText.height.
             this.m_pos = new System.Drawing.Point(0, 0);
             double topLeftX;
             if (this.pText.isVertical())
-               topLeftX = this.pText.q;
+               topLeftX = this.pText.height;
             else
                topLeftX = 0.0;
             this.m_topleft = new Ge3dPoint(topLeftX, 0.0, 0.0);
@@ -68,23 +68,10 @@ namespace Dramelia
             GbText parentText = this.pText;
             if (parentText != null)
             {
-                // With a single row, charindex is 0. With more, it is objectRow().charCount() − 1.
-                int rowindex = parentText.k.Count - 1;
-                int charindex;
-                if (rowindex > 0)
-                    charindex = this.objectRow().charCount() - 1;
-                else
-                    charindex = 0;
-            
-                this.m_pos = new System.Drawing.Point(charindex, rowindex);
-                double x;
-                if (this.pText.isVertical())
-                    x = this.pText.k[rowindex].calcHeight();
-                else
-                    x = 0.0;
-                
-                m_topleft = new Ge3dPoint(x, 0.0, 0.0);
-                c();
+                // seek adds up the offsets of the rows and characters before the last one.
+                int rowindex = parentText.rows.Count - 1;
+                int charindex = System.Math.Max(0, parentText.rows[rowindex].charCount() - 1);
+                this.seek(rowindex, charindex);
             }
         }
 
@@ -169,12 +156,12 @@ namespace Dramelia
                         double objRowH2;
                         if (this.pText.isVertical())
                         {
-                            objRowH2 = objectRow().calcHeight() + objectRow().calcSpace();
+                            objRowH2 = this.pText.rows[this.m_pos.Y - 1].calcHeight() + this.pText.rows[this.m_pos.Y - 1].calcSpace();
                             this.m_topleft.x += objRowH2;
                         }
                         else
                         {
-                            objRowH = objectRow().calcHeight() + objectRow().calcSpace();
+                            objRowH = this.pText.rows[this.m_pos.Y - 1].calcHeight() + this.pText.rows[this.m_pos.Y - 1].calcSpace();
                             this.m_topleft.y += objRowH;
                         }
                         this.m_pos = new System.Drawing.Point(0, this.m_pos.Y - 1);
@@ -199,7 +186,7 @@ namespace Dramelia
             {
                 return null;
             }
-            return this.pText.k[this.m_pos.Y];
+            return this.pText.rows[this.m_pos.Y];
         }
 
         /// <summary>
@@ -304,14 +291,14 @@ namespace Dramelia
             {
                 // A row past the end clamps to the last row, and index clamps to charCount(), one
                 // past the last character. Negative values are not clamped.
-                if (row >= this.pText.k.Count)
-                    rowindex = this.pText.k.Count - 1;
+                if (row >= this.pText.rows.Count)
+                    rowindex = this.pText.rows.Count - 1;
                 else
                     rowindex = row;
             
                 int charindex;
-                if (index >= this.pText.k[rowindex].charCount())
-                    charindex = this.pText.k[rowindex].charCount();
+                if (index >= this.pText.rows[rowindex].charCount())
+                    charindex = this.pText.rows[rowindex].charCount();
                 else
                     charindex = index;
 
@@ -325,7 +312,7 @@ namespace Dramelia
                 {
                     do
                     {
-                        GbRow k = this.pText.k[slabidx];
+                        GbRow k = this.pText.rows[slabidx];
                         if (this.pText.isVertical())
                         {
                             double objectRowH = k.calcHeight() + k.calcSpace();
@@ -343,7 +330,7 @@ namespace Dramelia
                 // example, in horizontal rows with heights 10 and 12 and spaces of 2 each, seek(2,
                 // 0) gives y = −(12 + 14) = −26.
                 this.c();
-                GbRow pRow = this.pText.k[rowindex];
+                GbRow pRow = this.pText.rows[rowindex];
                 int charidx = 0;
                 if (0 < charindex)
                 {
@@ -380,15 +367,15 @@ namespace Dramelia
             // Rows before the last are never done, whatever X is. Only on the last row is X
             // checked against [0, charCount). With three rows and five characters in the last,
             // done() is true at (5,2) and at (0,3). An empty last row is done at once.
-            if (this.m_pos.Y >= 0 && this.pText.k.Count > this.m_pos.Y)
+            if (this.m_pos.Y >= 0 && this.pText.rows.Count > this.m_pos.Y)
             {
                 int num;
-                int count = this.pText.k.Count - 1;
+                int count = this.pText.rows.Count - 1;
                 if (this.m_pos.Y < count)
                 {
                     return false;
                 }
-                GbRow k = this.pText.k[this.m_pos.Y];
+                GbRow k = this.pText.rows[this.m_pos.Y];
                 if (0 <= this.m_pos.X && this.m_pos.X < k.charCount())
                 {
                     num = 0;

@@ -92,7 +92,7 @@ namespace Dramelia
 		public override bool oSnap(GbView view, System.Drawing.Point point, ref Ge3dPoint snapPoint) 
 		{
 			var gw = view.model.graphicsWork;
-			var lines = UtilMan.calcEdge(this, view.projection);
+			var lines = Module1.GetUniScaleJointLines(this, view.projection);
 			for (var i = 0; i < lines.Length; i++) 
 			{
 				var line = lines[i];
@@ -119,7 +119,7 @@ namespace Dramelia
 			{
 				var pen = this.drawingPen(gc);
 
-				var lines = UtilMan.calcEdge(this, gc.projection);
+				var lines = Module1.GetUniScaleJointLines(this, gc.projection);
 				for (var i = 0; i < lines.Length; i++) 
 				{
 					var line = lines[i];
@@ -134,7 +134,7 @@ namespace Dramelia
 			bool enableBreak)
 		{
 			base.renderEdge(rc, buffer, pen, enableBreak);
-			var lines = UtilMan.calcEdge(this, rc.projection);
+			var lines = Module1.GetUniScaleJointLines(this, rc.projection);
 			for (var i = 0; i < lines.Length; i++) 
 			{
 				var line = lines[i];

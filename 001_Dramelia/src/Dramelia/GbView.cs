@@ -1447,9 +1447,9 @@ namespace Dramelia
 					if( m_oSnapBreak ) break;
 
 					DrawStatus showing = obj.testShowing( m_projection );
-					if( showing == DrawStatus.Hide ) continue; // Is an item that can not be displayed from the beginning.
+					if( showing == DrawStatus.Invisible ) continue; // Is an item that can not be displayed from the beginning.
 					if( ( GbSystemVariable.GetInt32( 0 ) & 4 ) != 0 && 
-						showing != DrawStatus.Show )  continue;
+						showing != DrawStatus.Visible )  continue;
 
 					// The search stops at the first end, mid, intersection, center or quadrant
 					// snap, or when an object sets oSnapBreak. Other snap kinds let later objects
@@ -2428,7 +2428,7 @@ namespace Dramelia
 						point2 = Ge3dPoint.Zero;
 
 						point.y = maxZ; double Z1 = -maxZ; point2.y = Z1;
-						interval = spaceX; end=(int)Math.Ceiling( Z1 / spaceX ); start=(int)Math.Floor( maxZ / spaceX );
+						interval = spaceX; end=(int)Math.Ceiling( -maxX / spaceX ); start=(int)Math.Floor( maxX / spaceX );
 					} 
 					else // When a horizontal line
 					{
@@ -2436,7 +2436,7 @@ namespace Dramelia
 						point2 = Ge3dPoint.Zero;
 
 						point.x = maxX; double X1 = -maxX; point2.x = X1;
-						interval = spaceZ; end=(int)Math.Ceiling( X1 / spaceZ ); start=(int)Math.Floor( maxX / spaceZ );
+						interval = spaceZ; end=(int)Math.Ceiling( -maxZ / spaceZ ); start=(int)Math.Floor( maxZ / spaceZ );
 					}
 
 					for( int i = end; i<=start; i++ ) 

@@ -9,7 +9,7 @@ using Dramelia.StPL;
 
 namespace Dramelia
 {
-	public class Ge2dBezierCurve : Ge2dCurve
+	public partial class Ge2dBezierCurve : Ge2dCurve
 	{
 		protected Ge2dPoint[] m_controlPoints;
 		

@@ -251,6 +251,7 @@ namespace Dramelia
 			{
 				return this.coordinatesAt(0.0);
 			}
+			set { GeFunction.SetArcEnd(ref this.startAngle, ref this.increaseAngle, this.matrix.Translation.angleFromXAxis(ref value) - this.matrix.XAxis.angleFromXAxis(), false); }
 		}
 		public override Ge2dPoint endPoint
 		{
@@ -258,6 +259,7 @@ namespace Dramelia
 			{
 				return this.coordinatesAt(this.increaseAngle);
 			}
+			set { GeFunction.SetArcEnd(ref this.startAngle, ref this.increaseAngle, this.matrix.Translation.angleFromXAxis(ref value) - this.matrix.XAxis.angleFromXAxis(), true); }
 		}
 		public override Ge2dPoint middlePoint
 		{

@@ -129,7 +129,7 @@ namespace Dramelia
 			// area, isInside, offset, orientation and set operations work on every curve.
 			if (ellanoCurve.isCompositeCurve())
 			{
-				return ellanoCurve;
+				return (Ellano2dCompositeCurve)ellanoCurve;
 			}
 			List<EllanoTrimmedCurve> list;
             Ellano2dTrimmedCurve trimmedCurve;
@@ -170,12 +170,12 @@ namespace Dramelia
 
 		public abstract Ge2dPoint startPoint
 		{
-			set;
+			get; set;
 		}
 
 		public abstract Ge2dPoint endPoint
 		{
-			set;
+			get; set;
 		}
 
 		public virtual Ge2dPoint middlePoint
@@ -351,7 +351,7 @@ namespace Dramelia
 		            var list1 = new List<Ge2dCurve>(count);
 		            for (int i = 0; i < count; i++)
 		            {
-		                list1.Add(GeCurve.FromEllano((EllanoCompositeCurve) list[i]));
+		                list1.Add((Ge2dCurve)GeCurve.FromEllano((EllanoCompositeCurve) list[i]));
 		            }
 		            return list1;
 		        }
@@ -451,7 +451,7 @@ namespace Dramelia
 				array[i] = p;
 				if ((param1 != null) || (param2 != null))
 				{
-                    ellano2dIntersectionPoint = list[i];
+                    ellano2dIntersectionPoint = (Ellano2dIntersectionPoint)list[i];
 					param1[i] = ellano2dIntersectionPoint.parameter;
 					param2[i] = ellano2dIntersectionPoint.parameter2;
 				}
@@ -549,7 +549,7 @@ namespace Dramelia
             for (i=0; i <n; i++)
 		    {
                 // Pieces that cannot be converted back are skipped.
-                geCurve = GeCurve.FromEllano(list[i]);
+                geCurve = (Ge2dCurve)GeCurve.FromEllano(list[i]);
                 if (geCurve != null)
                     list2.Add(geCurve);
 		    }

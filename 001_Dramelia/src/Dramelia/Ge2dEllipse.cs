@@ -14,7 +14,7 @@ namespace Dramelia
 	/// <summary>
 	/// Class for curve of 2d-space as range position of ellipse.
 	/// </summary>
-	public class Ge2dEllipse : Ge2dCurve
+	public partial class Ge2dEllipse : Ge2dCurve
 	{
 		/// <summary>
 		/// 2π. A sweep whose magnitude reaches it counts as a full period.
@@ -216,12 +216,22 @@ namespace Dramelia
 		override public Ge2dPoint startPoint
 		{
 			get { return coordinatesAt(0.0); }
+			set { GeFunction.SetArcEnd(ref m_start, ref m_increase, _angleOf(value), false); }
 		}
 
 		// end point
 		override public Ge2dPoint endPoint
 		{
 			get { return coordinatesAt(m_increase); }
+			set { GeFunction.SetArcEnd(ref m_start, ref m_increase, _angleOf(value), true); }
+		}
+
+		// parameter angle of a point in the ellipse's own frame
+		private double _angleOf(Ge2dPoint p)
+		{
+			Ge2dPoint d = p - m_position.Translation;
+			Ge2dPoint u = m_position.XAxis;
+			return Math.Atan2((u.x * d.y - u.y * d.x) / m_yRadius, (u.x * d.x + u.y * d.y) / m_xRadius);
 		}
 
 		// middle point

@@ -20,7 +20,7 @@ namespace Dramelia
         {
             // Only closed outlines have an inside; open ones return -1.
             if (!poly.closed) return -1;
-            if (!poly.isBasicCurve()) poly = poly.asBasicCurve(Tolerance2.Tol);
+            if (!poly.isBasicCurve()) poly = (Ge2dPolyline)poly.asBasicCurve(Tolerance2.Tol);
             int iPrev, iCur, iNextBasicCurve, iCount, i, nRet; Ge2dPoint oPtLineMe, ptCurMe, ptNextMe, ptPrevMe, vec1, vec2;
             Ge2dLine line1;
 

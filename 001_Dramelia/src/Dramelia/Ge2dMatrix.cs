@@ -37,6 +37,8 @@ namespace Dramelia
             Translation.set(ref m.t);
         }
 
+        public Ge2dMatrix() { XAxis = Ge2dPoint.UnitX; YAxis = Ge2dPoint.UnitY; }   // identity
+
         public Ge2dMatrix(ref Ge2dPoint u_, ref Ge2dPoint v_, ref Ge2dPoint t_)
         {
             XAxis = u_;

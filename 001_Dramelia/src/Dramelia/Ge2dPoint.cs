@@ -241,6 +241,9 @@ namespace  Dramelia
 
       }
 
+      [return: MarshalAs(UnmanagedType.U1)]
+      public Boolean Equals(ref Ge3dPoint o, double tol) { Ge2dPoint p = new Ge2dPoint(ref o); return Equals(ref p, tol); }
+
       public void add(ref Ge2dPoint v)
       {
          x= v.x+x;

@@ -2724,7 +2724,7 @@ namespace Dramelia
         [return: MarshalAs(UnmanagedType.U1)]
         public bool touches(Ge2dPolyline poly, double tol)
         {
-            Ge2dPoint[] points = m_points;
+            Ge2dPoint[] points = this.m_points;
             if (points == null)
                 return false;
             if (points.Length < 2)
@@ -3019,7 +3019,7 @@ namespace Dramelia
             Ge2dPoint initPoint = bbox.center();
             Ge2dLine lin = new Ge2dLine(bbox.p0.x, initPoint.y, bbox.width(), 0d);
 
-            List<Ge2dCurve> explode = explode();
+            List<Ge2dCurve> explode = this.explode();
 
             List<double> list = new List<double>(explode.Count);
 
@@ -4247,7 +4247,7 @@ namespace Dramelia
                     {
                         hasFlag = true;
                         bezier = (Ge2dBezierCurve)curve;
-                        if (bezier.uicp < 4)
+                        if (bezier.ControlPointCount < 4)
                         {
                             points.Add(bezier.controlPoints[1]);
                             flags.Add(VertexType.Bezier);
@@ -4425,7 +4425,7 @@ namespace Dramelia
 
             for (int i = 0; i < controlPoints.Count; i++)
             {
-                Module1.a(curve.uicp, points, i, new Vertex2(controlPoints[i]));
+                Module1.AddBezierVertex(curve.uicp, points, i, new Vertex2(controlPoints[i]));
             }
         }
         private static void _from(EllanoRationalBezierCurve curve, List<Vertex2> points)
@@ -4434,7 +4434,7 @@ namespace Dramelia
             double[] weights = curve.weights;
             for (int i = 0; i < controlPoints.Count; i++)
             {
-                Module1.a(curve.uicp, points, i, new Vertex2(controlPoints[i], weights[i]));
+                Module1.AddBezierVertex(curve.uicp, points, i, new Vertex2(controlPoints[i], weights[i]));
             }
         }
         /// <summary>

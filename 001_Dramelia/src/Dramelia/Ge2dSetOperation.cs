@@ -298,11 +298,11 @@ namespace Dramelia
 			double tol2 = GbSystemVariable.GetDouble(8221);
 			if (!polyA.isBasicCurve())
 			{
-				polyA = polyA.asBasicCurve(tol2);
+				polyA = (Ge2dPolyline)polyA.asBasicCurve(tol2);
 			}
 			if (!polyB.isBasicCurve())
 			{
-				polyB = polyB.asBasicCurve(tol2);
+				polyB = (Ge2dPolyline)polyB.asBasicCurve(tol2);
 			}
 
 			List<Ge2dCurve> curvesA = polyA.explode();
@@ -414,7 +414,7 @@ namespace Dramelia
 					default:
 						if (mode == 0)
 						{
-							double a = curve0.startPoint.angleFromXAxis(curve0.endPoint);
+							double a = (curve0.endPoint - curve0.startPoint).unitVector().angleFromXAxis();
 							// The test point sits 2·tol to the left of the piece's middle: a piece
 							// from (0,0) to (1,0) gives angle 0 and a point 2·tol above. If A and
 							// B disagree about that point, the shared edges run opposite ways.
@@ -699,11 +699,11 @@ namespace Dramelia
 				sp = curve.startPoint;
 				ep = curve.endPoint;
 
-				if (sp.distance(pt0) < tol)
+				if (sp.distance(ref pt0) < tol)
 				{
 					endPt = ep;
 				}
-				else if (ep.distance(pt0) < tol)
+				else if (ep.distance(ref pt0) < tol)
 				{
 					endPt = sp;
 				}

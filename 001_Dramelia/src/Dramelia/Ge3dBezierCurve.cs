@@ -13,7 +13,7 @@ namespace Dramelia
 	/// Bezier curve of 3 (quadratic) or 4 (cubic) control points. A null m_weights means
 	/// non-rational, with every weight taken as 1.
 	/// </summary>
-	public class Ge3dBezierCurve : Ge3dCurve
+	public partial class Ge3dBezierCurve : Ge3dCurve
 	{
 		public Ge3dBezierCurve CopyCurve()
 		{

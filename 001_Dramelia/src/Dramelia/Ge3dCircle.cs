@@ -340,6 +340,7 @@ namespace Dramelia
                 // the start and sweepAngle the end.
                 return this.coordinatesAt(0.0);
             }
+            set { GeFunction.SetArcEnd(ref this.startAngle, ref this.sweepAngle, GeFunction.LocalAngle(this.positionMatrix, value, 1, 1), false); }
         }
         public override Ge3dPoint endPoint
         {
@@ -347,6 +348,7 @@ namespace Dramelia
             {
                 return this.coordinatesAt(this.sweepAngle);
             }
+            set { GeFunction.SetArcEnd(ref this.startAngle, ref this.sweepAngle, GeFunction.LocalAngle(this.positionMatrix, value, 1, 1), true); }
         }
         public override Ge3dPoint middlePoint
         {

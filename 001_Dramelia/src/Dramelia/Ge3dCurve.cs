@@ -514,14 +514,14 @@ namespace Dramelia
 				// The intersection curves are first cut against every boundary, then merged, and
 				// only then used to divide the surface; DivideByCurves returning null aborts the
 				// whole division.
-				list2 = EllanoUtil.DivideByCurves(list2, copyInnerBoundaries);
+				list2 = Module1.TrimCurvesByOverlap(list2, copyInnerBoundaries);
 
 				if (list2 == null)
 				{
 					return null;
 				}
 
-				list2 = EllanoUtil.MergeCurve(list2);
+				list2 = Module1.JoinConnectedPolylines(list2);
 
 				List<Ellano3dCurveBoundedSurface> list3 = kjos.divisionBy(list2);
 

@@ -314,6 +314,7 @@ namespace Dramelia
             {
                 return this.coordinatesAt(0.0);
             }
+            set { GeFunction.SetArcEnd(ref this.m_start, ref this.m_increase, GeFunction.LocalAngle(this.m_position, value, this.m_xRadius, this.m_yRadius), false); }
         }
 
         /// <summary>
@@ -325,6 +326,7 @@ namespace Dramelia
             {
                 return this.coordinatesAt(this.m_increase);
             }
+            set { GeFunction.SetArcEnd(ref this.m_start, ref this.m_increase, GeFunction.LocalAngle(this.m_position, value, this.m_xRadius, this.m_yRadius), true); }
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Dramelia
     /// <summary>
     /// ポイントの配列からのメッシュ面作成
     /// </summary>
-    public class Ge3dFaceCompressor
+    public partial class Ge3dFaceCompressor
     {
         /// <summary>
         /// Each entry holds copies of the face's points rather than indices, so later edits to the

@@ -41,11 +41,11 @@ namespace Dramelia
 			// BoundingBox Inside Check.
 			foreach (Ge3dCurve ii in group)
 			{
-				ii.boundingBox(box);
+				ii.boundingBox(box, null);
 			}
 			// The box is the union of every curve's bounds, so a point outside it cannot be inside
 			// any curve.
-			if (!box.contains(ref pt0))
+			if (!box.containsOrTouches(ref pt0))
 			{
 				return 0;
 			}

@@ -9,7 +9,7 @@ namespace Dramelia
     /// Collects faces for rendering, with one normal and one vertex flag per face and optional
     /// texture points.
     /// </summary>
-    public class Ge3dMakeIndexedFaceSet
+    public partial class Ge3dMakeIndexedFaceSet
     {
         private int totalPoints;
 

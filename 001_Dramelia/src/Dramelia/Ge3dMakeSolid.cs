@@ -51,9 +51,9 @@ namespace Dramelia
 				p2 = m_vertices[k].point;
 
 				double a, b, c, s;
-				a = p0.distance(p1);
-				b = p1.distance(p2);
-				c = p2.distance(p0);
+				a = p0.distance(ref p1);
+				b = p1.distance(ref p2);
+				c = p2.distance(ref p0);
 
 				s = (a + b + c) * 0.5;
 
@@ -130,7 +130,7 @@ namespace Dramelia
             n = m_vertices.Count;
             for (i = 0; i < n; i++)
             {
-                if (v.Equals(m_vertices[i].point, 2e-06))
+                if (v.Equals(ref m_vertices[i].point, 2e-06))
                 {
                     return i;
                 }
@@ -189,7 +189,7 @@ namespace Dramelia
 			end = edge.next.vertex.point;
 
 			box = new Ge3dBox();
-			line = new Ge3dLine(start, end);
+			line = new Ge3dLine(ref start, ref end);
 
 			line.boundingBox(box, null);
 
@@ -203,18 +203,18 @@ namespace Dramelia
 				}
 				tmp = m_vertices[i].point;
 				// edgeの中腹に頂点があるかチェック
-				if (box.containsOrTouches(tmp))
+				if (box.containsOrTouches(ref tmp))
 				{
 					Ge3dPoint foot = default(Ge3dPoint);
 					double t;
-					t = line.perpendicular(tmp, ref foot);
+					t = line.perpendicular(ref tmp, ref foot);
 					if (!double.IsNaN(t))
 					{
 						if (t > 0.0 && t < 1.0)
 						{
-							distL = line.distance(tmp);
-							distS = tmp.distance(start);
-							distE = tmp.distance(end);
+							distL = line.distance(ref tmp);
+							distS = tmp.distance(ref start);
+							distE = tmp.distance(ref end);
 							// Returns the first vertex in list order that lies within 1e-06 of the
 							// line and more than 1e-06 from both ends.
 							if (distL < 1e-06 && distS > 1e-06 && distE > 1e-06)

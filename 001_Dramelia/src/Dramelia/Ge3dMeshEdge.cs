@@ -8,7 +8,7 @@ using Dramelia.StPL;
 
 namespace Dramelia
 {
-	public class Ge3dMeshEdge : GeGeometry
+	public partial class Ge3dMeshEdge : GeGeometry
 	{
 		// メンバ変数
 		private Ge3dMesh m_mesh;		// メッシュ

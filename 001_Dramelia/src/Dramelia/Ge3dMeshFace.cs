@@ -10,7 +10,7 @@ namespace Dramelia
 	/// <summary>
 	/// 3次元メッシュの面を表すクラス
 	/// </summary>
-	public class Ge3dMeshFace : GeGeometry
+	public partial class Ge3dMeshFace : GeGeometry
 	{
 		private Ge3dMesh pMeshs=null;
 		/// <summary>
@@ -1891,7 +1891,7 @@ namespace Dramelia
 						double a=isopl.Area();
 						if(Math.Abs(a)>0.01){
 							int iscount=0;
-							Ge2dPolyline u=Ge2dSetOperation.Union(tmpThisPL,isopl,ref iscount);
+							var u=Ge2dSetOperation.Union(tmpThisPL,isopl,ref iscount);
 							// An adjacent face ahead whose outline overlaps this one (area above
 							// 0.01, 1 to 4 crossings in the union) blocks the move altogether.
 							if(u!=null && iscount>0 && iscount<5){

@@ -25,7 +25,7 @@ namespace Dramelia {
         /// <summary>
         /// 顶点坐标
         /// </summary>
-        public Ge3dPoint point = null;
+        public Ge3dPoint point;
 
         public Ge3dMeshVertex Duplicate() {
             return (Ge3dMeshVertex)Clone();

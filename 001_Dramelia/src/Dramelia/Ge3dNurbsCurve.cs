@@ -12,7 +12,7 @@ namespace Dramelia
     /// <summary>
     /// Nurbs曲线
     /// </summary>
-    public class Ge3dNurbsCurve : Ge3dCurve
+    public partial class Ge3dNurbsCurve : Ge3dCurve
     {
         /// <summary>
         /// 控制点

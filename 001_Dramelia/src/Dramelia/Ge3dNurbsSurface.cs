@@ -10,7 +10,7 @@ namespace Dramelia
     using System.IO;
     using System.Runtime.InteropServices;
 
-    public class Ge3dNurbsSurface : Ge3dSurface, IGe3dEntity
+    public partial class Ge3dNurbsSurface : Ge3dSurface, IGe3dEntity
     {
         protected bool m_uClosed;
         protected bool m_vClosed;

@@ -3450,7 +3450,7 @@ namespace Dramelia
                 {
                     return base.divisionOfFace(surface);
                 }
-                var lstTo = new Ge3dPolygonDivider(this, surface).doDivide2Result();
+                var lstTo = new Ge3dPolygonDivider(this, (Ge3dPlane)surface).doDivide2Result();
                 if (lstTo != null && lstTo.Count >= 1)
                 {
                     var collection = new List<GeCurve>(lstTo.Count);

@@ -6,7 +6,7 @@ using Dramelia.StPL;
 
 namespace Dramelia
 {
-    public class Ge3dSkinning : Ge3dSweep
+    public partial class Ge3dSkinning : Ge3dSweep
     {
         private List<Ge3dCurve> m_curves;
 
@@ -364,7 +364,7 @@ namespace Dramelia
                     int num3 = 0;
                     while (num3 < capacity)
                     {
-                        Ge3dCurve item = GeEntity.CreateInstance((GeometryType) StObject.Read7BitEncodedInt(reader2));
+                        Ge3dCurve item = (Ge3dCurve)GeEntity.CreateInstance((GeometryType) StObject.Read7BitEncodedInt(reader2));
                         item.readFromSpeed(reader2, model);
                         this.m_curves.Add(item);
                         num3++;

@@ -942,7 +942,7 @@ namespace Dramelia
 				{
 					((Ge3dPolyline)curve).normalize();
 				}
-				Ellano3dCurveBoundedSurface surface = curve.asEllanoSurface();
+				Ellano3dCurveBoundedSurface surface = curve.asEllanoSurface() as Ellano3dCurveBoundedSurface;
 				if(null!=surface)
 				{
 					List<List<Ellano3dPoint>> triangles = surface.asArrayOfTriangles(1e-6, 1e-6);
@@ -1198,7 +1198,7 @@ namespace Dramelia
 				{
 					((Ge3dPolyline)curve).normalize();
 				}
-				Ellano3dCurveBoundedSurface surface = curve.asEllanoSurface();
+				Ellano3dCurveBoundedSurface surface = curve.asEllanoSurface() as Ellano3dCurveBoundedSurface;
 				if(null!=surface)
 				{
 					List<List<Ellano3dPoint>> triangles = surface.asArrayOfTriangles(1e-6, 1e-6);

@@ -40,13 +40,13 @@ namespace Dramelia
 				return Ge3dTrimmedSurface.FromEllano(surface);
 
 			if (surface.isPlane())
-				return Ge3dPlane.FromEllano(surface);
+				return Ge3dPlane.FromEllano((Ellano3dPlane)surface);
 
 			if (surface.isBsplineSurface())
-				return Ge3dNurbsSurface.FromEllano(surface);
+				return Ge3dNurbsSurface.FromEllano((Ellano3dBsplineSurface)surface);
 
 			if (surface.isRationalBsplineSurface())
-				return Ge3dNurbsSurface.FromEllano(surface);
+				return Ge3dNurbsSurface.FromEllano((Ellano3dRationalBsplineSurface)surface);
 			Ellano3dRationalBsplineSurface tmpSurf = surface.asEllanoRationalBspline();
 			if (tmpSurf != null)
 				return Ge3dNurbsSurface.FromEllano(tmpSurf);
@@ -174,11 +174,11 @@ namespace Dramelia
 					}
 				}
 				list2.Add(((Ellano3dCurveBoundedSurface) ellanoSurf1).outerBoundary);
-				list1 = Module1.a(list1, list2);
+				list1 = Module1.TrimCurvesByOverlap(list1, list2);
 			}
 			if (list1 == null)
 				return null;
-			list1 = Module1.a(list1);
+			list1 = Module1.JoinConnectedPolylines(list1);
 			if (list1 == null)
 				return null;
 			List<Ellano3dCurveBoundedSurface> list3 = ellanoSurf1.divisionBy(list1);

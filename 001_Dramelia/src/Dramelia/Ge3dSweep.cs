@@ -8,7 +8,7 @@ namespace Dramelia
     /// <summary>
     /// 3次元スイープフィギャー
     /// </summary>
-    public abstract class Ge3dSweep : GeEntity, IGe3dEntity
+    public abstract partial class Ge3dSweep : GeEntity, IGe3dEntity
     {
         #region フィールド
 
@@ -366,9 +366,9 @@ namespace Dramelia
                         SGSceneGraph.SetLineBufferCapacity(count);
                     }
                     // 編集可能にする
-                    buffer.b();
+                    buffer.writeLines();
                     // 線を AddLine する
-                    buffer.d();
+                    buffer.writeMeshLines();
                 }
             }
             // Always reports success.

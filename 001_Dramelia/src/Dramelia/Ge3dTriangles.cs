@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace Dramelia
 {
-    public class Ge3dTriangles : GeEntity
+    public partial class Ge3dTriangles : GeEntity
 	{
 		/// <summary>
 		/// 点列配列

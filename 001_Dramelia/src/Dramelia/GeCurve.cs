@@ -5,7 +5,7 @@ using Dramelia.StPL;
 namespace Dramelia
 {
     /// 内部类。
-    public abstract class GeCurve : GeEntity
+    public abstract partial class GeCurve : GeEntity
     {
         /// 转化为二维曲线。
         /// 二维曲线。
@@ -107,7 +107,7 @@ namespace Dramelia
 
                 // A fully transparent pen skips only the outline. Any fill above has already been
                 // drawn.
-                if (pen.color.A == 0) return;
+                if (pen.color.Alpha == 0) return;
                 double pixelAccuracy = rc.projection.m_pixelAccuracy;
                 // This expands the curve into buffer at the projection's pixel accuracy. A result
                 // of fewer than two points cannot form a polyline, so nothing more is drawn.
@@ -239,19 +239,19 @@ namespace Dramelia
             {
                 if (entity.is2d())
                 {
-                    if (((EllanoCurve)entity).isCircle()) return Ge2dCircle.FromEllano(entity);
-                    if (((EllanoCurve)entity).isEllipse()) return Ge2dEllipse.FromEllano(entity);
-                    if (((EllanoCurve)entity).isBsplineCurve()) return Ge2dNurbsCurve.FromEllano(entity);
-                    if (((EllanoCurve)entity).isRationalBsplineCurve()) return Ge2dNurbsCurve.FromEllano(entity);
+                    if (((EllanoCurve)entity).isCircle()) return Ge2dCircle.FromEllano((EllanoCurve)entity);
+                    if (((EllanoCurve)entity).isEllipse()) return Ge2dEllipse.FromEllano((EllanoCurve)entity);
+                    if (((EllanoCurve)entity).isBsplineCurve()) return Ge2dNurbsCurve.FromEllano((EllanoBsplineCurve)entity);
+                    if (((EllanoCurve)entity).isRationalBsplineCurve()) return Ge2dNurbsCurve.FromEllano((EllanoRationalBsplineCurve)entity);
                     if (((EllanoCurve)entity).isTrimmedCurve()) return FromEllano((EllanoTrimmedCurve)entity);
                     if (((EllanoCurve)entity).isCompositeCurve()) return FromEllano((EllanoCompositeCurve)entity);
-                    return Ge2dPolyline.FromEllano(entity);
+                    return Ge2dPolyline.FromEllano((EllanoCurve)entity);
                 }
 
-                if (((EllanoCurve)entity).isCircle()) return Ge3dCircle.FromEllano(entity);
-                if (((EllanoCurve)entity).isEllipse()) return Ge3dEllipse.FromEllano(entity);
-                if (((EllanoCurve)entity).isBsplineCurve()) return Ge3dNurbsCurve.FromEllano(entity);
-                if (((EllanoCurve)entity).isRationalBsplineCurve()) return Ge3dNurbsCurve.FromEllano(entity);
+                if (((EllanoCurve)entity).isCircle()) return Ge3dCircle.FromEllano((EllanoCurve)entity);
+                if (((EllanoCurve)entity).isEllipse()) return Ge3dEllipse.FromEllano((EllanoCurve)entity);
+                if (((EllanoCurve)entity).isBsplineCurve()) return Ge3dNurbsCurve.FromEllano((EllanoBsplineCurve)entity);
+                if (((EllanoCurve)entity).isRationalBsplineCurve()) return Ge3dNurbsCurve.FromEllano((EllanoRationalBsplineCurve)entity);
                 if (((EllanoCurve)entity).isTrimmedCurve()) return FromEllano((EllanoTrimmedCurve)entity);
                 if (((EllanoCurve)entity).isCompositeCurve()) return FromEllano((EllanoCompositeCurve)entity);
                 return Ge3dPolyline.FromEllano(entity);

@@ -33,36 +33,34 @@ namespace Dramelia
         {
             switch (type)
             {
-                case GeometryType.Line2d:
+                case GeometryType.Line2D:
                     return new Ge2dLine();
-                case GeometryType.Line3d:
+                case GeometryType.Line3D:
                     return new Ge3dLine();
-                case GeometryType.Polyline2d:
+                case GeometryType.Polyline2D:
                     return new Ge2dPolyline();
-                case GeometryType.Polyline3d:
+                case GeometryType.Polyline3D:
                     return new Ge3dPolyline();
-                case GeometryType.Circle2d:
+                case GeometryType.Circle2D:
                     return new Ge2dCircle();
-                case GeometryType.Circle3d:
+                case GeometryType.Circle3D:
                     return new Ge3dCircle();
-                case GeometryType.Ellipse2d:
+                case GeometryType.Ellipse2D:
                     return new Ge2dEllipse();
-                case GeometryType.Ellipse3d:
+                case GeometryType.Ellipse3D:
                     return new Ge3dEllipse();
-                case GeometryType.NurbsCurve2d:
+                case GeometryType.NurbsCurve2D:
                     return new Ge2dNurbsCurve();
-                case GeometryType.NurbsCurve3d:
+                case GeometryType.NurbsCurve3D:
                     return new Ge3dNurbsCurve();
-                case GeometryType.BezierCurve2d:
+                case GeometryType.BezierCurve2D:
                     return new Ge2dBezierCurve();
-                case GeometryType.BezierCurve3d:
+                case GeometryType.BezierCurve3D:
                     return new Ge3dBezierCurve();
                 case GeometryType.Extrude:
                     return new Ge3dExtrude();
                 case GeometryType.Revolve:
                     return new Ge3dRevolve();
-                case GeometryType.Loft:
-                    return new Ge3dSkinning();
                 case GeometryType.IndexedFaceSet:
                     return new Ge3dIndexedFaceSet();
                 case GeometryType.Skinning:

@@ -28,5 +28,15 @@ namespace Dramelia
         Intersect = 9,
         /// <summary>領域削除</summary>
         Delete = 10,
+        /// <summary>Buffer vertex that starts a new strip (pen up before it).</summary>
+        Move = 11,
+        // Names the callers use for the values above (buffer: Normal draws on to the next vertex,
+        // Break lifts the pen after this vertex, Close closes the strip).
+        Closed = Close, Decompose = Close, ArcStart = Close,
+        ThreePoint = Fillet, Base = Fillet, SVisible = Bezier,
+        Invisible = Normal, VTStart = Normal, Default = Normal, Line = Normal, kVertexLineTo = Normal,
+        Curve = Normal, SegmentEnd = Normal,
+        SInvisible = Break, kVertexMoveTo = Break,
+        CurveXAxis = Move, BezierStart = Move,
     }
 }

@@ -347,7 +347,8 @@ namespace Dramelia
 		Angular = 3,
 		Radius = 4,
 		Diameter = 5,
-		Leader = 6
+		Leader = 6,
+		ArcLength = 7
 	}
 
 	public enum DrawMode : int
@@ -735,7 +736,8 @@ namespace Dramelia
 		LightMapRendering = 7,
 		ShadowMapRendering = 8,
 		ToonRendering = 9,
-		EdgeSolidRendering = 10
+		EdgeSolidRendering = 10,
+		BlurRendering = 11
 	}
 
 	public enum ProjectionType : byte
@@ -800,7 +802,11 @@ namespace Dramelia
 		Middle = 4,
 		Bottom = 8,
 		VertMask = 28,
-		Horizontal = 32
+		Horizontal = 32,
+		// Corner names of the dimension text unit: horizontal part, then vertical part.
+		Left_Top = 0, Middle_Top = 1, Right_Top = 2,
+		Left_Middle = 4, Middle_Middle = 5, Right_Middle = 6,
+		Left_Bottom = 8, Middle_Bottom = 9, Right_Bottom = 10
 	}
 
 	public enum TextAlignment : byte

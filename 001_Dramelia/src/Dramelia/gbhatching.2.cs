@@ -336,7 +336,7 @@ namespace Dramelia
         }
     }
 
-    public class GbHatchingGradationLinear : GbHatchingGradation
+    public partial class GbHatchingGradationLinear : GbHatchingGradation
     {
         protected Ge3dPoint m_point2 = new Ge3dPoint();
         protected Color m_color1;

@@ -7,7 +7,7 @@ using Dramelia.StPL;
 namespace Dramelia
 {
 	// メッシュ(Poly Line Mesh)モデルクラス
-	public class Ge3dMesh : GeEntity, IGe3dEntity
+	public partial class Ge3dMesh : GeEntity, IGe3dEntity
 	{
 		private List<Ge3dMeshVertex> m_vertices;
 		private List<Ge3dMeshEdge> m_edges;

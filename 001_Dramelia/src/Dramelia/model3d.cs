@@ -710,7 +710,7 @@ namespace Dramelia
         /// </summary>
         public override void deleteRenderingCache()
         {
-            ((Ge3dNurbsSurface)m_geometry).clearRenderingCache();
+            ((Ge3dNurbsSurface)m_geometry).ClearSampleCache();
             base.deleteRenderingCache();
         }
 

@@ -50,7 +50,7 @@ namespace Dramelia.Ellano
             m_entity = curve;
             m_parameter = parameter;
             // The curve must not be null, since it is evaluated here.
-            Ellano3dPoint coordinates = curve.coordinatesAt(parameter);
+            Ellano3dPoint coordinates = (Ellano3dPoint)curve.coordinatesAt(parameter);
             x = coordinates.x;
             y = coordinates.y;
             z = coordinates.z;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Dramelia.Ellano
 {
-    public abstract class EllanoCompositeCurve:EllanoBoundedCurve
+    public abstract partial class EllanoCompositeCurve:EllanoBoundedCurve
     {
         protected List<EllanoTrimmedCurve> m_segments;
         protected bool m_closed;

@@ -327,7 +327,7 @@ namespace Dramelia.Ellano
         }
         #endregion
     }
-    public abstract class EllanoBezierCurve : EllanoBoundedCurve
+    public abstract partial class EllanoBezierCurve : EllanoBoundedCurve
     {
         #region Special Public Generated Members
 
@@ -405,7 +405,7 @@ namespace Dramelia.Ellano
         protected List<EllanoPoint> m_controlPoints;
         #endregion
     }
-    public abstract class EllanoBsplineCurve : EllanoBoundedCurve
+    public abstract partial class EllanoBsplineCurve : EllanoBoundedCurve
     {
         #region Public Abstract Methods
 
@@ -469,6 +469,10 @@ namespace Dramelia.Ellano
             {
                 return m_knotData.degree;
             }
+            set
+            {
+                setDegree(value);
+            }
         }
         /// <summary>
         /// 제어점의 개수
@@ -503,7 +507,7 @@ namespace Dramelia.Ellano
         protected EllanoBsplineKnot m_knotData;
         #endregion
     }
-    public abstract class EllanoRationalBezierCurve : EllanoBoundedCurve
+    public abstract partial class EllanoRationalBezierCurve : EllanoBoundedCurve
     {
         #region Protected Constructors
 
@@ -576,7 +580,7 @@ namespace Dramelia.Ellano
         protected double[] m_weights;
         #endregion
     }
-    public abstract class EllanoRationalBsplineCurve : EllanoBoundedCurve
+    public abstract partial class EllanoRationalBsplineCurve : EllanoBoundedCurve
     {
         #region Public Abstract Methods
 
@@ -630,6 +634,10 @@ namespace Dramelia.Ellano
             {
                 return m_knotData.degree;
             }
+            set
+            {
+                setDegree(value);
+            }
         }
         #endregion
         #region Appearance Public Accessor Methods
@@ -665,7 +673,7 @@ namespace Dramelia.Ellano
         protected double[] m_weights;
         #endregion
     }
-    public abstract class EllanoTrimmedCurve : EllanoBoundedCurve
+    public abstract partial class EllanoTrimmedCurve : EllanoBoundedCurve
     {
         #region Special Public Generated Members
 

@@ -115,5 +115,13 @@ namespace Dramelia.Ellano
 
         static Dictionary<int, FromGhlFunc> m_fromGhlFuncMap = null;
         private static readonly EllanoSystem _Sys = new EllanoSystem();
+
+        /// <summary>Distance under which the kernel takes two points as one; InitTolerance resets it.</summary>
+        public static double Tolerance { get; set; } = DefaultTolerance;
+
+        /// <summary>Parameter difference under which the kernel takes two parameters as one.</summary>
+        public static double ParameterTolerance { get; set; } = 1e-6;
+
+        public const double DefaultTolerance = 1e-6;
     }
 }

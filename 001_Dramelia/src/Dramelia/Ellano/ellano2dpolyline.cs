@@ -89,7 +89,7 @@ namespace Dramelia.Ellano
 			if ( m_closed ) return this;
 
 			Ellano2dPoint P0 = (Ellano2dPoint)m_points[0];
-			int uipc = uip;
+			int uipc = PointCount;
 			Ellano2dPoint LastPoint = (Ellano2dPoint)m_points[uipc - 1];
 			if ( P0.isOn(LastPoint) == true )
 			{

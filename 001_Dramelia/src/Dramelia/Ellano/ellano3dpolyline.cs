@@ -77,7 +77,7 @@ namespace Dramelia.Ellano
 
 			// At least one point is needed, or indexing fails. uip is taken as the point count.
 			Ellano3dPoint P0 = (Ellano3dPoint)m_points[0];
-			int uipc = uip;
+			int uipc = PointCount;
 			Ellano3dPoint LastPoint = (Ellano3dPoint)m_points[uipc - 1];
 			// If the last point lies on the first one, it is dropped, because the closed flag
 			// already joins them. For example, four points whose fourth equals the first give

@@ -14,6 +14,12 @@ namespace Dramelia.Lisp
 		protected Ge3dPoint m_point;
 		#endregion
 
+		public Lisp3dPoint() { }
+
+		public Lisp3dPoint(double x, double y, double z) { m_point = new Ge3dPoint(x, y, z); }
+
+		public Lisp3dPoint(Ge3dPoint point) { m_point = point; }
+
 		/// <summary>
 		/// copy goes through Clone, while clone makes a memberwise copy.
 		/// </summary>

@@ -7,6 +7,10 @@ namespace Dramelia.Lisp
 	public class LispString : LispObject
 	{
 		protected string m_string;
+
+		public LispString() { }
+
+		public LispString(string aString) { m_string = aString; }
 		
 		public LispString copy()
 		{

@@ -4,6 +4,9 @@ namespace Dramelia.Lisp
 {
 	public class LispSymbol : LispString
 	{
+		public LispSymbol() { }
+
+		public LispSymbol(string name) : base(name) { }
 		
 		/// <summary>
 		/// The cast assumes Clone returns a LispSymbol; it throws InvalidCastException otherwise.

@@ -15,6 +15,24 @@ namespace Dramelia.Quadarel
             this.endMemory = 0L;
         }
 
+        /// <summary>Records the start tick and the process working set.</summary>
+        public void start()
+        {
+            this.startTick = System.Environment.TickCount;
+            this.startMemory = (ulong)System.Diagnostics.Process.GetCurrentProcess().WorkingSet64;
+            this.endTick = 0;
+            this.endMemory = 0L;
+        }
+
+        /// <summary>Records the end tick and the peak working set reached since the process began.</summary>
+        public void stop()
+        {
+            System.Diagnostics.Process process = System.Diagnostics.Process.GetCurrentProcess();
+            process.Refresh();
+            this.endTick = System.Environment.TickCount;
+            this.endMemory = System.Math.Max((ulong)process.PeakWorkingSet64, this.startMemory);
+        }
+
         public double usedTime(ref double min, ref double sec)
         {
             sec = 0.0;

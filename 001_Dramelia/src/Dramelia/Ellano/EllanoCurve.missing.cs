@@ -1,0 +1,634 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace Dramelia.Ellano
+{
+    /// <summary>
+    /// The evaluating half of EllanoCurve. Each kind gives its domain and its point at a
+    /// parameter; tessellation, length, projection, intersection and conversion to NURBS are
+    /// worked out here from those, on samples refined by iteration.
+    /// </summary>
+    public abstract partial class EllanoCurve
+    {
+        public abstract EllanoParameterDomain getParameterDomain();
+
+        public abstract EllanoPoint coordinatesAt(double parameter);
+
+        /// <summary>First derivative by a central difference.</summary>
+        public virtual EllanoPoint tangentVectorAt(double parameter)
+        {
+            double[] d = derivAt(parameter);
+            return mkPoint(d[0], d[1], d[2]);
+        }
+
+        public virtual double curvatureAt(double parameter)
+        {
+            double h = stepAt(parameter);
+            double[] a = xyzAt(parameter - h), b = xyzAt(parameter), c = xyzAt(parameter + h);
+            double[] d1 = new double[3], d2 = new double[3];
+            for (int i = 0; i < 3; i++)
+            {
+                d1[i] = (c[i] - a[i]) / (2 * h);
+                d2[i] = (c[i] - 2 * b[i] + a[i]) / (h * h);
+            }
+            double[] cr = Vec.Cross(d1, d2);
+            double l = Vec.Len(d1);
+            return l == 0.0 ? 0.0 : Vec.Len(cr) / (l * l * l);
+        }
+
+        #region Evaluation helpers
+
+        EllanoNurbs m_nurbsCache;
+        object m_cacheA, m_cacheB, m_cacheC;
+        int m_cacheN;
+
+        /// <summary>The NURBS form built from the given data, kept while the data objects stay the same.</summary>
+        internal EllanoNurbs cachedNurbs(object a, object b, object c, int n, Func<EllanoNurbs> build)
+        {
+            if (m_nurbsCache == null || m_cacheA != a || m_cacheB != b || m_cacheC != c || m_cacheN != n)
+            {
+                m_nurbsCache = build();
+                m_cacheA = a;
+                m_cacheB = b;
+                m_cacheC = c;
+                m_cacheN = n;
+            }
+            return m_nurbsCache;
+        }
+
+        internal EllanoPoint mkPoint(double x, double y, double z)
+        {
+            if (dimension() == 2)
+                return new Ellano2dPoint(x, y);
+            return new Ellano3dPoint(x, y, z);
+        }
+
+        internal double[] xyzAt(double t)
+        {
+            EllanoPoint p = coordinatesAt(t);
+            return new double[] { p.X, p.Y, p.Z };
+        }
+
+        double stepAt(double t)
+        {
+            EllanoParameterSection s = parameterSection();
+            double span = s == null || double.IsInfinity(s.increase) ? 1.0 : Math.Abs(s.increase);
+            return Math.Max(span, 1e-9) * 1e-5;
+        }
+
+        internal virtual double[] derivAt(double t)
+        {
+            double h = stepAt(t);
+            EllanoParameterDomain dm = parameterDomain();
+            double a = t - h, b = t + h;
+            if (dm.finite && !dm.periodic && dm.section != null)
+            {
+                double lo = Math.Min(dm.section.start, dm.section.end), hi = Math.Max(dm.section.start, dm.section.end);
+                a = Math.Max(lo, a);
+                b = Math.Min(hi, b);
+                if (b <= a)
+                {
+                    a = t - h;
+                    b = t + h;
+                }
+            }
+            double[] pa = xyzAt(a), pb = xyzAt(b);
+            return new double[] { (pb[0] - pa[0]) / (b - a), (pb[1] - pa[1]) / (b - a), (pb[2] - pa[2]) / (b - a) };
+        }
+
+        /// <summary>
+        /// Parameters, in the order of the section, where the curve may bend sharply (ends
+        /// included); smooth pieces lie between them.
+        /// </summary>
+        internal virtual List<double> breaks(EllanoParameterSection s)
+        {
+            List<double> l = new List<double>(17);
+            for (int i = 0; i <= 16; i++)
+                l.Add(s.at(i / 16.0));
+            return l;
+        }
+
+        /// <summary>Breaks of the section, each interval cut into per pieces.</summary>
+        internal List<double> samples(EllanoParameterSection s, int per)
+        {
+            List<double> b = breaks(s);
+            List<double> l = new List<double>();
+            for (int i = 0; i + 1 < b.Count; i++)
+                for (int j = 0; j < per; j++)
+                    l.Add(b[i] + (b[i + 1] - b[i]) * j / per);
+            if (b.Count > 0)
+                l.Add(b[b.Count - 1]);
+            return l;
+        }
+
+        /// <summary>The section used for sampling: the domain, or a window for an infinite curve.</summary>
+        internal virtual EllanoParameterSection sampleSection(double[] center, double radius)
+        {
+            EllanoParameterDomain d = parameterDomain();
+            if (d.finite || d.section == null)
+                return d.section;
+            return new EllanoParameterSection(-20.0, 40.0);
+        }
+
+        #endregion
+
+        #region Tessellation, length and conversion
+
+        public virtual EllanoPolyline asEllanoPolyline(double tol, EllanoParameterSection section)
+        {
+            tol = Math.Max(tol, 1e-9);
+            List<double> b = breaks(section);
+            List<EllanoPoint> pts = new List<EllanoPoint>();
+            double[] prev = xyzAt(b[0]);
+            pts.Add(mkPoint(prev[0], prev[1], prev[2]));
+            for (int i = 0; i + 1 < b.Count; i++)
+            {
+                double[] next = xyzAt(b[i + 1]);
+                refine(b[i], b[i + 1], prev, next, tol, 0, pts);
+                pts.Add(mkPoint(next[0], next[1], next[2]));
+                prev = next;
+            }
+            return makePolyline(pts);
+        }
+
+        void refine(double a, double b, double[] pa, double[] pb, double tol, int depth, List<EllanoPoint> pts)
+        {
+            if (depth > 14 || a == b)
+                return;
+            double m = 0.5 * (a + b);
+            double[] pm = xyzAt(m);
+            double dev = Math.Max(Vec.SegDist(pm, pa, pb), Math.Max(Vec.SegDist(xyzAt(0.5 * (a + m)), pa, pb), Vec.SegDist(xyzAt(0.5 * (m + b)), pa, pb)));
+            if (dev <= tol)
+                return;
+            refine(a, m, pa, pm, tol, depth + 1, pts);
+            pts.Add(mkPoint(pm[0], pm[1], pm[2]));
+            refine(m, b, pm, pb, tol, depth + 1, pts);
+        }
+
+        internal EllanoPolyline makePolyline(List<EllanoPoint> pts)
+        {
+            if (dimension() == 2)
+                return new Ellano2dPolyline(pts, false);
+            return new Ellano3dPolyline(pts, false);
+        }
+
+        public virtual EllanoPolyline asEllanoPolyline(int div, EllanoParameterSection section)
+        {
+            div = Math.Max(1, div);
+            List<EllanoPoint> pts = new List<EllanoPoint>(div + 1);
+            for (int i = 0; i <= div; i++)
+                pts.Add(coordinatesAt(section.at((double)i / div)));
+            return makePolyline(pts);
+        }
+
+        /// <summary>Length by 5-point Gauss-Legendre on each smooth piece.</summary>
+        public virtual double length(EllanoParameterSection section)
+        {
+            double[] x = { -0.9061798459386640, -0.5384693101056831, 0.0, 0.5384693101056831, 0.9061798459386640 };
+            double[] w = { 0.2369268850561891, 0.4786286704993665, 0.5688888888888889, 0.4786286704993665, 0.2369268850561891 };
+            List<double> b = samples(section, 4);
+            double sum = 0.0;
+            for (int i = 0; i + 1 < b.Count; i++)
+            {
+                double a = Math.Min(b[i], b[i + 1]), c = Math.Max(b[i], b[i + 1]);
+                double h = 0.5 * (c - a), m = 0.5 * (a + c);
+                for (int k = 0; k < 5; k++)
+                    sum += w[k] * h * Vec.Len(derivAt(m + h * x[k]));
+            }
+            return sum;
+        }
+
+        /// <summary>The curve over the section as a NURBS (exact for every kind but hyperbolas).</summary>
+        internal virtual EllanoNurbs toNurbs(EllanoParameterSection section)
+        {
+            EllanoPolyline pl = asEllanoPolyline(Math.Max(EllanoSystem.Tolerance, 1e-7) * 10, section);
+            EllanoCurve c = EllanoNurbs.Interpolate(pl.points, false, dimension());
+            return c == null ? null : c.toNurbs(c.parameterSection());
+        }
+
+        public virtual EllanoRationalBsplineCurve asEllanoRationalBspline(EllanoParameterSection section)
+        {
+            EllanoNurbs n = toNurbs(section);
+            return n == null ? null : (EllanoRationalBsplineCurve)n.toCurve(dimension(), true);
+        }
+
+        public virtual List<EllanoRationalBezierCurve> asEllanoRationalBezier(EllanoParameterSection section)
+        {
+            EllanoNurbs n = toNurbs(section);
+            if (n == null)
+                return null;
+            List<EllanoRationalBezierCurve> l = new List<EllanoRationalBezierCurve>();
+            foreach (double[][] seg in n.bezierSegments())
+            {
+                EllanoNurbs b = new EllanoNurbs(seg.Length - 1, null, seg);
+                double[] wt;
+                List<EllanoPoint> pts = b.points(dimension(), out wt);
+                if (dimension() == 2)
+                    l.Add(new Ellano2dRationalBezierCurve(pts, wt));
+                else
+                    l.Add(new Ellano3dRationalBezierCurve(pts, wt));
+            }
+            return l;
+        }
+
+        /// <summary>
+        /// A non-rational B-spline: exact when the curve is polynomial, else fitted through
+        /// points of the curve within tol.
+        /// </summary>
+        public virtual EllanoBsplineCurve asEllanoBspline(double tol, EllanoParameterSection section)
+        {
+            EllanoNurbs n = toNurbs(section);
+            if (n != null && !n.isRational())
+                return (EllanoBsplineCurve)n.toCurve(dimension(), false);
+            EllanoPolyline pl = asEllanoPolyline(Math.Max(tol, 1e-9) * 0.25, section);
+            return (EllanoBsplineCurve)EllanoNurbs.Approximate(pl.points, false, Math.Max(tol, 1e-9), dimension());
+        }
+
+        /// <summary>
+        /// The curve over a section. B-spline and Bezier kinds keep their kind; a composite gives
+        /// a composite; any other kind gives a trimmed curve.
+        /// </summary>
+        public virtual EllanoCurve truncateBy(EllanoParameterSection section)
+        {
+            if (dimension() == 2)
+                return new Ellano2dTrimmedCurve(this, section);
+            return new Ellano3dTrimmedCurve(this, section);
+        }
+
+        /// <summary>A composite of straight pieces within tol of the curve.</summary>
+        public virtual EllanoCompositeCurve asBasicCompositeCurve(double tol)
+        {
+            EllanoPolyline pl = asEllanoPolyline(tol);
+            if (pl == null)
+                return null;
+            List<EllanoTrimmedCurve> segs = new List<EllanoTrimmedCurve>();
+            for (int i = 0; i + 1 < pl.points.Count; i++)
+            {
+                EllanoPoint a = pl.points[i], b = pl.points[i + 1];
+                if (dimension() == 2)
+                    segs.Add(Ellano2dTrimmedCurve.StartIncrease(Ellano2dLine.PointPoint((Ellano2dPoint)a, (Ellano2dPoint)b), 0.0, 1.0));
+                else
+                    segs.Add(Ellano3dTrimmedCurve.StartIncrease(Ellano3dLine.PointPoint((Ellano3dPoint)a, (Ellano3dPoint)b), 0.0, 1.0));
+            }
+            bool closed = isPeriodic();
+            if (dimension() == 2)
+                return new Ellano2dCompositeCurve(segs, closed);
+            return new Ellano3dCompositeCurve(segs, closed);
+        }
+
+        #endregion
+
+        #region Projection and distance
+
+        /// <summary>
+        /// Foot points of p on the curve (points where p - C(t) is perpendicular to the curve).
+        /// With withEnds the nearest end points count too, so a finite curve always answers.
+        /// Each result is a point on this curve that knows its parameter.
+        /// </summary>
+        public virtual List<EllanoPoint> projectionsWith(EllanoPoint p, [MarshalAs(UnmanagedType.U1)] bool withEnds)
+        {
+            double[] q = { p.X, p.Y, p.Z };
+            EllanoParameterSection s = sampleSection(q, 0.0);
+            List<EllanoPoint> result = new List<EllanoPoint>();
+            if (s == null)
+                return result;
+            bool periodic = isPeriodic();
+            List<double> t = samples(s, 8);
+            int n = t.Count;
+            double[] d = new double[n];
+            for (int i = 0; i < n; i++)
+                d[i] = Vec.Dist(xyzAt(t[i]), q);
+            List<double> found = new List<double>();
+            for (int i = 0; i < n; i++)
+            {
+                bool first = i == 0, last = i == n - 1;
+                double dl = first ? (periodic ? d[n - 2] : double.MaxValue) : d[i - 1];
+                double dr = last ? (periodic ? d[1] : double.MaxValue) : d[i + 1];
+                if (d[i] > dl || d[i] > dr)
+                    continue;
+                if (periodic && last)
+                    continue;
+                double a = first ? t[i] : t[i - 1], b = last ? t[i] : t[i + 1];
+                double tm = (first || last) ? t[i] : golden(q, a, b);
+                if (first || last)
+                {
+                    double inner = first ? golden(q, t[i], t[i + 1]) : golden(q, t[i - 1], t[i]);
+                    if (Vec.Dist(xyzAt(inner), q) < d[i] - 1e-12)
+                        tm = inner;
+                }
+                bool atEnd = !periodic && (Math.Abs(tm - s.start) <= 1e-9 * Math.Max(1.0, Math.Abs(s.increase)) || Math.Abs(tm - s.end) <= 1e-9 * Math.Max(1.0, Math.Abs(s.increase)));
+                if (atEnd && !withEnds && !isFoot(q, tm))
+                    continue;
+                bool dup = false;
+                foreach (double f in found)
+                    if (Vec.Dist(xyzAt(f), xyzAt(tm)) <= EllanoSystem.Tolerance)
+                        dup = true;
+                if (!dup)
+                    found.Add(tm);
+            }
+            foreach (double f in found)
+                result.Add(pointOn(f));
+            return result;
+        }
+
+        bool isFoot(double[] q, double t)
+        {
+            double[] c = xyzAt(t), dv = derivAt(t);
+            double l = Vec.Len(dv), r = Vec.Dist(c, q);
+            if (l == 0.0 || r <= EllanoSystem.Tolerance)
+                return true;
+            return Math.Abs(Vec.Dot(Vec.Sub(q, c), dv)) / (l * r) < 1e-6;
+        }
+
+        double golden(double[] q, double a, double b)
+        {
+            const double g = 0.6180339887498949;
+            double c = b - g * (b - a), d = a + g * (b - a);
+            double fc = Vec.Dist(xyzAt(c), q), fd = Vec.Dist(xyzAt(d), q);
+            for (int i = 0; i < 60 && Math.Abs(b - a) > 1e-14 * Math.Max(1.0, Math.Abs(a)); i++)
+            {
+                if (fc < fd) { b = d; d = c; fd = fc; c = b - g * (b - a); fc = Vec.Dist(xyzAt(c), q); }
+                else { a = c; c = d; fc = fd; d = a + g * (b - a); fd = Vec.Dist(xyzAt(d), q); }
+            }
+            return 0.5 * (a + b);
+        }
+
+        /// <summary>The point of this curve at t, as a point-on-curve.</summary>
+        internal EllanoPoint pointOn(double t)
+        {
+            EllanoPoint c = coordinatesAt(t);
+            if (dimension() == 2)
+                return new Ellano2dPointOnCurve(this, t, new Ellano2dPoint(c.X, c.Y));
+            return new Ellano3dPointOnCurve(this, t, new Ellano3dPoint(c.X, c.Y, c.Z));
+        }
+
+        static double paramOf(EllanoPoint p)
+        {
+            Ellano2dPointOnCurve a = p as Ellano2dPointOnCurve;
+            if (a != null)
+                return a.parameter;
+            return ((Ellano3dPointOnCurve)p).parameter;
+        }
+
+        /// <summary>Parameter of the nearest point of the curve; NaN when there is none.</summary>
+        public double parameterAt(EllanoPoint p)
+        {
+            List<EllanoPoint> l = projectionsWith(p, true);
+            if (l == null || l.Count == 0)
+                return double.NaN;
+            EllanoPoint best = l[0];
+            foreach (EllanoPoint c in l)
+                if (dist(c, p) < dist(best, p))
+                    best = c;
+            return paramOf(best);
+        }
+
+        public double distance(EllanoPoint p)
+        {
+            List<EllanoPoint> l = projectionsWith(p, true);
+            double d = double.MaxValue;
+            if (l != null)
+                foreach (EllanoPoint c in l)
+                    d = Math.Min(d, dist(c, p));
+            return d;
+        }
+
+        static double dist(EllanoPoint a, EllanoPoint b)
+        {
+            double dx = a.X - b.X, dy = a.Y - b.Y, dz = a.Z - b.Z;
+            return Math.Sqrt(dx * dx + dy * dy + dz * dz);
+        }
+
+        #endregion
+
+        #region Intersection
+
+        /// <summary>
+        /// Crossings with a curve or a surface: Ellano2dIntersectionPoint for two 2D curves,
+        /// Ellano3dIntersectionPoint (parameters as 1D/2D points) otherwise.
+        /// </summary>
+        public new List<EllanoPoint> intersectionsWith(EllanoGeometry entity, [MarshalAs(UnmanagedType.U1)] bool makeParamA, [MarshalAs(UnmanagedType.U1)] bool makeParamB)
+        {
+            if (entity == null)
+                return null;
+            if (entity.isSurface())
+                return intersectSurface((EllanoSurface)entity);
+            EllanoCurve other = entity as EllanoCurve;
+            if (other == null)
+                return null;
+            return intersectCurve(other);
+        }
+
+        internal void sampled(EllanoParameterSection s, out List<double> t, out List<double[]> p)
+        {
+            t = samples(s, 16);
+            p = new List<double[]>(t.Count);
+            foreach (double u in t)
+                p.Add(xyzAt(u));
+        }
+
+        static void bbox(List<double[]> p, out double[] center, out double radius)
+        {
+            double[] lo = { double.MaxValue, double.MaxValue, double.MaxValue }, hi = { double.MinValue, double.MinValue, double.MinValue };
+            foreach (double[] q in p)
+                for (int i = 0; i < 3; i++) { lo[i] = Math.Min(lo[i], q[i]); hi[i] = Math.Max(hi[i], q[i]); }
+            center = new double[] { 0.5 * (lo[0] + hi[0]), 0.5 * (lo[1] + hi[1]), 0.5 * (lo[2] + hi[2]) };
+            radius = 0.5 * Vec.Dist(lo, hi);
+        }
+
+        List<EllanoPoint> intersectCurve(EllanoCurve other)
+        {
+            EllanoParameterSection sa, sb;
+            if (!isFinite() && !other.isFinite())
+            {
+                sa = sampleSection(new double[3], 1e6);
+                sb = other.sampleSection(new double[3], 1e6);
+            }
+            else if (!isFinite())
+            {
+                sb = other.parameterSection();
+                List<double> tt; List<double[]> pp; double[] c; double r;
+                other.sampled(sb, out tt, out pp);
+                bbox(pp, out c, out r);
+                sa = sampleSection(c, r);
+            }
+            else
+            {
+                sa = parameterSection();
+                List<double> tt; List<double[]> pp; double[] c; double r;
+                sampled(sa, out tt, out pp);
+                bbox(pp, out c, out r);
+                sb = other.sampleSection(c, r);
+            }
+            List<double> ta, tb;
+            List<double[]> pa, pb;
+            sampled(sa, out ta, out pa);
+            other.sampled(sb, out tb, out pb);
+            double tol = Math.Max(EllanoSystem.Tolerance, 1e-9);
+            List<double[]> hits = new List<double[]>();
+            bool flat = dimension() == 2 && other.dimension() == 2;
+            for (int i = 0; i + 1 < pa.Count; i++)
+            {
+                for (int j = 0; j + 1 < pb.Count; j++)
+                {
+                    double u, v;
+                    if (!Vec.SegSeg(pa[i], pa[i + 1], pb[j], pb[j + 1], flat, out u, out v))
+                        continue;
+                    double t1 = ta[i] + (ta[i + 1] - ta[i]) * u, t2 = tb[j] + (tb[j + 1] - tb[j]) * v;
+                    newton(other, ref t1, ref t2, sa, sb);
+                    if (Vec.Dist(xyzAt(t1), other.xyzAt(t2)) > tol * 10)
+                        continue;
+                    bool dup = false;
+                    foreach (double[] h in hits)
+                        if (Vec.Dist(xyzAt(h[0]), xyzAt(t1)) <= tol * 10 && Math.Abs(h[1] - t2) <= 1e-6 * Math.Max(1.0, Math.Abs(sb.increase)))
+                            dup = true;
+                    if (!dup)
+                        hits.Add(new double[] { t1, t2 });
+                }
+            }
+            List<EllanoPoint> result = new List<EllanoPoint>(hits.Count);
+            foreach (double[] h in hits)
+            {
+                double[] c = xyzAt(h[0]);
+                if (flat)
+                    result.Add(new Ellano2dIntersectionPoint(this, h[0], other, h[1], new Ellano2dPoint(c[0], c[1])));
+                else
+                    result.Add(new Ellano3dIntersectionPoint(this, new Ellano1dPoint(h[0]), other, new Ellano1dPoint(h[1]), new Ellano3dPoint(c[0], c[1], c[2])));
+            }
+            return result;
+        }
+
+        static double clampTo(double t, EllanoParameterSection s, bool periodic)
+        {
+            if (periodic || double.IsInfinity(s.increase))
+                return t;
+            double lo = Math.Min(s.start, s.end), hi = Math.Max(s.start, s.end);
+            return Math.Max(lo, Math.Min(hi, t));
+        }
+
+        /// <summary>Gauss-Newton on |A(t1) - B(t2)|.</summary>
+        void newton(EllanoCurve other, ref double t1, ref double t2, EllanoParameterSection sa, EllanoParameterSection sb)
+        {
+            bool pa = isPeriodic() || !isFinite(), pb = other.isPeriodic() || !other.isFinite();
+            for (int it = 0; it < 30; it++)
+            {
+                double[] r = Vec.Sub(xyzAt(t1), other.xyzAt(t2));
+                if (Vec.Len(r) < 1e-13)
+                    break;
+                double[] d1 = derivAt(t1), d2 = Vec.Scale(other.derivAt(t2), -1.0);
+                double a11 = Vec.Dot(d1, d1), a12 = Vec.Dot(d1, d2), a22 = Vec.Dot(d2, d2);
+                double b1 = -Vec.Dot(d1, r), b2 = -Vec.Dot(d2, r);
+                double det = a11 * a22 - a12 * a12;
+                if (Math.Abs(det) < 1e-30)
+                    break;
+                double dt1 = (b1 * a22 - b2 * a12) / det, dt2 = (a11 * b2 - a12 * b1) / det;
+                t1 = clampTo(t1 + dt1, sa, pa);
+                t2 = clampTo(t2 + dt2, sb, pb);
+                if (Math.Abs(dt1) + Math.Abs(dt2) < 1e-15)
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Crossings with a plane, or with a curve-bounded surface on a plane (inside its
+        /// boundary). Other surfaces answer as the kernel does when it fails: null.
+        /// </summary>
+        List<EllanoPoint> intersectSurface(EllanoSurface surface)
+        {
+            Ellano3dPlane plane = surface as Ellano3dPlane;
+            Ellano3dCurveBoundedSurface bounded = surface as Ellano3dCurveBoundedSurface;
+            if (plane == null && bounded != null)
+                plane = bounded.basisSurface as Ellano3dPlane;
+            if (plane == null)
+                return null;
+            Ellano3dAxis2Placement ax = plane.position;
+            double[] o = { ax.location.x, ax.location.y, ax.location.z };
+            Ellano3dPoint zz = ax.zAxis();
+            double[] nrm = { zz.x, zz.y, zz.z };
+            EllanoParameterSection s = sampleSection(o, 1e3);
+            List<double> t;
+            List<double[]> p;
+            sampled(s, out t, out p);
+            List<EllanoPoint> result = new List<EllanoPoint>();
+            double prevT = double.NaN;
+            for (int i = 0; i + 1 < p.Count; i++)
+            {
+                double fa = Vec.Dot(Vec.Sub(p[i], o), nrm), fb = Vec.Dot(Vec.Sub(p[i + 1], o), nrm);
+                if (fa * fb > 0.0 || (fa == 0.0 && fb == 0.0))
+                    continue;
+                if (fb == 0.0 && i + 2 < p.Count)
+                    continue;
+                double a = t[i], b = t[i + 1];
+                for (int k = 0; k < 80; k++)
+                {
+                    double m = 0.5 * (a + b);
+                    double fm = Vec.Dot(Vec.Sub(xyzAt(m), o), nrm);
+                    if (fa * fm <= 0.0) b = m; else { a = m; fa = fm; }
+                }
+                double tr = 0.5 * (a + b);
+                if (!double.IsNaN(prevT) && Math.Abs(tr - prevT) < 1e-9)
+                    continue;
+                prevT = tr;
+                double[] c = xyzAt(tr);
+                Ellano3dPoint pc = new Ellano3dPoint(c[0], c[1], c[2]);
+                Ellano3dPoint uv = ax.localOf(pc);
+                if (bounded != null && bounded.isInsideUV(uv.x, uv.y) == 2)
+                    continue;
+                result.Add(new Ellano3dIntersectionPoint(this, new Ellano1dPoint(tr), surface, new Ellano2dPoint(uv.x, uv.y), pc));
+            }
+            return result;
+        }
+
+        #endregion
+    }
+
+    /// <summary>Small vector helpers on double[3].</summary>
+    internal static class Vec
+    {
+        internal static double[] Sub(double[] a, double[] b) { return new double[] { a[0] - b[0], a[1] - b[1], a[2] - b[2] }; }
+        internal static double[] Add(double[] a, double[] b) { return new double[] { a[0] + b[0], a[1] + b[1], a[2] + b[2] }; }
+        internal static double[] Scale(double[] a, double s) { return new double[] { a[0] * s, a[1] * s, a[2] * s }; }
+        internal static double Dot(double[] a, double[] b) { return a[0] * b[0] + a[1] * b[1] + a[2] * b[2]; }
+        internal static double[] Cross(double[] a, double[] b) { return new double[] { a[1] * b[2] - a[2] * b[1], a[2] * b[0] - a[0] * b[2], a[0] * b[1] - a[1] * b[0] }; }
+        internal static double Len(double[] a) { return Math.Sqrt(Dot(a, a)); }
+        internal static double Dist(double[] a, double[] b) { return Len(Sub(a, b)); }
+
+        /// <summary>Distance from p to the segment a-b.</summary>
+        internal static double SegDist(double[] p, double[] a, double[] b)
+        {
+            double[] ab = Sub(b, a);
+            double l2 = Dot(ab, ab);
+            double t = l2 == 0.0 ? 0.0 : Math.Max(0.0, Math.Min(1.0, Dot(Sub(p, a), ab) / l2));
+            return Dist(p, Add(a, Scale(ab, t)));
+        }
+
+        /// <summary>
+        /// Whether segments a0-a1 and b0-b1 meet (2D: cross; 3D: come closer than a tenth of
+        /// their length), with the fractions u, v of the meeting point.
+        /// </summary>
+        internal static bool SegSeg(double[] a0, double[] a1, double[] b0, double[] b1, bool flat, out double u, out double v)
+        {
+            u = v = 0.0;
+            double[] da = Sub(a1, a0), db = Sub(b1, b0), w = Sub(a0, b0);
+            const double e = 1e-9;
+            if (flat)
+            {
+                double den = da[0] * db[1] - da[1] * db[0];
+                if (Math.Abs(den) < 1e-300)
+                    return false;
+                u = (db[0] * w[1] - db[1] * w[0]) / den;
+                v = (da[0] * w[1] - da[1] * w[0]) / den;
+                return u >= -e && u <= 1 + e && v >= -e && v <= 1 + e;
+            }
+            double a = Dot(da, da), b = Dot(da, db), c = Dot(db, db), d = Dot(da, w), f = Dot(db, w);
+            double dn = a * c - b * b;
+            if (dn < 1e-300)
+                return false;
+            u = Math.Max(0.0, Math.Min(1.0, (b * f - c * d) / dn));
+            v = Math.Max(0.0, Math.Min(1.0, (a * f - b * d) / dn));
+            double gap = Dist(Add(a0, Scale(da, u)), Add(b0, Scale(db, v)));
+            return gap <= 0.1 * Math.Max(Math.Sqrt(a), Math.Sqrt(c)) + EllanoSystem.Tolerance;
+        }
+    }
+}

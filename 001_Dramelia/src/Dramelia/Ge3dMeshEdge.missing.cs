@@ -1,0 +1,40 @@
+using Dramelia.StPL;
+
+namespace Dramelia
+{
+    public partial class Ge3dMeshEdge
+    {
+        /// <summary>
+        /// Draws the (skinned) edge; used for picking one edge at a time.
+        /// </summary>
+        public void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, gc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = m_mesh == null ? null : m_mesh.getJointMatrix(gc.projection);
+                if (m != null) buffer.transformBy(m);
+                buffer.displayPolyline(gc, pen);
+            }
+        }
+
+        /// <summary>
+        /// Adds the edge to the scene graph as its own line set, owned by obj.
+        /// </summary>
+        internal unsafe void createSGLines(GlRenderingContext rc, GbGraphicsWork buffer, SGMeshHelper* meshHelper, GraphicsPen pen, GbObject obj)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                SGSceneGraph.SetLineBufferSize(0uL);
+                expand(buffer, 0, rc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = m_mesh == null ? null : m_mesh.getJointMatrix(rc.projection);
+                if (m != null) buffer.transformBy(m);
+                buffer.writeLines();
+                SgMesh* lines = rc.sceneGraph.CreateSGLines(pen);
+                if (lines != null) rc.sceneGraph.AddLine(obj, lines);
+            }
+        }
+    }
+}

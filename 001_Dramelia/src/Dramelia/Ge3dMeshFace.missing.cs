@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+
+namespace Dramelia
+{
+    public partial class Ge3dMeshFace
+    {
+        /// <summary>
+        /// Adds the (skinned) face, triangulated with its holes, to the scene graph as its own
+        /// mesh owned by obj, with the face normal and its uv coordinates.
+        /// </summary>
+        internal unsafe void createSGMesh(GlRenderingContext rc, GbGraphicsWork buffer, SGMeshHelper* meshHelper, GbMaterial material, GbObject obj)
+        {
+            Ge3dPolyline p = applySkinPolyline3D();
+            if (p == null || p.pointCount < 3) return;
+            List<Ge3dPolyline> rings = new List<Ge3dPolyline> { p };
+            if (p.hasHole()) rings.AddRange(p.holes);
+            Ge3dPoint[] tri = GeFunction.Triangulate(rings);
+            if (tri == null) return;
+            Dictionary<Ge3dPoint, Ge2dPoint> uvs = getApplySkinUvMap();
+            Ge3dPoint n = GbGraphicsWork.NormalVectorOfPoints(p.points);
+            using (SGMeshHelperWrap helper = SGMeshHelperWrap.Create())
+            {
+                helper.Normal(ref n);
+                for (int i = 0; i < tri.Length; i++)
+                {
+                    Ge2dPoint uv;
+                    if (uvs != null && uvs.TryGetValue(tri[i], out uv)) helper.TexCoord(0, ref uv);
+                    helper.Vertex(ref tri[i]);
+                }
+                SgMesh* mesh = rc.sceneGraph.CreateSGMesh(null, material, helper, false);
+                if (mesh != null) rc.sceneGraph.AddMesh(obj, mesh);
+            }
+        }
+    }
+}

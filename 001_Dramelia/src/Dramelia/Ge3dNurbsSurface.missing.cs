@@ -1,0 +1,24 @@
+using System.Runtime.InteropServices;
+using Dramelia.StPL;
+
+namespace Dramelia
+{
+    public partial class Ge3dNurbsSurface
+    {
+        /// <summary>
+        /// Renders the iso-curve wireframe that expand produces, like displayOn does on GDI.
+        /// </summary>
+        public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, [MarshalAs(UnmanagedType.U1)] bool enableBreak)
+        {
+            if (m_controlPoints == null) return;
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, rc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = getJointMatrix(rc.projection);
+                if (m != null) buffer.transformBy(m);
+                buffer.renderPolyline(rc, pen, enableBreak);
+            }
+        }
+    }
+}

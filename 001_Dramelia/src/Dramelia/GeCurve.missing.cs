@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using Dramelia.StPL;
+
+namespace Dramelia
+{
+    public abstract partial class GeCurve
+    {
+        /// <summary>
+        /// Draws the curve as its expansion at the view's pixel accuracy, moved by the joint
+        /// matrix. The brush is not used by the generic curve (conics fill their own arcs).
+        /// </summary>
+        public override void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, gc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = getJointMatrix(gc.projection);
+                if (m != null) buffer.transformBy(m);
+                if (buffer.count > 1) buffer.displayPolyline(gc, pen);
+            }
+        }
+
+        /// <summary>
+        /// Renders the outline as GL line strips, like Ge3dSweep.renderEdge.
+        /// </summary>
+        public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, [MarshalAs(UnmanagedType.U1)] bool enableBreak)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, rc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = getJointMatrix(rc.projection);
+                if (m != null) buffer.transformBy(m);
+                if (buffer.count > 1) buffer.renderPolyline(rc, pen, enableBreak);
+            }
+        }
+
+        /// <summary>
+        /// The outline, in the scene graph's line buffer.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal override bool setSGLines(GlRenderingContext rc, GbGraphicsWork buffer)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, rc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = getJointMatrix(rc.projection);
+                if (m != null) buffer.transformBy(m);
+                buffer.writeLines();
+                return buffer.count > 1;
+            }
+        }
+
+        /// <summary>
+        /// Triangulates the closed curve (outline and holes, as expanded at the projection's pixel
+        /// accuracy, else at Tolerance2.Tol) in its own plane. The result holds one GL_TRIANGLES
+        /// primitive: a code slot flagged 4 followed by the corners, three per triangle, flagged 0.
+        /// Null for an open or degenerate curve.
+        /// </summary>
+        public Ge3dTriangles asTriangles(GbProjection projection, GbGraphicsWork buffer)
+        {
+            if (!closed) return null;
+            List<Ge3dPolyline> rings = new List<Ge3dPolyline>();
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, projection != null ? projection.m_pixelAccuracy : Tolerance2.Tol);
+                Ge3dMatrix jm = getJointMatrix(projection);
+                if (jm != null) buffer.transformBy(jm);
+                for (int k = 0; ; k++)
+                {
+                    Ge3dPolyline r = buffer._as3dPolygon(k, 0, buffer.count);
+                    if (r == null) break;
+                    if (r.pointCount > 2) rings.Add(r);
+                }
+            }
+            if (rings.Count == 0) return null;
+            Ge3dPoint[] pts = GeFunction.Triangulate(rings);
+            if (pts == null || pts.Length < 3) return null;
+            Ge3dPoint[] points = new Ge3dPoint[pts.Length + 1];
+            int[] flags = new int[pts.Length + 1];
+            points[0] = pts[0];
+            flags[0] = 4;
+            pts.CopyTo(points, 1);
+            return new Ge3dTriangles(points, flags);
+        }
+    }
+}

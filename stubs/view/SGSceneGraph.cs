@@ -1,0 +1,135 @@
+// Stand-in for SGSceneGraph, the native scene graph behind the OpenGL renderer. Nothing is
+// rendered: it records what the library hands it (meshes and line sets per object, groups,
+// lights) and keeps the shared line buffer that GbGraphicsWork.writeLines fills. Picking through
+// the renderer finds nothing here (null), so callers fall back to their graphics picks. Saving
+// and export (.sg/.fbx) need the native scene graph and are not available.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Dramelia.StPL;
+
+namespace Dramelia
+{
+    public enum SGLineBufferStyle
+    {
+        Lines = 0,
+        LineStrip = 1
+    }
+
+    public unsafe class SGSceneGraph : IDisposable
+    {
+        /// <summary>One mesh or line set created from the buffers, and the object it was added for.</summary>
+        public class Record
+        {
+            public object Owner;
+            public bool IsLine;
+            public GraphicsPen Pen;
+            public GbMaterial Material;
+            public Ge3dPoint[] Points;
+        }
+
+        public GbModel m_model;
+        public bool m_simplifyBox;
+        public static bool UseMeshEdgeFlag = true;
+        public readonly List<Record> Records = new List<Record>();
+        public readonly List<GbLight> Lights = new List<GbLight>();
+        public int GroupDepth;
+        private bool m_live;
+
+        private static readonly List<Ge3dPoint> s_lineBuffer = new List<Ge3dPoint>();
+        private static ulong s_lineBufferCapacity;
+        private static SGLineBufferStyle s_lineBufferStyle;
+
+        public SGSceneGraph(GbModel model) { m_model = model; }
+
+        public static ulong GetLineBufferSize() { return (ulong)s_lineBuffer.Count; }
+        public static ulong GetLineBufferCapacity() { return s_lineBufferCapacity; }
+        public static void SetLineBufferCapacity(ulong capacity) { s_lineBufferCapacity = capacity; }
+
+        /// <summary>Cuts the line buffer to size vertices (0 empties it).</summary>
+        public static void SetLineBufferSize(ulong size)
+        {
+            if (size < (ulong)s_lineBuffer.Count) s_lineBuffer.RemoveRange((int)size, s_lineBuffer.Count - (int)size);
+        }
+
+        public static void SetLineBufferStyle(SGLineBufferStyle style) { s_lineBufferStyle = style; }
+
+        /// <summary>Appends one line (two vertices) to the shared line buffer.</summary>
+        public static void AddLineBuffer(ref Ge3dPoint p1, ref Ge3dPoint p2)
+        {
+            s_lineBuffer.Add(p1);
+            s_lineBuffer.Add(p2);
+            if ((ulong)s_lineBuffer.Count > s_lineBufferCapacity) s_lineBufferCapacity = (ulong)s_lineBuffer.Count;
+        }
+
+        // A mesh handle is its record number + 1, cast to a pointer; it is never dereferenced.
+        private SgMesh* newRecord(Record r)
+        {
+            Records.Add(r);
+            return (SgMesh*)new IntPtr(Records.Count).ToPointer();
+        }
+
+        private Record record(SgMesh* mesh)
+        {
+            long i = new IntPtr(mesh).ToInt64() - 1;
+            return i >= 0 && i < Records.Count ? Records[(int)i] : null;
+        }
+
+        /// <summary>A line set from the line buffer's contents (null when it is empty).</summary>
+        public SgMesh* CreateSGLines(GraphicsPen pen)
+        {
+            if (s_lineBuffer.Count == 0) return null;
+            return newRecord(new Record { IsLine = true, Pen = pen, Points = s_lineBuffer.ToArray() });
+        }
+
+        /// <summary>A triangle mesh from the helper's vertices (null when it has none).</summary>
+        public SgMesh* CreateSGMesh(GraphicsPen pen, GbMaterial material, SGMeshHelperWrap helper, bool isTrimmedSurface)
+        {
+            if (helper == null || helper.Vertices.Count == 0) return null;
+            return newRecord(new Record { Pen = pen, Material = material, Points = helper.Vertices.ToArray() });
+        }
+
+        public void AddMesh(object owner, SgMesh* mesh) { Record r = record(mesh); if (r != null) r.Owner = owner; }
+        public void AddLine(object owner, SgMesh* lines) { Record r = record(lines); if (r != null) r.Owner = owner; }
+
+        public void BeginGroup2(object owner) { GroupDepth++; }
+        public void BeginMotionGroup(object owner, Ge3dPoint rotate, Ge3dPoint center) { GroupDepth++; }
+        public void BeginSymbolGroup(object owner, Ge3dPoint angle, Ge3dPoint position) { GroupDepth++; }
+        public void EndGroup() { if (GroupDepth > 0) GroupDepth--; }
+        public void BeginSimplifyBox() { m_simplifyBox = true; }
+        public void EndSimplifyBox() { m_simplifyBox = false; }
+
+        public void AddLight(GbLight light) { Lights.Add(light); }
+
+        /// <summary>Starts a draw: what was recorded for the previous one is dropped.</summary>
+        public void DrawBegin(GbView view, RenderingMode mode)
+        {
+            Records.Clear();
+            Lights.Clear();
+            GroupDepth = 0;
+        }
+
+        public void DrawEnd(GbView view) { }
+        public bool IsAtmosphere() { return false; }
+        public bool IsLive() { return m_live; }
+        public void StartLive() { m_live = true; }
+        public void StopLive() { m_live = false; }
+
+        public PickingInfo PickScreen(GlRenderingContext rc, int x, int y, ref Ge3dPoint position, ref Ge3dPoint normal) { return null; }
+        public List<PickingInfo> PickByRender(GlRenderingContext rc, int x, int y, int width, int height) { return null; }
+        public PickingInfo PickWorld(GlRenderingContext rc, Ge3dPoint origin, Ge3dPoint direction, ref Ge3dPoint hit) { return null; }
+
+        /// <summary>The scene graph keeps no state of its own in an archive: version 0, no data.</summary>
+        public void writeObject(ObjectWriter writer) { writer.write7BitEncodedInt(0); }
+        public void readFrom(BinaryReader reader) { }
+
+        /// <summary>Export through the native scene graph: not available here.</summary>
+        public bool save(string filename) { return false; }
+
+        public void Dispose()
+        {
+            Records.Clear();
+            Lights.Clear();
+        }
+    }
+}
