@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Dramelia;
 using Dramelia.Ellano;
+using StPL = Dramelia.StPL;
 
 internal partial class Module1
 {

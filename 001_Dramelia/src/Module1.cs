@@ -735,7 +735,7 @@ partial class Module1
                 GbComposite nodeParent = node.m_parent;
                 if (nodeParent != null)
                 {
-                    GbEntity entity = node[0];
+                    GbEntity entity = (GbEntity)node[0];
 
                     entity.unlink();
                     // The child takes the node's place in the parent, inherits its name when one

@@ -9,8 +9,8 @@ internal class PointXZComparer : IComparer<PointSortItem>
 	{
 		double z0;
 		double z1;
-		double x0 = p0.m_point.x;
-		double x1 = p1.m_point.x;
+		double x0 = p0.WorldPoint.x;
+		double x1 = p1.WorldPoint.x;
 		// The order is ascending by x, with ties broken by the absolute value of z, so the sign of
 		// z is ignored.
 		if (x0 > x1)
@@ -21,8 +21,8 @@ internal class PointXZComparer : IComparer<PointSortItem>
 		{
 			return -1;
 		}
-		z0 = Math.Abs(p0.m_point.z);
-		z1 = Math.Abs(p1.m_point.z);
+		z0 = Math.Abs(p0.WorldPoint.z);
+		z1 = Math.Abs(p1.WorldPoint.z);
 		if (z0 > z1)
 		{
 			return 1;

@@ -242,7 +242,7 @@ namespace speed
                             value.Write(array);
                             value.Flush();
                             model.archiveType = ArchiveType.Document;
-                            model.archiveMasterSurface = null;
+                            model.archiveBlock = null;
                         }
                     }
                     catch (Exception)
@@ -286,6 +286,8 @@ namespace speed
                     // file, and only its material is copied onto the existing entry, so references
                     // to masterMaterial stay valid.
                     GbMasterSurface gbMasterSurface = model.mergeMasterSurface(model2);
+                    if (gbMasterSurface == null)
+                        return false;
                     gbMasterSurface.unlink();
                     masterMaterial.material = gbMasterSurface.material;
                     return true;

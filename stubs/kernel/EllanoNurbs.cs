@@ -74,6 +74,17 @@ namespace Dramelia.Ellano
             return new EllanoNurbs(p, flat, P);
         }
 
+        /// <summary>For a closed curve, t brought into [t0, t1).</summary>
+        internal static double wrap(double t, EllanoNurbs n, bool closed)
+        {
+            if (!closed || (t >= n.t0 && t <= n.t1))
+                return t;
+            double period = n.t1 - n.t0;
+            double r = (t - n.t0) % period;
+            if (r < 0.0) r += period;
+            return n.t0 + r;
+        }
+
         internal int span(double t)
         {
             int nn = n;
@@ -501,11 +512,30 @@ namespace Dramelia.Ellano
         {
             if (points == null) return null;
             List<double[]> Q = dedupe(xyz(points), closed);
-            int m = Q.Count;
+            if (Q.Count < 2) return null;
+            if (closed && Q.Count < 3) closed = false;
+            return interpolate(Q.ToArray(), closed, dim, degree, chordParams(Q.ToArray(), closed));
+        }
+
+        /// <summary>
+        /// Interpolation on evenly spaced parameters, every point kept: the same point count
+        /// always gives the same knots (used for surface columns).
+        /// </summary>
+        internal static EllanoCurve InterpolateUniform(List<EllanoPoint> points, bool closed)
+        {
+            double[][] Q = xyz(points);
+            int m = Q.Length;
             if (m < 2) return null;
-            int p = Math.Max(1, Math.Min(degree, m - 1));
             if (closed && m < 3) closed = false;
-            double[] t = chordParams(Q.ToArray(), closed);
+            double[] t = new double[closed ? m + 1 : m];
+            for (int i = 0; i < t.Length; i++) t[i] = (double)i / (t.Length - 1);
+            return interpolate(Q, closed, 3, 3, t);
+        }
+
+        static EllanoCurve interpolate(double[][] Q, bool closed, int dim, int degree, double[] t)
+        {
+            int m = Q.Length;
+            int p = Math.Max(1, Math.Min(degree, m - 1));
             double[] U;
             if (closed)
             {
@@ -529,7 +559,7 @@ namespace Dramelia.Ellano
                 basisRow(t[i], p, U, m, closed, row);
                 for (int j = 0; j < m; j++) A[i, j] = row[j];
             }
-            double[][] P = solve(A, Q.ToArray());
+            double[][] P = solve(A, Q);
             if (P == null) return null;
             return make(p, U, P, closed, dim, t);
         }

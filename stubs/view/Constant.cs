@@ -6,6 +6,7 @@ namespace Dramelia
     {
         public const uint GL_POINTS = 0x0000;
         public const uint GL_LINE_STRIP = 0x0003;
+        public const uint GL_TRIANGLES = 0x0004;
         public const uint GL_LINE_SMOOTH = 0x0B20;
         public const uint GL_LINE_STIPPLE = 0x0B24;
         public const uint GL_DEPTH_TEST = 0x0B71;

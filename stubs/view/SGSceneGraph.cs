@@ -62,17 +62,24 @@ namespace Dramelia
             if ((ulong)s_lineBuffer.Count > s_lineBufferCapacity) s_lineBufferCapacity = (ulong)s_lineBuffer.Count;
         }
 
-        // A mesh handle is its record number + 1, cast to a pointer; it is never dereferenced.
+        // A mesh handle is a number cast to a pointer (never dereferenced); it is given out by
+        // Create* and taken back by Add*.
+        private readonly Dictionary<long, Record> m_handles = new Dictionary<long, Record>();
+        private long m_lastHandle;
+
         private SgMesh* newRecord(Record r)
         {
-            Records.Add(r);
-            return (SgMesh*)new IntPtr(Records.Count).ToPointer();
+            m_handles[++m_lastHandle] = r;
+            return (SgMesh*)new IntPtr(m_lastHandle).ToPointer();
         }
 
         private Record record(SgMesh* mesh)
         {
-            long i = new IntPtr(mesh).ToInt64() - 1;
-            return i >= 0 && i < Records.Count ? Records[(int)i] : null;
+            long id = new IntPtr(mesh).ToInt64();
+            Record r;
+            if (!m_handles.TryGetValue(id, out r)) return null;
+            m_handles.Remove(id);
+            return r;
         }
 
         /// <summary>A line set from the line buffer's contents (null when it is empty).</summary>
@@ -89,8 +96,17 @@ namespace Dramelia
             return newRecord(new Record { Pen = pen, Material = material, Points = helper.Vertices.ToArray() });
         }
 
-        public void AddMesh(object owner, SgMesh* mesh) { Record r = record(mesh); if (r != null) r.Owner = owner; }
-        public void AddLine(object owner, SgMesh* lines) { Record r = record(lines); if (r != null) r.Owner = owner; }
+        public void AddMesh(object owner, SgMesh* mesh) { add(owner, record(mesh)); }
+        public void AddLine(object owner, SgMesh* lines) { add(owner, record(lines)); }
+
+        // An object's new mesh (or line set) replaces the one it added before.
+        private void add(object owner, Record r)
+        {
+            if (r == null) return;
+            Records.RemoveAll(o => ReferenceEquals(o.Owner, owner) && o.IsLine == r.IsLine);
+            r.Owner = owner;
+            Records.Add(r);
+        }
 
         public void BeginGroup2(object owner) { GroupDepth++; }
         public void BeginMotionGroup(object owner, Ge3dPoint rotate, Ge3dPoint center) { GroupDepth++; }
@@ -99,21 +115,25 @@ namespace Dramelia
         public void BeginSimplifyBox() { m_simplifyBox = true; }
         public void EndSimplifyBox() { m_simplifyBox = false; }
 
-        public void AddLight(GbLight light) { Lights.Add(light); }
+        public void AddLight(GbLight light) { if (!Lights.Contains(light)) Lights.Add(light); }
 
-        /// <summary>Starts a draw: what was recorded for the previous one is dropped.</summary>
-        public void DrawBegin(GbView view, RenderingMode mode)
-        {
-            Records.Clear();
-            Lights.Clear();
-            GroupDepth = 0;
-        }
+        public void DrawBegin(GbView view, RenderingMode mode) { GroupDepth = 0; }
 
         public void DrawEnd(GbView view) { }
         public bool IsAtmosphere() { return false; }
         public bool IsLive() { return m_live; }
         public void StartLive() { m_live = true; }
         public void StopLive() { m_live = false; }
+
+        /// <summary>Diffuse colour of a native shape: there are no native shapes here, so none.</summary>
+        public static bool GetShapeColor(IntPtr shapePtr, out System.Drawing.Color color) { color = System.Drawing.Color.Empty; return false; }
+
+        /// <summary>Mesh of a native shape: there are no native shapes here, so none.</summary>
+        public static bool GetShapeMesh(IntPtr shapePtr, out Ge3dPoint[] points, out List<int[]> faces, out Ge2dPoint[] texCoords)
+        {
+            points = null; faces = null; texCoords = null;
+            return false;
+        }
 
         public PickingInfo PickScreen(GlRenderingContext rc, int x, int y, ref Ge3dPoint position, ref Ge3dPoint normal) { return null; }
         public List<PickingInfo> PickByRender(GlRenderingContext rc, int x, int y, int width, int height) { return null; }
@@ -128,6 +148,7 @@ namespace Dramelia
 
         public void Dispose()
         {
+            m_handles.Clear();
             Records.Clear();
             Lights.Clear();
         }

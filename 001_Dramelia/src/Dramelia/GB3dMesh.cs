@@ -234,7 +234,7 @@ namespace Dramelia
             else
             {
                 Ge3dMesh ge3dMesh = this.m_geometry as Ge3dMesh;
-                System.Collections.Generic.HashSet<int> tailPoints = Module1.getTailPoints(ge3dMesh, faceNumbers, edgeNumbers);
+                System.Collections.Generic.HashSet<int> tailPoints = Module1.CollectMeshVertices(ge3dMesh, faceNumbers, edgeNumbers);
                 if (faceNumbers != null)
                 {
                     foreach (int current in faceNumbers)
@@ -269,7 +269,7 @@ namespace Dramelia
             else
             {
                 Ge3dMesh ge3dMesh = this.m_geometry as Ge3dMesh;
-                System.Collections.Generic.HashSet<int> tailPoints = Module1.getTailPoints(ge3dMesh, faceNumbers, edgeNumbers);
+                System.Collections.Generic.HashSet<int> tailPoints = Module1.CollectMeshVertices(ge3dMesh, faceNumbers, edgeNumbers);
                 if (faceNumbers != null)
                 {
                     foreach (int current in faceNumbers)
@@ -305,7 +305,7 @@ namespace Dramelia
             else
             {
                 Ge3dMesh ge3dMesh = this.m_geometry as Ge3dMesh;
-                System.Collections.Generic.HashSet<int> tailPoints = Module1.getTailPoints(ge3dMesh, faceNumbers, edgeNumbers);
+                System.Collections.Generic.HashSet<int> tailPoints = Module1.CollectMeshVertices(ge3dMesh, faceNumbers, edgeNumbers);
                 if (faceNumbers != null)
                 {
                     foreach (int current in faceNumbers)
@@ -340,7 +340,7 @@ namespace Dramelia
             else
             {
                 Ge3dMesh ge3dMesh = this.m_geometry as Ge3dMesh;
-                System.Collections.Generic.HashSet<int> tailPoints = Module1.getTailPoints(ge3dMesh, faceNumbers, edgeNumbers);
+                System.Collections.Generic.HashSet<int> tailPoints = Module1.CollectMeshVertices(ge3dMesh, faceNumbers, edgeNumbers);
                 if (faceNumbers != null)
                 {
                     foreach (int current in faceNumbers)

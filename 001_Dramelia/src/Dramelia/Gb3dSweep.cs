@@ -16,6 +16,8 @@ namespace Dramelia
 
         public override bool isSweep() => true;
 
+        public Ge3dSweep sweep => m_geometry as Ge3dSweep;
+
         public override unsafe void createSGLines(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen)
         {
             // The shared line buffer starts empty so the size read after expand reflects only this

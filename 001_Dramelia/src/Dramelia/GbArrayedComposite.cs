@@ -1089,7 +1089,7 @@ namespace Dramelia
         /// </returns>
         public override List<GbObject> ToArray()
         {
-            return m_list;
+            return new List<GbObject>(m_list); // a snapshot, as GbLinkedComposite gives: callers unlink while walking it
         }
 
         /// <summary>

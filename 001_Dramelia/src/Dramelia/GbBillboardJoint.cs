@@ -137,7 +137,7 @@ namespace Dramelia
                 // Each border line is expanded into the shared work buffer at pixel tolerance,
                 // then tested. The first hit wins and marks this joint as the snapped entity; only
                 // when no line hits does snapping fall back to the base geometry.
-                ge3dLine.expand(graphicsWork, 0.0, projection.m_pixelAccuracy);
+                ge3dLine.expand(graphicsWork, 0, projection.m_pixelAccuracy);
                 if (graphicsWork.oSnap(view, point, ref snapPoint))
                 {
                     view.oSnapEntity = this;

@@ -335,7 +335,7 @@ namespace Dramelia
         public override void doTurn(Ge3dMatrix m)
         {
             // A locked group turns neither itself nor its children.
-            if ((this.parametricFlag & (byte)GbDefine.ParametricFlag.LOCK) != 0)
+            if ((this.parametricFlag & (byte)ParametricFlag.NoTurn) != 0)
             {
                 return;
             }
@@ -350,7 +350,7 @@ namespace Dramelia
 
         public override void doTurn(Ge2dMatrix m)
         {
-            if ((this.parametricFlag & (byte)GbDefine.ParametricFlag.LOCK) != 0)
+            if ((this.parametricFlag & (byte)ParametricFlag.NoTurn) != 0)
             {
                 return;
             }

@@ -54,10 +54,14 @@ namespace Dramelia
          double deg, min, sec;
          asAngleFormatValue(degrees, &deg, &min, &sec);
          bool trailing = ((int)zeroSuppressValue & 3) == 3;
-         string secText = GbText.NumberFormat(Math.Abs(sec), false, trailing, precisionValue, false).stringText;
-         string degText = ((long)deg).ToString();
-         if (degrees < 0 && deg == 0) degText = "-" + degText;
+         // Seconds are rounded first and carried, so 30°14'59.9999" shows as 30°15'0".
+         double seconds = Math.Round(Math.Abs(sec), precisionValue, MidpointRounding.AwayFromZero);
          long minutes = (long)Math.Abs(min);
+         double whole = Math.Abs(deg);
+         if (seconds >= 60.0) { seconds -= 60.0; minutes++; }
+         if (minutes >= 60) { minutes -= 60; whole += 1.0; }
+         string secText = GbText.NumberFormat(seconds, false, trailing, precisionValue, false).stringText;
+         string degText = ((degrees < 0) ? "-" : "") + ((long)whole).ToString();
          if (angleFormatValue == UNIT_Angle.Angle_Japanese)
             stringText = degText + "度" + minutes + "分" + secText + "秒";
          else

@@ -1110,7 +1110,14 @@ namespace Dramelia{
             if (bound != null) { bound.translateBy(ref v); }
         }
 
-        public override void scaleBy(ref Ge3dPoint p) { m_text.scaleBy(ref p); }
+        public override void scaleBy(ref Ge3dPoint p){
+            // Same parts as the 2D overload: position, centre, text, tolerance and frame.
+            m_position.scaleBy(ref p);
+            m_center.scaleBy(ref p);
+            if (m_text != null) { m_text.scaleBy(ref p); }
+            if (m_tolerance != null) { ((GbDimTextEntity)m_tolerance).scaleBy(ref p); }
+            if (m_polygon != null) { m_polygon.scaleBy(ref p); }
+        }
         public override void scaleBy(ref Ge2dPoint p){
             m_position.scaleBy(ref p);
             m_center.scaleBy(ref p);

@@ -610,6 +610,9 @@ namespace Dramelia
             return true;
         }
 
+        /// <summary>ID of the entity this one was first made from: its own unless it records a source.</summary>
+        public virtual GbObjectID makeFirstID() { return m_objectID; }
+
         // マスターサーフェス参照、マテリアル参照
         public override bool isUsed(GbObjectID o)
         {

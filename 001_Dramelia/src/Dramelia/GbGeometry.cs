@@ -19,6 +19,8 @@ namespace Dramelia
 
         public override bool isGeometry() { return true; }
 
+        public override bool isConic() { return m_geometry != null && m_geometry.isConic(); }
+
         // 形状 (設定すると形状からこの図形を参照する)
         public GeEntity geometry
         {
@@ -36,7 +38,7 @@ namespace Dramelia
 
         public IGe2dEntity geometry2D { get { return m_geometry as IGe2dEntity; } }
 
-        public GbCurve curve { get { return this as GbCurve; } }
+        public GeCurve curve { get { return m_geometry as GeCurve; } }
 
         public Ge2dCurve curve2D { get { return m_geometry as Ge2dCurve; } }
 
@@ -194,6 +196,18 @@ namespace Dramelia
             for (int i = 0; i < p2.Length; i++)
                 p3[i] = new Ge3dPoint(p2[i].x, p2[i].y, 0.0);
             return p3;
+        }
+
+        public override Ge3dPoint getSamplePoint()
+        {
+            IGe3dEntity g3 = geometry3D;
+            if (g3 != null)
+                return g3.getSamplePoint();
+            IGe2dEntity g2 = geometry2D;
+            if (g2 == null)
+                return base.getSamplePoint();
+            Ge2dPoint p = g2.getSamplePoint();
+            return new Ge3dPoint(ref p);
         }
 
         public override void setGripPoints(Ge3dPoint[] points, int[] indexes)

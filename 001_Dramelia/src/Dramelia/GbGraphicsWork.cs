@@ -7,9 +7,10 @@ namespace Dramelia
 {
     /// <summary>
     /// Reusable vertex buffer that every expand fills. Vertices are kept in world (or local)
-    /// coordinates with one flag each. A stroke runs through consecutive vertices and ends after a
-    /// vertex flagged Break or Close (Close also marks the ring as closed). A mesh is stored row by
-    /// row: vertex (i, j) is vertices[i + uSize * j], each row ending a stroke.
+    /// coordinates with one flag each. A stroke runs through consecutive vertices; it ends after a
+    /// vertex flagged Break or Close (Close also marks the ring as closed) and before a vertex
+    /// flagged Move. A mesh is stored row by row: vertex (i, j) is vertices[i + uSize * j], each
+    /// row ending a stroke.
     /// </summary>
     public class GbGraphicsWork : IDisposable
     {
@@ -63,11 +64,14 @@ namespace Dramelia
             addPoint(ref p, flag);
         }
 
-        /// <summary>True when the stroke ends after vertex i (pen up before the next vertex).</summary>
+        /// <summary>
+        /// True when the stroke ends after vertex i (pen up before the next vertex). Without
+        /// enableBreak, Break flags do not split strokes.
+        /// </summary>
         public bool isStrokeEnd(int i, bool enableBreak)
         {
             VertexType f = flags[i];
-            return f == VertexType.Close || (enableBreak && f == VertexType.Break);
+            return f == VertexType.Close || (enableBreak && f == VertexType.Break) || (i + 1 < count && flags[i + 1] == VertexType.Move);
         }
 
         public void transformBy(Ge3dMatrix m)
@@ -84,7 +88,7 @@ namespace Dramelia
         /// Adds the vertices from startIndex on to box; with a projection other than 2D they are
         /// taken into view coordinates first.
         /// </summary>
-        public void boundingBox(Ge3dBox box, GbProjection projection, int startIndex)
+        public void boundingBox(Ge3dBox box, GbProjection projection, int startIndex = 0)
         {
             bool toView = projection != null && projection.m_projectionType != ProjectionType.Parallel2D && projection.m_vcs != null;
             for (int i = startIndex; i < count; i++)
@@ -93,6 +97,12 @@ namespace Dramelia
                 if (toView) projection.m_vcs.applyToPoint(ref p);
                 box.addPoint(ref p);
             }
+        }
+
+        /// <summary>Adds the x and y of the vertices from startIndex on to a 2D box.</summary>
+        public void boundingBox(Ge2dBox box, int startIndex)
+        {
+            for (int i = startIndex; i < count; i++) box.addPoint(ref vertices[i]);
         }
 
         /// <summary>The index-th stroke of the whole buffer as a closed polygon.</summary>
@@ -124,7 +134,7 @@ namespace Dramelia
             {
                 pts[i] = vertices[s + i];
                 VertexType f = flags[s + i];
-                fls[i] = (f == VertexType.Close || f == VertexType.Break) ? VertexType.Normal : f;
+                fls[i] = (f == VertexType.Close || f == VertexType.Break || f == VertexType.Move) ? VertexType.Normal : f;
             }
             return new Ge3dPolyline(pts, fls, true);
         }
@@ -401,36 +411,53 @@ namespace Dramelia
         }
 
         /// <summary>
-        /// Fills each ring of the buffer (a gradation hatching's area) on the context. The
-        /// gradation's colours are not kept in this library, so the rings are filled flat.
+        /// Fills the rings of the buffer (a gradation hatching's outline) on the context: a linear
+        /// gradation as 64 bands, each in its colour; another kind flat in light gray.
         /// </summary>
         public void displayGradation(GbGraphicsContext gc, GbHatching hatching)
         {
-            GbProjection projection = gc.projection;
-            int s = 0;
-            while (s < count)
+            GbHatchingGradationLinear linear = hatching as GbHatchingGradationLinear;
+            List<Ge3dPolyline> rings = new List<Ge3dPolyline>();
+            for (int k = 0; ; k++)
             {
-                int e = s;
-                while (e < count - 1 && !isStrokeEnd(e, true)) e++;
-                if (e - s >= 2)
+                Ge3dPolyline r = _as3dPolygon(k, 0, count);
+                if (r == null) break;
+                if (r.pointCount > 2) rings.Add(r);
+            }
+            foreach (Ge3dPolyline ring in rings)
+            {
+                if (linear == null)
                 {
-                    List<Point> pts = new List<Point>(e - s + 1);
-                    for (int i = s; i <= e; i++)
-                    {
-                        Ge3dPoint v, sp;
-                        if (!toScreen(projection, vertices[i], out v, out sp)) continue;
-                        pts.Add(new Point((int)sp.x, (int)sp.y));
-                    }
-                    if (pts.Count > 2) gc.displayPolygon(null, GbBrush.LightGray, pts.ToArray());
+                    fillRing(gc, ring.points, GbBrush.LightGray);
+                    continue;
                 }
-                s = e + 1;
+                foreach (KeyValuePair<Ge3dPolyline, Color> band in linear.gradationBands(ring, 64))
+                {
+                    GbBrush brush = new GbBrush(BrushStyle.Solid, band.Value);
+                    fillRing(gc, band.Key.points, brush);
+                }
             }
         }
 
+        private static void fillRing(GbGraphicsContext gc, Ge3dPoint[] ring, GbBrush brush)
+        {
+            List<Point> pts = new List<Point>(ring.Length);
+            foreach (Ge3dPoint w in ring)
+            {
+                Ge3dPoint v, sp;
+                if (toScreen(gc.projection, w, out v, out sp)) pts.Add(new Point((int)sp.x, (int)sp.y));
+            }
+            if (pts.Count > 2) gc.displayPolygon(null, brush, pts.ToArray());
+        }
+
+        /// <summary>
+        /// Renders the strokes as GL line strips; without enableBreak the pen's line style is not
+        /// applied (solid lines).
+        /// </summary>
         public void renderPolyline(GlRenderingContext rc, GraphicsPen pen, bool enableBreak)
         {
             if (count < 2) return;
-            GlLineStipple(pen);
+            if (enableBreak) GlLineStipple(pen); else Module1.glDisable(Constant.GL_LINE_STIPPLE);
             GlLineWidth(pen);
             Color c = pen.color.ToColor();
             StGl.Color4f(c.R / 255f, c.G / 255f, c.B / 255f, c.A / 255f);
@@ -438,7 +465,7 @@ namespace Dramelia
             for (int i = 0; i < count; i++)
             {
                 StGl.Vertex3d(vertices[i].x, vertices[i].y, vertices[i].z);
-                if (i + 1 < count && isStrokeEnd(i, enableBreak))
+                if (i + 1 < count && isStrokeEnd(i, true))
                 {
                     StGl.End();
                     StGl.Begin(Constant.GL_LINE_STRIP);

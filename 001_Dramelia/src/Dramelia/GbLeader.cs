@@ -491,7 +491,7 @@ namespace Dramelia
 				{
 					while (enumerator2.MoveNext())
 					{
-						GbObject current2 = enumerator2.Current;
+						GbEntity current2 = enumerator2.Current as GbEntity;
 						if (current2 != null)
 						{
 							GraphicsPen pen2 = (GraphicsPen)this.pen.Clone();

@@ -456,7 +456,7 @@ namespace Dramelia
                 newID.m_number = number;
                 // m_uidCount counts registrations and is not lowered by removeObjectID, so it can
                 // grow past the number of live IDs.
-                m_uid = m_uid + 1;
+                m_uid = Math.Max(m_uid, (uint)number) + 1; // past a kept number, as _newObjectID does
                 m_uidCount = m_uidCount + 1;
             }
         }
@@ -976,7 +976,7 @@ namespace Dramelia
         /// illuminant is skipped when that illuminant sits under the parts list or is not showing
         /// in the current projection.
         /// </summary>
-        public virtual void lightingOn(GlRenderingContext rc)//Model 
+        public virtual unsafe void lightingOn(GlRenderingContext rc)//Model 
         {
             foreach (GbLight op in m_objectTable[2])//light 
             {

@@ -463,7 +463,7 @@ namespace Dramelia
             {
                 GbCurve tmp = obj.Clone() as GbCurve;
                 tmp.transformBy(matrix);
-                Ge2dPolyline _poly = tmp.curve.as2dCurve() as Ge2dPolyline;
+                Ge2dPolyline _poly = tmp.curve.as2dCurve().asPolyline();
                 double _area = _poly.Area();
                 if (Math.Abs(_area) > 0.000001)
                     result.Add(_poly);

@@ -102,8 +102,6 @@ namespace Dramelia
 
         public int listIndex { get { return xt; } }
 
-        public Dictionary<string, object> xdata { get { return m_xdata; } set { m_xdata = value; } }
-
         public List<GbSkin> skins { get { return m_skins; } set { m_skins = value; } }
 
         public GbClass _class
@@ -121,8 +119,6 @@ namespace Dramelia
         public bool isVisible2D { get { return (m_state & (int)VisibleFlag.Invisible2D) == 0; } set { setFlag((int)VisibleFlag.Invisible2D, !value); } }
         public bool isVisible3D { get { return (m_state & (int)VisibleFlag.Invisible3D) == 0; } set { setFlag((int)VisibleFlag.Invisible3D, !value); } }
         public bool isHidden { get { return (m_state & (int)VisibleFlag.Hidden) != 0; } set { setFlag((int)VisibleFlag.Hidden, value); } }
-        public bool isGray { get { return (m_state & (int)VisibleFlag.Gray) != 0; } set { setFlag((int)VisibleFlag.Gray, value); } }
-        public bool isLock { get { return (m_state & (int)VisibleFlag.Lock) != 0; } set { setFlag((int)VisibleFlag.Lock, value); } }
 
         // Predicates
         public virtual bool isEntity() { return false; }
@@ -171,6 +167,7 @@ namespace Dramelia
         public virtual bool isNurbsSurface() { return false; }
         public virtual bool isTrimmedSurface() { return false; }
         public virtual bool isParametric() { return false; }
+        public virtual bool isConic() { return false; }
         public virtual bool isArc() { return false; }
         public virtual bool isEllipse() { return false; }
         public virtual bool isBezierCurve() { return false; }
@@ -202,6 +199,15 @@ namespace Dramelia
         {
             unlink();
             Dispose();
+        }
+
+        // True when o is this object or lies below it.
+        public bool contains(GbObject o)
+        {
+            for (GbObject p = o; p != null; p = p.m_parent)
+                if (ReferenceEquals(p, this))
+                    return true;
+            return false;
         }
 
         public GbComposite layer()
@@ -452,6 +458,14 @@ namespace Dramelia
                     return ((GbBlock)o).position;
             }
             return null;
+        }
+
+        // A representative point: the centre of the bounding box.
+        public virtual Ge3dPoint getSamplePoint()
+        {
+            Ge3dBox box = new Ge3dBox();
+            boundingBox(box, null);
+            return box.center();
         }
 
         // References

@@ -235,7 +235,7 @@ namespace Dramelia
 		public virtual void displayOn(GbGraphicsContext gc, int size, int flag)
 		{
 			GbBrush bS_HOLLOW;
-			using (var gbPen = new GraphicsPen(Color.FromArgb(GbSystemVariable.GetInt32(8199)), 1))
+			var gbPen = new GraphicsPen(Color.FromArgb(GbSystemVariable.GetInt32(8199)), 1); using (gbPen as IDisposable)
 			{
 				System.Diagnostics.Debug.Assert(m_points != null);
 				int count = m_points.Count;
@@ -328,7 +328,7 @@ namespace Dramelia
 			GbObject obj = entry.Key.Target;
 			if (obj.isNurbsCurve())
 			{
-				using (var gbPen = new GraphicsPen(Color.FromArgb(GbSystemVariable.GetInt32(8199)), 1))
+				var gbPen = new GraphicsPen(Color.FromArgb(GbSystemVariable.GetInt32(8199)), 1); using (gbPen as IDisposable)
 				{
 					gbPen.dashStyle = PenStyle.Dot;
 					// Curve control net: a dotted line through consecutive points, plus a closing
@@ -363,7 +363,7 @@ namespace Dramelia
 			}
 			if (ge3dNurbsSurface != null)
 			{
-				using (var gbPen2 = new GraphicsPen(Color.FromArgb(GbSystemVariable.GetInt32(8199)), 1))
+				var gbPen2 = new GraphicsPen(Color.FromArgb(GbSystemVariable.GetInt32(8199)), 1); using (gbPen2 as IDisposable)
 				{
 					gbPen2.dashStyle = PenStyle.Dot;
 					int uSize = ge3dNurbsSurface.uSize;
@@ -378,7 +378,7 @@ namespace Dramelia
 						for (int j = 0; j < uSize - 1; j++)
 						{
 							int num3 = num2 + vSize;
-							if (num3 > num)
+							if (num3 >= num)
 							{
 								break;
 							}
@@ -408,7 +408,7 @@ namespace Dramelia
 						for (j = 0; j < vSize - 1; j++)
 						{
 							int num5 = k + 1;
-							if (num5 > num)
+							if (num5 >= num)
 							{
 								break;
 							}

@@ -146,8 +146,8 @@ namespace Dramelia
 					{
 						Dramelia.Ge3dPoint[] _curve3D = curve3D.asLineSegments();
 						int _count2 = this.ControlPoints.Length;
-						// When the point counts differ, no points are compared and the method
-						// still returns true.
+						// A path that gained or lost a vertex no longer matches.
+						if (_count2 != _curve3D.Length) return false;
 						if (_count2 == _curve3D.Length)
 						{
 							int i;

@@ -779,17 +779,14 @@ namespace Dramelia
 		/// <returns>whether successful</returns>
 		public override bool writeSpeedBlock(BinaryWriter writer)
 		{
-			// Here the base writes first, then the children are written one by one while the
-			// copies are detached.
-			base.writeSpeedBlock(writer);
+			// As in writeObject the copies are detached first, so the base (which writes this
+			// object and then its children) saves the source children once and no copies.
 			GbPathReplicated obj = findReplicated();
 			if (obj != null) {
 				obj.unlink();
 			}
 
-			foreach (GbObject obj2 in this) {
-				obj2.writeSpeedBlock(writer);
-			}
+			base.writeSpeedBlock(writer);
 
 			if (obj != null) {
 				base.add(obj);

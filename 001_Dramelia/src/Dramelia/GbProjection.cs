@@ -318,10 +318,11 @@ namespace Dramelia
             }
             else if (isParallel())
             {
-                // The box centre moves onto the view axis; the sight point goes to its depth.
+                // The box centre moves onto the view axis; the sight point goes to its depth and
+                // the eye backs off, if need be, until the whole box lies beyond the near plane.
                 Ge3dPoint centre = new Ge3dPoint(cx, cy, cz);
                 m_vcsInv.applyToPoint(ref centre);
-                Ge3dPoint eyeOnAxis = new Ge3dPoint(cx, cy, 0.0);
+                Ge3dPoint eyeOnAxis = new Ge3dPoint(cx, cy, Math.Max(0.0, c.z + m_near));
                 m_vcsInv.applyToPoint(ref eyeOnAxis);
                 m_sightPoint = centre;
                 m_eyePoint = eyeOnAxis;

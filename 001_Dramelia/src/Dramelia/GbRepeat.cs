@@ -376,10 +376,10 @@ namespace Dramelia
                 vv1 = vv2.prev();
                 vv2.unlink();
                 d1.add(vv2);
-                Byte vv3 = (Byte)(vv2.parametricFlag | parametricFlag);
+                Byte vv3 = (Byte)(((GbEntity)vv2).parametricFlag | parametricFlag);
                 if (vv3 != 0)
                 {
-                    vv2.parametricFlag = vv3;
+                    ((GbEntity)vv2).parametricFlag = vv3;
                 }
                 Int32 vv4 = ~m_state & 1;
                 vv2.isVisible2D = (Byte)vv4 != 0;

@@ -142,7 +142,7 @@ namespace Dramelia
             // near-zero vector.
             if ( theta > 1E-06 )
             {
-                Ge3dPoint tempY = new Ge3dPoint(this.m_direction.x, this.m_direction.y, 0.0);
+                Ge3dPoint tempY = new Ge3dPoint(dirc.x, dirc.y, 0.0);
 
                 // The turn about z comes from the angle between x and the axis projected onto the
                 // xy plane. Its sign follows the sign of y.
@@ -162,7 +162,7 @@ namespace Dramelia
             // A z component under 1E-06 needs no turn about y.
             if (theta > 1E-06)
             {
-                Ge3dPoint tempY = new Ge3dPoint(this.m_direction.x, 0.0,dirc.z);
+                Ge3dPoint tempY = new Ge3dPoint(Math.Abs(dirc.y) > 1E-06 ? Math.Sqrt(dirc.x * dirc.x + dirc.y * dirc.y) : dirc.x, 0.0, dirc.z);
 
                 // The turn about y comes from the angle between x and the axis projected onto the
                 // xz plane. Its sign follows the sign of z.

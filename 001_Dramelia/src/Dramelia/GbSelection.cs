@@ -645,7 +645,7 @@ namespace Dramelia
 									if (item.Value.obj.isMesh())
 									{
 										o = (Gb3dMesh)item.Value.obj;
-										mesh = o.geometry;
+										mesh = (Ge3dMesh)o.geometry;
 
 										o.drawingPen(gc);
 
@@ -753,7 +753,7 @@ namespace Dramelia
 								{
 									if (item.Value.obj.isMesh())
 									{
-										mesh = ((Gb3dMesh)item.Value.obj).geometry;
+										mesh = (Ge3dMesh)((Gb3dMesh)item.Value.obj).geometry;
 
 										// face
 										foreach (int item2 in meshInfo.faceNumbers)

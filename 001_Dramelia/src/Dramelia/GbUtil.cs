@@ -24,7 +24,7 @@ namespace Dramelia
             bool bRet = false;
             if (o.isCurve())
             {
-                GbCurve curve = ((GbGeometry)o).curve;
+                GeCurve curve = ((GbGeometry)o).curve;
                 if (curve.closed)
                 {
                     Ge3dCurve c3 = ((GbGeometry)o).curve3D;

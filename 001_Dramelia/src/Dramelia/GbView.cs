@@ -1623,6 +1623,7 @@ namespace Dramelia
 		public bool oSnapBreak
 		{
 			set { m_oSnapBreak = value; }
+			get { return m_oSnapBreak; }
 		}
  
 		/// <summary>
@@ -2005,9 +2006,9 @@ namespace Dramelia
 				draw(); 
 				m_gc.isPrinting = false;
 
+				StGDI.SetViewportOrgEx( hdcStdPtr, 0, 0, null );
 				graphics.ReleaseHdc();
 				graphics.Flush();
-				StGDI.SetViewportOrgEx( hdcStdPtr, 0, 0, null );
 					
 				m_projection.m_pixels = dPixel;
 				m_projection.m_eyePoint = eyePoint; m_projection.m_sightPoint = sightPoint;
@@ -2116,7 +2117,7 @@ namespace Dramelia
 				if( model != null )
 				{
 					GbLinkedLayer layer = model.currentLayer as GbLinkedLayer;
-					ptSnap.z = model.currentClass.elevation+layer.elevation;
+					ptSnap.z = model.currentClass.elevation+( layer != null ? layer.elevation : 0.0 );
 				}
 				else ptSnap.z = 0.0;
 

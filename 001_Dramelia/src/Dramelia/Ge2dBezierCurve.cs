@@ -43,9 +43,9 @@ namespace Dramelia
 			this.m_controlPoints[1] = pt1;
 			this.m_controlPoints[2] = pt2;
 			this.m_controlPoints[3] = pt3;
-			// Weights are stored only when both inner weights differ from 1 by more than 1e-06;
-			// otherwise m_weights stays null and the curve is non-rational.
-			if (Math.Abs(weight1 - 1.0) > 1e-06 && Math.Abs(weight2 - 1.0) > 1e-06)
+			// Weights are stored when either inner weight differs from 1 by more than 1e-06 (as in
+			// Ge3dBezierCurve); otherwise m_weights stays null and the curve is non-rational.
+			if (Math.Abs(weight1 - 1.0) > 1e-06 || Math.Abs(weight2 - 1.0) > 1e-06)
 			{
 				this.m_weights = new double[uicp];
 				this.m_weights[0] = 1.0;

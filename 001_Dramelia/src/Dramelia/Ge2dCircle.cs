@@ -2358,23 +2358,23 @@ namespace Dramelia
 			{
 				int num5 = 0;
 				int num6 = 1;
-				array[0] = this.matrix.Translation.angleFromXAxis(ref points[0]);
-				array[1] = this.matrix.Translation.angleFromXAxis(ref points[1]);
+				array[0] = this.matrix.Translation.angleFromXAxis(ref points[0]) - this.matrix.XAxis.angleFromXAxis();
+				array[1] = this.matrix.Translation.angleFromXAxis(ref points[1]) - this.matrix.XAxis.angleFromXAxis();
 				double num7;
 				double num8;
 				if (this.increaseAngle < 0.0)
 				{
 					value = num3 - array[0];
-					num8 = ((value < 0.0) ? (-value) : value);
+					num8 = GeAngle.Regulate(value);
 					value = num3 - array[1];
-					num7 = ((value < 0.0) ? (-value) : value);
+					num7 = GeAngle.Regulate(value);
 				}
 				else
 				{
 					value = array[0] - num3;
-					num8 = ((value < 0.0) ? (-value) : value);
+					num8 = GeAngle.Regulate(value);
 					value = array[1] - num3;
-					num7 = ((value < 0.0) ? (-value) : value);
+					num7 = GeAngle.Regulate(value);
 				}
 				// The point closer in angle to the start is cut first.
 				if (num8 > num7)
@@ -2430,7 +2430,7 @@ namespace Dramelia
 			}
 			else if (num == 1)
 			{
-				array[0] = this.matrix.Translation.angleFromXAxis(ref points[0]);
+				array[0] = this.matrix.Translation.angleFromXAxis(ref points[0]) - this.matrix.XAxis.angleFromXAxis();
 				if (this.increaseAngle < 0.0)
 				{
 					value = num3 - array[0];

@@ -229,11 +229,14 @@ namespace Dramelia
             double[] p1, p2;
             Ge2dPoint[] pts = intersectWith(curve, out p1, out p2, false);
             if (pts == null || pts.Length == 0) return false;
-            for (int i = 0; i < pts.Length; i++)
+            // A crossing inside this segment is preferred.
+            for (int pass = 0; pass < 2; pass++)
             {
-                if (curve.contains(ref pts[i]))
+                for (int i = 0; i < pts.Length; i++)
                 {
-                    s = parameterAt(ref pts[i]);
+                    double u = parameterAt(ref pts[i]);
+                    if (!curve.contains(ref pts[i]) || (pass == 0 && !lineSegmentContains(u))) continue;
+                    s = u;
                     t = 0;
                     return true;
                 }

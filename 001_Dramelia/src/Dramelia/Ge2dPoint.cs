@@ -454,6 +454,7 @@ namespace  Dramelia
       {
          return new Ellano2dPoint(o.x, o.y);
       }
+      public static implicit operator Ge2dPoint(EllanoPoint o) { return new Ge2dPoint(o); }
       /// <summary>
       /// Angle at this point between the rays to p1 and p2, within [0, π]. If p1 or p2 coincides
       /// with this point, its unit vector stays zero, the dot is 0 and the result is π/2.

@@ -279,7 +279,7 @@ namespace Dramelia
             // and the original curve is left untouched.
             if (!m.w.isParallel(ref Ge3dPoint.UnitZ))
             {
-                m.transpose();
+                m = m.transposedCopy();
                 ge3dCurve = (Ge3dCurve)this.Clone();
                 ge3dCurve.transformBy(m);
             }

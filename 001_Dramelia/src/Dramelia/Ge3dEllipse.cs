@@ -105,7 +105,7 @@ namespace Dramelia
             EllanoEllipse ellipse = null;
             EllanoCircle circle = null;
             double start = 0.0;
-            double increase = 0.0;
+            double increase = 2 * Math.PI;
             Ellano3dAxis2Placement placement = null;
             Ellano2dAxis2Placement placement2 = null;
             bool closed = false;
@@ -115,7 +115,7 @@ namespace Dramelia
             Ge3dPoint pUnitX;
             Ge3dPoint pLocation;
             // A trimmed curve supplies start and increase from its trimming section; an untrimmed
-            // one keeps both at zero.
+            // one is the full turn (start 0, increase 2π), as in Ge3dCircle.FromEllano.
             if (!curve.isTrimmedCurve())
             {
                 if (curve.isEllipse())

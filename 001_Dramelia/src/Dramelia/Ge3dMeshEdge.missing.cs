@@ -19,6 +19,18 @@ namespace Dramelia
             }
         }
 
+        public void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, bool enableBreak)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, rc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = m_mesh == null ? null : m_mesh.getJointMatrix(rc.projection);
+                if (m != null) buffer.transformBy(m);
+                buffer.renderPolyline(rc, pen, enableBreak);
+            }
+        }
+
         /// <summary>
         /// Adds the edge to the scene graph as its own line set, owned by obj.
         /// </summary>

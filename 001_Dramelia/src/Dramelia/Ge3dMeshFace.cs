@@ -1937,7 +1937,7 @@ namespace Dramelia
 					if(!fp.isVertical(ref mp)) continue;
 					Ge3dPoint edgeP=e.startVertex.point;
 					edgeP.transformBy(m2);
-					Ge3dPoint orgEdgeP=e.startVertex.point;
+					Ge3dPoint orgEdgeP=e.endVertex.point;
 					orgEdgeP.transformBy(m2);
 					Ge2dPolyline pl=f.getPolyline2D(m2);
 					Ge2dBox box=new Ge2dBox();

@@ -1,9 +1,37 @@
 using System.Collections.Generic;
+using Dramelia.StPL;
 
 namespace Dramelia
 {
     public partial class Ge3dMeshFace
     {
+        /// <summary>
+        /// Draws the (skinned) face outline with its holes; used to show selected faces.
+        /// </summary>
+        public void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, gc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = pMeshs == null ? null : pMeshs.getJointMatrix(gc.projection);
+                if (m != null) buffer.transformBy(m);
+                buffer.displayPolyline(gc, pen);
+            }
+        }
+
+        public void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, bool enableBreak)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, rc.projection.m_pixelAccuracy);
+                Ge3dMatrix m = pMeshs == null ? null : pMeshs.getJointMatrix(rc.projection);
+                if (m != null) buffer.transformBy(m);
+                buffer.renderPolyline(rc, pen, enableBreak);
+            }
+        }
+
         /// <summary>
         /// Adds the (skinned) face, triangulated with its holes, to the scene graph as its own
         /// mesh owned by obj, with the face normal and its uv coordinates.

@@ -58,5 +58,87 @@ namespace Dramelia
             }
             return er.createSolid();
         }
+        /// <summary>
+        /// Takes the shells of a kernel B-rep: vertices, one face per kernel face loop (its
+        /// polyline and frame; a hole face is also added as a hole of its parent face's polyline
+        /// and chained through nextChildNo) and the half-edges around each loop, paired with their
+        /// opposite half-edges.
+        /// </summary>
+        internal void fromEllanoBrepsSolid(EllanoBrepsSolid solid)
+        {
+            m_shells = null;
+            if (solid == null) return;
+            int ns = solid.countShells();
+            List<Shell> shells = new List<Shell>(ns);
+            for (int s = 0; s < ns; s++)
+            {
+                EllanoBrepsShell ks = solid.getShell(s);
+                if (ks == null) continue;
+                Shell sh = new Shell();
+                sh.index = shells.Count;
+                List<Ellano3dPoint> kv = ks.vertices;
+                sh.vertices = new List<Vertex>(kv.Count);
+                for (int i = 0; i < kv.Count; i++)
+                {
+                    Vertex v = new Vertex();
+                    v.index = i;
+                    v.point = new Ge3dPoint(kv[i].x, kv[i].y, kv[i].z);
+                    sh.vertices.Add(v);
+                }
+                int nf = ks.countFaces();
+                sh.faces = new List<Face>(nf);
+                sh.edges = new List<Edge>();
+                Dictionary<(int, int), int> halfEdges = new Dictionary<(int, int), int>();
+                for (int f = 0; f < nf; f++)
+                {
+                    int[] loop = ks.faceLoop(f);
+                    int n = loop.Length;
+                    Face face = new Face();
+                    face.index = f;
+                    face.parentNo = ks.faceParent(f);
+                    sh.faces.Add(face);
+                    if (n < 3) continue;
+                    Ge3dPoint[] pts = new Ge3dPoint[n];
+                    for (int k = 0; k < n; k++) pts[k] = sh.vertices[loop[k]].point;
+                    face.surface = new Ge3dPolyline(pts, true);
+                    face.matrix = face.surface.localToWorldMatrix();
+                    Ge3dMatrix inv = face.matrix == null ? null : face.matrix.transposedCopy();
+                    int first = sh.edges.Count;
+                    face.firstEdgeNo = first;
+                    for (int k = 0; k < n; k++)
+                    {
+                        Edge e = new Edge();
+                        e.index = first + k;
+                        e.vertexNo = loop[k];
+                        e.faceNo = f;
+                        e.prevEdgeNo = first + (k + n - 1) % n;
+                        e.nextEdgeNo = first + (k + 1) % n;
+                        Ge3dPoint a = pts[k], b = pts[(k + 1) % n];
+                        e.curve3D = new Ge3dPolyline(a, b);
+                        if (inv != null) { inv.applyToPoint(ref a); inv.applyToPoint(ref b); }
+                        e.curve2D = new Ge2dPolyline(new Ge2dPoint(a.x, a.y), new Ge2dPoint(b.x, b.y));
+                        sh.edges.Add(e);
+                        if (sh.vertices[loop[k]].firstEdgeNo < 0) sh.vertices[loop[k]].firstEdgeNo = e.index;
+                        halfEdges[(loop[k], loop[(k + 1) % n])] = e.index;
+                    }
+                }
+                foreach (Edge e in sh.edges)
+                {
+                    int o;
+                    if (halfEdges.TryGetValue((sh.edges[e.nextEdgeNo].vertexNo, e.vertexNo), out o)) e.oppositeNo = o;
+                }
+                foreach (Face face in sh.faces)
+                {
+                    int p = face.parentNo;
+                    if (p < 0 || p >= sh.faces.Count || face.surface == null) continue;
+                    Face parent = sh.faces[p];
+                    face.nextChildNo = parent.nextChildNo;
+                    parent.nextChildNo = face.index;
+                    if (parent.surface != null) parent.surface.addHole((Ge3dPolyline)face.surface.Clone());
+                }
+                shells.Add(sh);
+            }
+            m_shells = shells;
+        }
     }
 }

@@ -403,7 +403,7 @@ namespace Dramelia
                 Ge3dPoint p = cuts[i];
                 if (p.distance(ref sp) < tol || p.distance(ref ep) < tol || !curve.contains(ref p)) continue;
                 double t = curve.parameterAt(ref p);
-                if (double.IsNaN(t) || list.Exists(kv => kv.Value.Equals(ref p, tol))) continue;
+                if (double.IsNaN(t) || (curve.isLine() && (t <= 0 || t >= 1)) || list.Exists(kv => kv.Value.Equals(ref p, tol))) continue;
                 list.Add(new KeyValuePair<double, Ge3dPoint>(t, p));
             }
             if (list.Count == 0) return null;
@@ -605,7 +605,16 @@ namespace Dramelia
                     rest.RemoveAt(i);
                     cut = true;
                 }
-                if (!cut) rest.RemoveAt(0);   // nothing convex left (degenerate): drop a vertex
+                if (!cut)
+                {
+                    // No ear (degenerate outline): drop a vertex lying in line with its neighbours, else the first.
+                    int drop = 0;
+                    for (int i = 0; i < rest.Count; i++)
+                    {
+                        if (Math.Abs(_cross(p2[rest[(i + rest.Count - 1) % rest.Count]], p2[rest[i]], p2[rest[(i + 1) % rest.Count]])) <= 1e-12) { drop = i; break; }
+                    }
+                    rest.RemoveAt(drop);
+                }
             }
             if (rest.Count == 3 && _cross(p2[rest[0]], p2[rest[1]], p2[rest[2]]) > 1e-12)
             {

@@ -224,8 +224,8 @@ namespace Dramelia
             // the size fields then follow the new buffer.
             if (width != num || height != num2)
             {
-                scaled = (byte*)Module1.c((ulong)(num2 * num * 3));
-                Module1.a(6407u, width, height, 5121u,
+                scaled = (byte*)Module1.c((ulong)(num2 * num * components));
+                Module1.a(components == 4 ? 6408u : 6407u, width, height, 5121u,
                     pixels, num, num2, 5121u, scaled);
                 Module1.e(pixels);
                 pixels = scaled;

@@ -202,7 +202,7 @@ namespace Dramelia
 			{
 				// Only an object of exactly type Ge3dSolid is converted. Any other topology
 				// returns null.
-				if (o.GetType() == typeof(Ge3dSolid))
+				if (((GbGeometry)o).geometry.GetType() == typeof(Ge3dSolid))
 				{
 					return FromSolid(((GbGeometry)o).geometry as Ge3dSolid, isMergeParallelFaces);
 				}

@@ -973,6 +973,9 @@ namespace Dramelia
     /// </summary>
     public class Gb3dIndexedFaceSet : GbGeometry
     {
+        /// <summary>ID of the entity this face set was made from (null when it was not made from one).</summary>
+        public GbObjectID m_makeFromID;
+        public override GbObjectID makeFirstID() { return m_makeFromID ?? base.makeFirstID(); }
         /// <summary>
         /// Gb3dIndexedFaceSet.copy
         /// </summary>

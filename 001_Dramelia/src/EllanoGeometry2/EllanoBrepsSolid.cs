@@ -5,7 +5,7 @@ using Dramelia.StPL;
 
 namespace Dramelia.Ellano
 {
-	public class EllanoBrepsSolid : StObject, IDisposable
+	public partial class EllanoBrepsSolid : StObject, IDisposable
 	{
 		private unsafe SolidHandle* handle;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Dramelia.Ellano
 {
-    public abstract class EllanoPolyline:EllanoBoundedCurve
+    public abstract partial class EllanoPolyline:EllanoBoundedCurve
     {
         /// <summary>
         /// The constructor does not create this list, so it stays null until points is assigned and

@@ -6,7 +6,7 @@ namespace Dramelia.Ellano
     /// <summary>
     /// A plane is described only by its axis placement and has no other fields.
     /// </summary>
-    public class Ellano3dPlane : EllanoElementarySurface
+    public partial class Ellano3dPlane : EllanoElementarySurface
     {
         /// <summary>
         /// 현재 객체 복사본 반환

@@ -54,7 +54,7 @@ namespace Dramelia.Ellano
 
         public unsafe void setEdge3(EllanoBrepsEdge edge)
         {
-            Module1.a(this.nativeCurve, edge.a);
+            Module1.a(this.nativeCurve, edge.handle);
         }
 
         /// <summary>
@@ -74,12 +74,12 @@ namespace Dramelia.Ellano
         public unsafe Boolean isIdenticalHalfEdge3(EllanoBrepsEdge edge)
         {
             // A native result of 0 is read as identical; any other value means not identical.
-            return (Module1.b(this.nativeCurve, edge.a) == 0) ? true : false;
+            return (Module1.b(this.nativeCurve, edge.handle) == 0) ? true : false;
         }
 
         public unsafe void setEdgeP(EllanoBrepsEdge edge)
         {
-            Module1.c(this.nativeCurve, edge.a);
+            Module1.c(this.nativeCurve, edge.handle);
         }
 
         /// <summary>
@@ -96,12 +96,12 @@ namespace Dramelia.Ellano
 
         public unsafe Boolean isIdenticalHalfEdgeP(EllanoBrepsEdge edge)
         {
-            return (Module1.d(this.nativeCurve, edge.a) == 0) ? true : false;
+            return (Module1.d(this.nativeCurve, edge.handle) == 0) ? true : false;
         }
 
         public unsafe void setEdgeQ(EllanoBrepsEdge edge)
         {
-            Module1.e(this.nativeCurve, edge.a);
+            Module1.e(this.nativeCurve, edge.handle);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Dramelia.Ellano
 
         public unsafe Boolean isIdenticalHalfEdgeQ(EllanoBrepsEdge edge)
         {
-            return (Module1.f(this.nativeCurve, edge.a) == 0) ? true : false;
+            return (Module1.f(this.nativeCurve, edge.handle) == 0) ? true : false;
         }
 
     }

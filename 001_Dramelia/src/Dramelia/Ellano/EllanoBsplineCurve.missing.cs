@@ -63,6 +63,7 @@ namespace Dramelia.Ellano
             double[] w;
             m_controlPoints = n.points(dimension(), out w);
             m_knotData = n.knot();
+            resetCaches();
         }
 
         /// <summary>The curve with an open (clamped) knot vector.</summary>

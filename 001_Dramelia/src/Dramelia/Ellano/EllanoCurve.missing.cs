@@ -43,6 +43,13 @@ namespace Dramelia.Ellano
         object m_cacheA, m_cacheB, m_cacheC;
         int m_cacheN;
 
+        /// <summary>Forgets the cached domain and NURBS form (after a copy is given new data).</summary>
+        internal void resetCaches()
+        {
+            m_parameterDomain = null;
+            m_nurbsCache = null;
+        }
+
         /// <summary>The NURBS form built from the given data, kept while the data objects stay the same.</summary>
         internal EllanoNurbs cachedNurbs(object a, object b, object c, int n, Func<EllanoNurbs> build)
         {

@@ -70,6 +70,12 @@ namespace Dramelia.Ellano
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool isPoint()
+        {
+            return false;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool is2d()
         {
             return dimension() == 2;

@@ -15,6 +15,12 @@ namespace Dramelia.Ellano
             return (EllanoPoint)Clone();
         }
 
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public override bool isPoint()
+        {
+            return true;
+        }
+
         public abstract double X { get; }
 
         public abstract double Y { get; }

@@ -64,6 +64,7 @@ namespace Dramelia.Ellano
             m_controlPoints = n.points(dimension(), out w);
             m_weights = w;
             m_knotData = n.knot();
+            resetCaches();
         }
 
         /// <summary>The curve with an open (clamped) knot vector.</summary>

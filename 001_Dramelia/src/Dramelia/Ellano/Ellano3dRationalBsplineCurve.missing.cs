@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace Dramelia.Ellano
+{
+    public partial class Ellano3dRationalBsplineCurve
+    {
+        public Ellano3dRationalBsplineCurve(IntPtr p)
+        {
+            fromGhl(p);
+        }
+
+        public override EllanoRationalBsplineCurve opened()
+        {
+            return openedCurve();
+        }
+
+        public override EllanoRationalBsplineCurve reverse()
+        {
+            return reversedCurve();
+        }
+
+        /// <summary>The same curve with the knot t inserted once; null outside the domain.</summary>
+        public Ellano3dRationalBsplineCurve insertKnot(double t)
+        {
+            return (Ellano3dRationalBsplineCurve)knotInserted(t);
+        }
+    }
+}
