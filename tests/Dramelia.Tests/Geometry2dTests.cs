@@ -38,8 +38,8 @@ namespace Dramelia.Tests
             Assert.Equal(3, line.distance(ref p), 9);
             line.perpendicular(ref p, ref foot);
             Assert.Equal(4, foot.x, 9);
-            Ge3dPoint o = new Ge3dPoint(5, 0, 0), n = new Ge3dPoint(1, 0, 0), hit = new Ge3dPoint();
-            Ge3dPlane plane = Ge3dPlane.FromVector(ref o, ref n);
+            Ge3dPoint o = new Ge3dPoint(5, 0, 0), xv = new Ge3dPoint(0, 1, 0), yv = new Ge3dPoint(0, 0, 1), hit = new Ge3dPoint();
+            Ge3dPlane plane = Ge3dPlane.FromVector(ref o, ref xv, ref yv);
             Assert.True(plane.intersectWith(line, ref hit));
             Assert.Equal(5, hit.x, 9);
             Assert.Equal(1, Math.Abs(plane.distance(ref p)), 9);

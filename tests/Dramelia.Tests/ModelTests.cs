@@ -48,7 +48,7 @@ namespace Dramelia.Tests
             model.addEntity(Square(5, 5, 1));
             Assert.Equal(2, layer.childCount);
             Assert.Same(layer, group[0].layer());
-            Assert.Same(group[0], model.getObjectID(group[0].m_objectID.number).Target);
+            Assert.Same(group[0], model.getObjectID(group[0].objectID.number).Target);
 
             GbModel copy = model.Duplicate();
             Assert.Equal(2, copy.findLayer("walls").childCount);
@@ -89,7 +89,8 @@ namespace Dramelia.Tests
             model.blockList.add(block);
             GbBlockRef r = new GbBlockRef(block);
             model.addEntity(r);
-            r.translateBy(new Ge3dPoint(10, 0, 0));
+            Ge3dPoint move = new Ge3dPoint(10, 0, 0);
+            r.translateBy(ref move);
             List<GbObject> parts = r.explode();
             Assert.Equal(2, parts.Count);
             Ge3dBox box = new Ge3dBox();
@@ -111,7 +112,8 @@ namespace Dramelia.Tests
             sel.xor(b);
             Assert.Equal(1, sel.count());
             Assert.True(sel.isSelected(a));
-            sel.transformBy(Ge3dMatrix.Translate(new Ge3dPoint(0, 3, 0)));
+            Ge3dPoint up = new Ge3dPoint(0, 3, 0);
+            sel.transformBy(Ge3dMatrix.Translate(ref up));
             Ge3dBox box = new Ge3dBox();
             sel.boundingBox(box, null);
             Assert.Equal(3, box.p0.y, 9);

@@ -18,7 +18,7 @@ namespace Dramelia.Tests
             model.blockList.add(block);
             string file = Path.Combine(Path.GetTempPath(), "dramelia-block-test.blk");
             Assert.True(CstSpeed.SaveBlock(file, model, block));
-            Assert.Equal(ArchiveType.eNormalArchive, model.archiveType);
+            Assert.Equal(ArchiveType.Document, model.archiveType);
 
             GbModel loaded = CstSpeed.LoadBlock(file);
             Assert.NotNull(loaded);

@@ -20,7 +20,7 @@ namespace Dramelia
                 for (int i = 0; i < pts.Length; i++) buffer.addPoint(ref pts[i], VertexType.Normal);
                 buffer.addPoint(ref pts[0], VertexType.Close);
             }
-            if (m_polygon != null) m_polygon.expand(buffer, buffer.count == 0 ? 0 : buffer.count, tol);
+            if (m_polygon != null) m_polygon.expand(buffer, buffer.count, tol);
         }
 
         /// <summary>Prefix, value (unless hidden), tolerance and suffix texts that have characters.</summary>

@@ -290,9 +290,53 @@ namespace Dramelia
         public virtual void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
         {
             if (((m_state >> 2) & 1) != 0 || !isShowing(gc.projection)) return;
+            if (!gc.isPicking) displayRows(gc, pen);
             buffer.initialize();
             expand(buffer);
             buffer.displayPolyline(gc, pen);
+        }
+
+        /// <summary>
+        /// Hands each row to the context's text output: anchored at the row's top-left corner in
+        /// window pixels, written along the text's u axis, the font height the row height.
+        /// </summary>
+        private void displayRows(GbGraphicsContext gc, GraphicsPen pen)
+        {
+            GbProjection pr = gc.projection;
+            if (pr == null) return;
+            Ge3dPoint off = alignOffset();
+            System.Drawing.Color color = pen != null ? pen.color.ToColor() : System.Drawing.Color.Black;
+            GbTextIterator it = new GbTextIterator(this);
+            for (int i = 0; i < m_rows.Count; i++)
+            {
+                GbRow r = m_rows[i];
+                if (r.charCount() == 0) continue;
+                it.seek(i, 0);
+                Ge3dPoint p0 = it.topleft() + off;
+                Ge3dPoint p1 = p0 + (m_vertical ? new Ge3dPoint(0, -1, 0) : Ge3dPoint.UnitX);
+                m_position.applyToPoint(ref p0);
+                m_position.applyToPoint(ref p1);
+                if (!ToScreen(pr, ref p0) || !ToScreen(pr, ref p1)) continue;
+                Ge3dMatrix mat = Ge3dMatrix.Unity;
+                mat.t = p0;
+                mat.u = p1 - p0;
+                GbChar ch = r.objectChar(0);
+                GbFont font = new GbFont(ch.fontName, r.calcHeight(), (System.Drawing.FontStyle)(byte)ch.fontStyle);
+                gc.displayText(r.innerString, mat, font, color, 0);
+            }
+        }
+
+        /// <summary>World point to window pixels through the view's camera and viewport.</summary>
+        private static bool ToScreen(GbProjection pr, ref Ge3dPoint p)
+        {
+            if (pr.m_projectionType != ProjectionType.Parallel2D && pr.m_vcs != null) pr.m_vcs.applyToPoint(ref p);
+            if (pr.isPerspective())
+            {
+                if (p.z >= -pr.m_near) return false;
+                pr.perspectiveTransform(ref p);
+            }
+            pr.viewportTransform(ref p);
+            return true;
         }
 
         public override void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer)
@@ -313,7 +357,8 @@ namespace Dramelia
         {
             buffer.initialize();
             expand(buffer);
-            return buffer.count > 0;
+            buffer.writeLines();
+            return buffer.count > 1;
         }
 
         public override void boundingBox(Ge3dBox box, GbProjection projection)

@@ -148,7 +148,8 @@ namespace Dramelia
             return !double.IsNaN(d) && d < Tolerance2.Tol;
         }
         /// <summary>
-        /// Ends are checked before the body, as in Ge3dLine.testOn.
+        /// Ends are checked before the body, as in Ge3dLine.testOn; the body is the segment within
+        /// Tolerance2.Tol.
         /// </summary>
         public override TestOnType testOn(ref Ge2dPoint p)
         {
@@ -158,7 +159,7 @@ namespace Dramelia
             if (ds < tol) return TestOnType.StartPoint;
             double de = p.distance(ref ep);
             if (de < tol) return TestOnType.EndPoint;
-            if (!double.IsNaN(parameterAt(ref p)) && ds + de < sp.distance(ref ep) + tol) return TestOnType.Inner;
+            if (lineSegmentDistance(ref p) < tol) return TestOnType.Inner;
             return TestOnType.Outer;
         }
         /// <summary>

@@ -360,6 +360,8 @@ namespace Dramelia
 					// the kept pieces of A and B are pooled and rebuilt into polygons.
 					if (!polyA.closed && mode == OPR_DIFF)
 					{
+						// The kept pieces are chained from FREE, so their classification flags are cleared.
+						for (int k = 0; k < positionsA.Count; k++) positionsA[k] = MATCH_FREE;
 						resultPolys = _polylinesMargin(curvesA, positionsA);
 					}
 					else

@@ -15,6 +15,8 @@ namespace Dramelia
         public Ge3dPoint v;
         public Ge3dPoint w;
 
+        public Ge3dMatrix copy() { return (Ge3dMatrix)Clone(); }
+
         public Ge3dMatrix()
         {
             u = Ge3dPoint.UnitX;

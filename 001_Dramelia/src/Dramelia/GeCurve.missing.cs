@@ -8,7 +8,8 @@ namespace Dramelia
     {
         /// <summary>
         /// Draws the curve as its expansion at the view's pixel accuracy, moved by the joint
-        /// matrix. The brush is not used by the generic curve (conics fill their own arcs).
+        /// matrix. A closed curve given a brush is filled first (its rings as one even-odd polygon,
+        /// so holes stay empty).
         /// </summary>
         public override void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
         {
@@ -18,6 +19,24 @@ namespace Dramelia
                 expand(buffer, 0, gc.projection.m_pixelAccuracy);
                 Ge3dMatrix m = getJointMatrix(gc.projection);
                 if (m != null) buffer.transformBy(m);
+                if (brush != null && closed && buffer.count > 2)
+                {
+                    GbProjection proj = gc.projection;
+                    List<System.Drawing.Point> pts = new List<System.Drawing.Point>(buffer.count);
+                    for (int i = 0; i < buffer.count; i++)
+                    {
+                        Ge3dPoint p = buffer.vertices[i];
+                        if (proj.m_projectionType != ProjectionType.Parallel2D) proj.m_vcs.applyToPoint(ref p);
+                        if (proj.isPerspective())
+                        {
+                            if (p.z >= -proj.m_near) continue;
+                            proj.perspectiveTransform(ref p);
+                        }
+                        proj.viewportTransform(ref p);
+                        pts.Add(new System.Drawing.Point((int)p.x, (int)p.y));
+                    }
+                    if (pts.Count > 2) gc.displayPolygon(null, brush, pts.ToArray());
+                }
                 if (buffer.count > 1) buffer.displayPolyline(gc, pen);
             }
         }

@@ -95,6 +95,14 @@ namespace Dramelia.Ellano
             return l;
         }
 
+        internal override bool straightBetweenBreaks()
+        {
+            foreach (EllanoTrimmedCurve t in m_segments)
+                if (!t.straightBetweenBreaks())
+                    return false;
+            return true;
+        }
+
         internal override List<double> breaks(EllanoParameterSection s)
         {
             List<double> l = new List<double>();

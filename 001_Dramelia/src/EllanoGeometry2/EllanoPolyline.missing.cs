@@ -51,6 +51,11 @@ namespace Dramelia.Ellano
             return new double[] { b.X - a.X, b.Y - a.Y, b.Z - a.Z };
         }
 
+        internal override bool straightBetweenBreaks()
+        {
+            return true;
+        }
+
         internal override List<double> breaks(EllanoParameterSection s)
         {
             double lo = Math.Min(s.start, s.end), hi = Math.Max(s.start, s.end);

@@ -11,17 +11,31 @@ namespace Dramelia.Ellano
             fromGhl(p);
         }
 
-        /// <summary>Shoelace area of the curve flattened within tol: positive when counter-clockwise.</summary>
+        /// <summary>
+        /// Signed enclosed area, positive when counter-clockwise: Green's theorem integrated
+        /// (Gauss-Legendre) over each smooth piece, the curve taken as closed. tol is not needed
+        /// by the integration and is kept for the kernel signature.
+        /// </summary>
         public double signedArea(double tol)
         {
-            List<EllanoPoint> pts = asEllanoPolyline(tol).points;
-            double s = 0.0;
-            for (int i = 0, n = pts.Count; i < n; i++)
+            double[] x = { -0.9061798459386640, -0.5384693101056831, 0.0, 0.5384693101056831, 0.9061798459386640 };
+            double[] w = { 0.2369268850561891, 0.4786286704993665, 0.5688888888888889, 0.4786286704993665, 0.2369268850561891 };
+            EllanoParameterSection s = parameterSection();
+            List<double> t = samples(s, 4);
+            double sum = 0.0;
+            for (int i = 0; i + 1 < t.Count; i++)
             {
-                EllanoPoint a = pts[i], b = pts[(i + 1) % n];
-                s += a.X * b.Y - b.X * a.Y;
+                double h = 0.5 * (t[i + 1] - t[i]), m = 0.5 * (t[i] + t[i + 1]);
+                for (int k = 0; k < 5; k++)
+                {
+                    double u = m + h * x[k];
+                    double[] p = xyzAt(u), d = derivAt(u);
+                    sum += w[k] * h * (p[0] * d[1] - p[1] * d[0]);
+                }
             }
-            return 0.5 * s;
+            EllanoPoint a = coordinatesAt(s.end), b = coordinatesAt(s.start);
+            sum += a.X * b.Y - b.X * a.Y;
+            return 0.5 * sum;
         }
 
         /// <summary>The enclosed area (the curve is taken as closed).</summary>

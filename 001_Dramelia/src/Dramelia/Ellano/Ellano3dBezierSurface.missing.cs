@@ -21,10 +21,17 @@ namespace Dramelia.Ellano
             return new Ellano3dPoint(p[0], p[1], p[2]);
         }
 
+        EllanoNurbsSurface m_nurbs;
+        object m_nurbsKey;
+
         EllanoNurbsSurface nurbs()
         {
+            object key = Tuple.Create<object, object>(m_controlPoints, null);
+            if (m_nurbs != null && key.Equals(m_nurbsKey))
+                return m_nurbs;
+            m_nurbsKey = key;
             int nu = m_controlPoints.GetLength(0), nv = m_controlPoints.GetLength(1);
-            return EllanoNurbsSurface.From(new EllanoBsplineKnot(nu - 1, nu, false), new EllanoBsplineKnot(nv - 1, nv, false), m_controlPoints, null);
+            return m_nurbs = EllanoNurbsSurface.From(new EllanoBsplineKnot(nu - 1, nu, false), new EllanoBsplineKnot(nv - 1, nv, false), m_controlPoints, null);
         }
 
         internal override EllanoNurbsSurface toNurbs(EllanoParameterSection uSection, EllanoParameterSection vSection)

@@ -27,6 +27,11 @@ namespace Dramelia.Ellano
             return new double[] { m_direction.x, m_direction.y, m_direction.z };
         }
 
+        internal override bool straightBetweenBreaks()
+        {
+            return true;
+        }
+
         internal override List<double> breaks(EllanoParameterSection s)
         {
             return new List<double> { s.start, s.end };

@@ -116,6 +116,21 @@ namespace Dramelia.Ellano
             return l;
         }
 
+        /// <summary>Whether the curve runs straight between its breaks (lines, polylines).</summary>
+        internal virtual bool straightBetweenBreaks()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Breaks of the section, each interval cut into per pieces (perStraight pieces when the
+        /// curve runs straight between its breaks).
+        /// </summary>
+        internal List<double> samples(EllanoParameterSection s, int per, int perStraight)
+        {
+            return samples(s, straightBetweenBreaks() ? perStraight : per);
+        }
+
         /// <summary>Breaks of the section, each interval cut into per pieces.</summary>
         internal List<double> samples(EllanoParameterSection s, int per)
         {
@@ -301,7 +316,7 @@ namespace Dramelia.Ellano
             if (s == null)
                 return result;
             bool periodic = isPeriodic();
-            List<double> t = samples(s, 8);
+            List<double> t = samples(s, 8, 4);
             int n = t.Count;
             double[] d = new double[n];
             for (int i = 0; i < n; i++)
@@ -429,7 +444,7 @@ namespace Dramelia.Ellano
 
         internal void sampled(EllanoParameterSection s, out List<double> t, out List<double[]> p)
         {
-            t = samples(s, 16);
+            t = samples(s, 16, 1);
             p = new List<double[]>(t.Count);
             foreach (double u in t)
                 p.Add(xyzAt(u));
@@ -480,6 +495,8 @@ namespace Dramelia.Ellano
                 for (int j = 0; j + 1 < pb.Count; j++)
                 {
                     double u, v;
+                    if (Vec.Apart(pa[i], pa[i + 1], pb[j], pb[j + 1], tol))
+                        continue;
                     if (!Vec.SegSeg(pa[i], pa[i + 1], pb[j], pb[j + 1], flat, out u, out v))
                         continue;
                     double t1 = ta[i] + (ta[i + 1] - ta[i]) * u, t2 = tb[j] + (tb[j + 1] - tb[j]) * v;
@@ -538,53 +555,82 @@ namespace Dramelia.Ellano
         }
 
         /// <summary>
-        /// Crossings with a plane, or with a curve-bounded surface on a plane (inside its
-        /// boundary). Other surfaces answer as the kernel does when it fails: null.
+        /// Crossings with a surface: where the signed distance from the curve to the surface (along
+        /// the surface normal at the nearest point) changes sign and the curve meets the surface.
+        /// A curve-bounded surface keeps the crossings inside its boundaries.
         /// </summary>
         List<EllanoPoint> intersectSurface(EllanoSurface surface)
         {
-            Ellano3dPlane plane = surface as Ellano3dPlane;
             Ellano3dCurveBoundedSurface bounded = surface as Ellano3dCurveBoundedSurface;
-            if (plane == null && bounded != null)
-                plane = bounded.basisSurface as Ellano3dPlane;
-            if (plane == null)
-                return null;
-            Ellano3dAxis2Placement ax = plane.position;
-            double[] o = { ax.location.x, ax.location.y, ax.location.z };
-            Ellano3dPoint zz = ax.zAxis();
-            double[] nrm = { zz.x, zz.y, zz.z };
-            EllanoParameterSection s = sampleSection(o, 1e3);
+            EllanoSurface basis = bounded != null ? bounded.basisSurface : surface;
+            Ellano3dPlane plane = basis as Ellano3dPlane;
+            double[] center = new double[3];
+            if (plane != null)
+                center = new double[] { plane.position.location.x, plane.position.location.y, plane.position.location.z };
+            EllanoParameterSection s = sampleSection(center, 1e3);
             List<double> t;
             List<double[]> p;
             sampled(s, out t, out p);
+            double tol = Math.Max(EllanoSystem.Tolerance, 1e-9);
+            double[] f = new double[p.Count];
+            for (int i = 0; i < p.Count; i++)
+                f[i] = signedDistance(basis, plane, p[i]);
             List<EllanoPoint> result = new List<EllanoPoint>();
             double prevT = double.NaN;
             for (int i = 0; i + 1 < p.Count; i++)
             {
-                double fa = Vec.Dot(Vec.Sub(p[i], o), nrm), fb = Vec.Dot(Vec.Sub(p[i + 1], o), nrm);
-                if (fa * fb > 0.0 || (fa == 0.0 && fb == 0.0))
+                double fa = f[i], fb = f[i + 1];
+                if (double.IsNaN(fa) || double.IsNaN(fb) || fa * fb > 0.0 || (fa == 0.0 && fb == 0.0))
                     continue;
                 if (fb == 0.0 && i + 2 < p.Count)
                     continue;
                 double a = t[i], b = t[i + 1];
-                for (int k = 0; k < 80; k++)
+                for (int k = 0; k < 60; k++)
                 {
                     double m = 0.5 * (a + b);
-                    double fm = Vec.Dot(Vec.Sub(xyzAt(m), o), nrm);
+                    double fm = signedDistance(basis, plane, xyzAt(m));
+                    if (double.IsNaN(fm))
+                        break;
                     if (fa * fm <= 0.0) b = m; else { a = m; fa = fm; }
                 }
                 double tr = 0.5 * (a + b);
                 if (!double.IsNaN(prevT) && Math.Abs(tr - prevT) < 1e-9)
                     continue;
-                prevT = tr;
                 double[] c = xyzAt(tr);
                 Ellano3dPoint pc = new Ellano3dPoint(c[0], c[1], c[2]);
-                Ellano3dPoint uv = ax.localOf(pc);
+                Ellano2dPoint uv;
+                if (plane != null)
+                {
+                    Ellano3dPoint l = plane.position.localOf(pc);
+                    uv = new Ellano2dPoint(l.x, l.y);
+                }
+                else
+                {
+                    uv = basis.parameterAt(pc);
+                    if (uv == null || basis.coordinatesAt(uv).distanceFrom(pc) > tol * 10)
+                        continue;
+                }
                 if (bounded != null && bounded.isInsideUV(uv.x, uv.y) == 2)
                     continue;
+                prevT = tr;
                 result.Add(new Ellano3dIntersectionPoint(this, new Ellano1dPoint(tr), surface, new Ellano2dPoint(uv.x, uv.y), pc));
             }
             return result;
+        }
+
+        /// <summary>Distance of q from the surface, signed by the side of its normal; NaN when unknown.</summary>
+        static double signedDistance(EllanoSurface surface, Ellano3dPlane plane, double[] q)
+        {
+            Ellano3dPoint p = new Ellano3dPoint(q[0], q[1], q[2]);
+            if (plane != null)
+                return (p - plane.position.location).dotProduct(plane.position.zAxis());
+            List<Ellano3dPointOnSurface> l = surface.projectionsWith(p, true);
+            if (l == null || l.Count == 0)
+                return double.NaN;
+            Ellano3dPointOnSurface f = l[0];
+            List<Ellano3dPoint> tv = surface.tangentVectorsAt(f.uParameter, f.vParameter);
+            Ellano3dPoint n = tv[0].crossProduct(tv[1]);
+            return (p - f).dotProduct(n.unitVector());
         }
 
         #endregion
@@ -600,6 +646,16 @@ namespace Dramelia.Ellano
         internal static double[] Cross(double[] a, double[] b) { return new double[] { a[1] * b[2] - a[2] * b[1], a[2] * b[0] - a[0] * b[2], a[0] * b[1] - a[1] * b[0] }; }
         internal static double Len(double[] a) { return Math.Sqrt(Dot(a, a)); }
         internal static double Dist(double[] a, double[] b) { return Len(Sub(a, b)); }
+
+        /// <summary>Whether the boxes of segments a0-a1 and b0-b1 (grown by a tenth of their length and tol) miss each other.</summary>
+        internal static bool Apart(double[] a0, double[] a1, double[] b0, double[] b1, double tol)
+        {
+            double g = 0.1 * Math.Max(Dist(a0, a1), Dist(b0, b1)) + tol;
+            for (int k = 0; k < 3; k++)
+                if (Math.Min(a0[k], a1[k]) > Math.Max(b0[k], b1[k]) + g || Math.Min(b0[k], b1[k]) > Math.Max(a0[k], a1[k]) + g)
+                    return true;
+            return false;
+        }
 
         /// <summary>Distance from p to the segment a-b.</summary>
         internal static double SegDist(double[] p, double[] a, double[] b)

@@ -21,6 +21,11 @@ namespace Dramelia.Ellano
             return m_curve.derivAt(t);
         }
 
+        internal override bool straightBetweenBreaks()
+        {
+            return m_curve.straightBetweenBreaks();
+        }
+
         internal override List<double> breaks(EllanoParameterSection s)
         {
             return m_curve.breaks(s);
