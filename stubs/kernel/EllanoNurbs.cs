@@ -337,12 +337,32 @@ namespace Dramelia.Ellano
                 List<double[][]> s = c.bezierSegments();
                 for (int i = 0; i < s.Count; i++)
                 {
-                    segs.Add(s[i]);
+                    segs.Add(unitEnds(s[i]));
                     br.Add(br[br.Count - 1] + (b[i + 1] - b[i]));
                 }
             }
             if (segs.Count == 0) return null;
             return fromBeziers(q, segs, br);
+        }
+
+        /// <summary>
+        /// The same rational Bezier piece with both end weights 1 (weights scaled by rho^i, which
+        /// keeps the shape), so that pieces of different curves can share their joining point.
+        /// </summary>
+        static double[][] unitEnds(double[][] P)
+        {
+            int d = P.Length - 1;
+            double w0 = P[0][3], wd = P[d][3];
+            if (d == 0 || w0 <= 0.0 || wd <= 0.0 || (w0 == 1.0 && wd == 1.0))
+                return P;
+            double rho = Math.Pow(w0 / wd, 1.0 / d);
+            double[][] Q = new double[d + 1][];
+            for (int i = 0; i <= d; i++)
+            {
+                double f = Math.Pow(rho, i) / w0;
+                Q[i] = new double[] { P[i][0] * f, P[i][1] * f, P[i][2] * f, P[i][3] * f };
+            }
+            return Q;
         }
 
         /// <summary>Control points as kernel points of the given dimension, and the weights.</summary>

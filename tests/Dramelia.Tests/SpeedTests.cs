@@ -22,7 +22,7 @@ namespace Dramelia.Tests
 
             GbModel loaded = CstSpeed.LoadBlock(file);
             Assert.NotNull(loaded);
-            Assert.Equal(2, loaded.archiveBlock.childCount);
+            Assert.Equal(2, ((GbBlock)loaded.blockList.first()).childCount);
 
             GbBlock linked = GbBlock.FromObjects(new List<GbObject> { ModelTests.Square(0, 0, 9) }, Ge3dMatrix.Unity);
             model.blockList.add(linked);
@@ -42,7 +42,8 @@ namespace Dramelia.Tests
             string file = Path.Combine(Path.GetTempPath(), "dramelia-material-test.mat");
             Assert.True(CstSpeed.SaveMasterMaterial(file, model, surface));
             GbModel loaded = CstSpeed.LoadMasterMaterial(file);
-            Assert.Equal("oak", loaded.archiveMasterSurface.name);
+            Assert.Equal(1, loaded.masterSurfaceList.childCount);
+            Assert.Equal("oak", loaded.masterSurfaceList.first().name);
         }
 
         [Fact]

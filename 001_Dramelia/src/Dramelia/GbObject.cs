@@ -194,11 +194,11 @@ namespace Dramelia
             xt = -1;
         }
 
-        // Detaches this object and disposes it.
+        // Detaches this object; its ID keeps pointing at it (the selection updates removed
+        // objects' appearance after deleting them, and undo can put them back).
         public void remove()
         {
             unlink();
-            Dispose();
         }
 
         // True when o is this object or lies below it.

@@ -2028,7 +2028,7 @@ namespace Dramelia
 				array[1].x = num13 + num10;
 				array[1].y = num11 - num12;
 			}
-			// For a single tangent point, s[0] stays 0.0; only t is filled.
+			// A single tangent point gets its s below, like the tangent case of IntersectLine.
 			s = new double[array.Length];
 			t = new double[array.Length];
 			double num14 = this.matrix.XAxis.angleFromXAxis();
@@ -2073,6 +2073,11 @@ namespace Dramelia
 					array[0] = array[1];
 					array[1] = ge2dPoint;
 				}
+			}
+			else
+			{
+				double a = this.matrix.Translation.angleFromXAxis(ref array[0]);
+				s[0] = (this.increaseAngle > 0.0) ? GeAngle.Regulate(a - num14) : GeAngle.Regulate(num14 - a);
 			}
 			// t is computed after the swap, so t[i] always belongs to array[i].
 			num14 = other.matrix.XAxis.angleFromXAxis();

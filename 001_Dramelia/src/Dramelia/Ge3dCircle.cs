@@ -508,11 +508,12 @@ namespace Dramelia
         }
         public override void transformBy(Ge2dMatrix m)
         {
-            // The rim point is taken in world space before the center moves, then mapped by the
-            // same 2D matrix, and its distance to the new center becomes the radius.
+            // The rim point is taken in world space before the frame moves, then mapped by the
+            // same 2D matrix, and its distance to the new center becomes the radius. The whole
+            // frame is mapped, as in Ge3dEllipse, so a rotation or mirror turns the arc too.
             Ge3dPoint point=new Ge3dPoint(this.circleRadius, 0.0, 0.0);
             point.transformBy(this.positionMatrix);
-            m.applyToPoint(ref this.positionMatrix.t);
+            this.positionMatrix.product(m);
             this.positionMatrix.u.normalize();
             this.positionMatrix.v.normalize();
             this.positionMatrix.w.normalize();

@@ -442,9 +442,9 @@ namespace Dramelia.Ellano
             return intersectCurve(other);
         }
 
-        internal void sampled(EllanoParameterSection s, out List<double> t, out List<double[]> p)
+        internal void sampled(EllanoParameterSection s, out List<double> t, out List<double[]> p, int perStraight = 1)
         {
-            t = samples(s, 16, 1);
+            t = samples(s, 16, perStraight);
             p = new List<double[]>(t.Count);
             foreach (double u in t)
                 p.Add(xyzAt(u));
@@ -570,7 +570,7 @@ namespace Dramelia.Ellano
             EllanoParameterSection s = sampleSection(center, 1e3);
             List<double> t;
             List<double[]> p;
-            sampled(s, out t, out p);
+            sampled(s, out t, out p, plane != null ? 1 : 16);
             double tol = Math.Max(EllanoSystem.Tolerance, 1e-9);
             double[] f = new double[p.Count];
             for (int i = 0; i < p.Count; i++)

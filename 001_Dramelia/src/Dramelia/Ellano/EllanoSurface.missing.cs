@@ -168,8 +168,20 @@ namespace Dramelia.Ellano
                 if (Math.Abs(det) < 1e-300)
                     break;
                 double du = (b1 * a22 - b2 * a12) / det, dv = (a11 * b2 - a12 * b1) / det;
-                u = clamp(u + du, us, uParameterDomain);
-                v = clamp(v + dv, vs, vParameterDomain);
+                // The step is halved until it brings the point closer (Gauss-Newton overshoots
+                // where the surface bends much against the distance).
+                double d0 = r.length(), nu = u, nv = v;
+                for (int h = 0; h < 30; h++)
+                {
+                    nu = clamp(u + du, us, uParameterDomain);
+                    nv = clamp(v + dv, vs, vParameterDomain);
+                    if (coordinatesAt(nu, nv).distanceFrom(p) <= d0)
+                        break;
+                    du *= 0.5;
+                    dv *= 0.5;
+                }
+                u = nu;
+                v = nv;
                 if (Math.Abs(du) + Math.Abs(dv) < 1e-14)
                     break;
             }
