@@ -290,64 +290,24 @@ namespace Dramelia
         }
 
         // Closure walk: null goes on, false skips this object's children, any other value stops the walk.
-        public object do_(IBlockClosure block)
-        {
-            object r = block.value(this);
-            if (r is bool && !(bool)r)
-                return null;
-            if (r != null)
-                return r;
-            foreach (GbObject c in doMembers(false))
-            {
-                r = c.do_(block);
-                if (r != null)
-                    return r;
-            }
-            return null;
-        }
+        public object do_(IBlockClosure block) { return walk(block.value, false); }
 
-        public object do_(DelegateClosure block)
+        public object do_(DelegateClosure block) { return walk(o => block(o), false); }
+
+        public object reverseDo_(IBlockClosure block) { return walk(block.value, true); }
+
+        public object reverseDo_(DelegateClosure block) { return walk(o => block(o), true); }
+
+        private object walk(Func<GbObject, object> block, bool reverse)
         {
             object r = block(this);
             if (r is bool && !(bool)r)
                 return null;
             if (r != null)
                 return r;
-            foreach (GbObject c in doMembers(false))
+            foreach (GbObject c in doMembers(reverse))
             {
-                r = c.do_(block);
-                if (r != null)
-                    return r;
-            }
-            return null;
-        }
-
-        public object reverseDo_(IBlockClosure block)
-        {
-            object r = block.value(this);
-            if (r is bool && !(bool)r)
-                return null;
-            if (r != null)
-                return r;
-            foreach (GbObject c in doMembers(true))
-            {
-                r = c.reverseDo_(block);
-                if (r != null)
-                    return r;
-            }
-            return null;
-        }
-
-        public object reverseDo_(DelegateClosure block)
-        {
-            object r = block(this);
-            if (r is bool && !(bool)r)
-                return null;
-            if (r != null)
-                return r;
-            foreach (GbObject c in doMembers(true))
-            {
-                r = c.reverseDo_(block);
+                r = c.walk(block, reverse);
                 if (r != null)
                     return r;
             }
