@@ -1,7 +1,7 @@
 // Stand-in for the native B-rep kernel's data: solids of shells, each shell with its vertices,
 // faces (vertex loops on a surface; a face with a parent is a hole of it) and the edges the loops
-// share. Volumes come from the loops (planar faces, divergence theorem). Booleans, slicing and
-// rejoining are not part of this stand-in (see EllanoBrepsSolid).
+// share. Volumes come from the loops (planar faces, divergence theorem). Booleans and slicing
+// are done in EllanoBrepsSolid through the library's polyhedral booleans.
 using System;
 using System.Collections.Generic;
 

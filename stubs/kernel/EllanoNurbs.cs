@@ -71,6 +71,16 @@ namespace Dramelia.Ellano
                     Q[i] = (double[])P[i % cnt].Clone();
                 return new EllanoNurbs(p, flat, Q);
             }
+            if (flat.Length != cnt + p + 1)
+            {
+                // Knots that do not fit the degree: the degree is taken from the counts when it
+                // can be, otherwise the knots are made uniform and clamped.
+                int q = flat.Length - cnt - 1;
+                if (q >= 1)
+                    return new EllanoNurbs(q, flat, P);
+                flat = new EllanoBsplineKnot(Math.Max(1, Math.Min(p, cnt - 1)), cnt, false).flatKnots();
+                return new EllanoNurbs(flat.Length - cnt - 1, flat, P);
+            }
             return new EllanoNurbs(p, flat, P);
         }
 

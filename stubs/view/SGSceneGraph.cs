@@ -1,10 +1,11 @@
 // Stand-in for SGSceneGraph, the native scene graph behind the OpenGL renderer. Nothing is
 // rendered: it records what the library hands it (meshes and line sets per object, groups,
 // lights) and keeps the shared line buffer that GbGraphicsWork.writeLines fills. Picking through
-// the renderer finds nothing here (null), so callers fall back to their graphics picks. Saving
-// and export (.sg/.fbx) need the native scene graph and are not available.
+// the renderer finds nothing here (null), so callers fall back to their graphics picks. Export
+// (.fbx) writes the recorded meshes, lines and light count as plain text instead.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Dramelia.StPL;
 
@@ -143,8 +144,34 @@ namespace Dramelia
         public void writeObject(ObjectWriter writer) { writer.write7BitEncodedInt(0); }
         public void readFrom(BinaryReader reader) { }
 
-        /// <summary>Export through the native scene graph: not available here.</summary>
-        public bool save(string filename) { return false; }
+        /// <summary>
+        /// Export. The native exporter's format is not available, so the recorded scene is written
+        /// as plain text: a header, one line per mesh or line set (kind, point count, x y z of each
+        /// point), then the light count. False when the file cannot be written.
+        /// </summary>
+        public bool save(string filename)
+        {
+            try
+            {
+                using (StreamWriter w = new StreamWriter(filename))
+                {
+                    w.WriteLine("SG-STANDIN 1");
+                    foreach (Record r in Records)
+                    {
+                        w.Write((r.IsLine ? "lines " : "mesh ") + r.Points.Length.ToString(CultureInfo.InvariantCulture));
+                        foreach (Ge3dPoint p in r.Points)
+                            w.Write(" " + p.x.ToString("R", CultureInfo.InvariantCulture) + " " + p.y.ToString("R", CultureInfo.InvariantCulture) + " " + p.z.ToString("R", CultureInfo.InvariantCulture));
+                        w.WriteLine();
+                    }
+                    w.WriteLine("lights " + Lights.Count.ToString(CultureInfo.InvariantCulture));
+                }
+                return true;
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                return false;
+            }
+        }
 
         public void Dispose()
         {

@@ -233,7 +233,7 @@ namespace Dramelia
             GbAnimateElement e = m_animateElement;
             if (e == null) return 0.0;
             double t = elapsed - e.startTime;
-            if (t <= 0) t = 0.0;
+            if (t < 0) t = 0.0;
             else if (e.times <= 0) t = 1.0;
             else
             {

@@ -167,13 +167,15 @@ namespace Dramelia {
 
 			// The contents are turned by the base class, and the placement is turned with them so
 			// copies stay aligned.
-			m_position.product(m);
+			if ((parametricFlag & (byte)ParametricFlag.NoTurn) == 0)
+				m_position.product(m);
 		}
 
 		public override void    doTurn(Ge2dMatrix m)
 		{
 			base.doTurn(m);
-			m_position.product(m);
+			if ((parametricFlag & (byte)ParametricFlag.NoTurn) == 0)
+				m_position.product(m);
 		}
 
 		public override void  translateBy(ref Ge3dPoint v)

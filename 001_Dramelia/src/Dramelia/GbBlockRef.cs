@@ -290,14 +290,16 @@ namespace Dramelia
         public override void doTurn(Ge3dMatrix m)
         {
             base.doTurn(m);
-            this.m_position.product(m);
+            if ((parametricFlag & (byte)ParametricFlag.NoTurn) == 0) // locked: children and placement stay
+                this.m_position.product(m);
         }
 
         public override void doTurn(Ge2dMatrix m)
         {
 
             base.doTurn(m);
-            this.m_position.product(m);
+            if ((parametricFlag & (byte)ParametricFlag.NoTurn) == 0)
+                this.m_position.product(m);
         }
 
         public override void scaleBy(Ge3dMatrix m)

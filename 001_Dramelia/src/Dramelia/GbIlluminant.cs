@@ -18,6 +18,13 @@ namespace Dramelia
 
         public override bool isIlluminant() { return true; }
 
+        // The fixture uses its light, so purging the light list keeps lights placed in the drawing.
+        public override bool isUsed(GbObjectID id)
+        {
+            GbLight l = light;
+            return base.isUsed(id) || (l != null && ReferenceEquals(l.m_objectID, id));
+        }
+
         public override ObjectType objectType { get { return ObjectType.Illuminant; } }
 
         // The light of the model's light list that is attached to this fixture.

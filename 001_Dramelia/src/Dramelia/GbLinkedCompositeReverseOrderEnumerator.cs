@@ -14,6 +14,8 @@ public class GbLinkedCompositeReverseOrderEnumerator : IEnumerator<GbObject>, ID
 
 	private LinkedListNode<GbObject> m_node;
 
+	private LinkedListNode<GbObject> m_prev;
+
 	public virtual GbObject Current => m_node.Value;
 
 	public GbLinkedCompositeReverseOrderEnumerator(GbLinkedComposite o)
@@ -33,8 +35,10 @@ public class GbLinkedCompositeReverseOrderEnumerator : IEnumerator<GbObject>, ID
 		}
 		else
 		{
-			m_node = linkedListNode.Previous;
+			m_node = m_prev;
 		}
+		// Taken now, so the walk goes on when the current child leaves the list (is disposed).
+		m_prev = m_node == null ? null : m_node.Previous;
 		int result;
 		if (m_node == null)
 		{

@@ -853,6 +853,9 @@ namespace Dramelia
                 if (id != null && ReferenceEquals(id.m_object, this))
                     id.Dispose();
                 m_objectID = null;
+                // Leave the parent's list (refused while the parent disposes all its children).
+                if (m_parent != null && (xu != null ? xu.List != null && ReferenceEquals(xu.Value, this) : !(m_parent is GbLinkedComposite)))
+                    m_parent.remove(this);
                 m_parent = null;
                 xu = null;
                 a = null;

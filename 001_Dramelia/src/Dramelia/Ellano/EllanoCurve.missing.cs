@@ -278,25 +278,79 @@ namespace Dramelia.Ellano
             return new Ellano3dTrimmedCurve(this, section);
         }
 
-        /// <summary>A composite of straight pieces within tol of the curve.</summary>
+        /// <summary>
+        /// The curve as lines and arcs: lines, arcs and polylines are kept, every other piece is
+        /// replaced by arcs through three of its points, split until within tol of it.
+        /// </summary>
         public virtual EllanoCompositeCurve asBasicCompositeCurve(double tol)
         {
-            EllanoPolyline pl = asEllanoPolyline(tol);
-            if (pl == null)
+            if (!isFinite())
                 return null;
+            tol = Math.Max(tol, 1e-9);
             List<EllanoTrimmedCurve> segs = new List<EllanoTrimmedCurve>();
-            for (int i = 0; i + 1 < pl.points.Count; i++)
-            {
-                EllanoPoint a = pl.points[i], b = pl.points[i + 1];
-                if (dimension() == 2)
-                    segs.Add(Ellano2dTrimmedCurve.StartIncrease(Ellano2dLine.PointPoint((Ellano2dPoint)a, (Ellano2dPoint)b), 0.0, 1.0));
-                else
-                    segs.Add(Ellano3dTrimmedCurve.StartIncrease(Ellano3dLine.PointPoint((Ellano3dPoint)a, (Ellano3dPoint)b), 0.0, 1.0));
-            }
-            bool closed = isPeriodic();
+            addBasic(this, parameterSection(), tol, segs);
+            bool closed = isPeriodic() || (this is EllanoCompositeCurve && ((EllanoCompositeCurve)this).closed);
             if (dimension() == 2)
                 return new Ellano2dCompositeCurve(segs, closed);
             return new Ellano3dCompositeCurve(segs, closed);
+        }
+
+        EllanoTrimmedCurve trimmed(EllanoCurve c, EllanoParameterSection s)
+        {
+            if (dimension() == 2)
+                return new Ellano2dTrimmedCurve(c, s);
+            return new Ellano3dTrimmedCurve(c, s);
+        }
+
+        void addBasic(EllanoCurve c, EllanoParameterSection s, double tol, List<EllanoTrimmedCurve> segs)
+        {
+            if (Math.Abs(s.increase) <= EllanoSystem.ParameterTolerance * 1e-3)
+                return;
+            if (c is EllanoLine || c is EllanoCircle || c is EllanoPolyline)
+            {
+                segs.Add(trimmed(c, new EllanoParameterSection(s.start, s.increase)));
+                return;
+            }
+            EllanoTrimmedCurve tc = c as EllanoTrimmedCurve;
+            if (tc != null)
+            {
+                addBasic(tc.curve, s, tol, segs);
+                return;
+            }
+            EllanoCompositeCurve cc = c as EllanoCompositeCurve;
+            if (cc != null)
+            {
+                foreach (EllanoTrimmedCurve seg in ((EllanoCompositeCurve)cc.truncateBy(s)).segments)
+                    addBasic(seg.curve, seg.trimmingSection, tol, segs);
+                return;
+            }
+            List<double> b = c.breaks(s);
+            for (int i = 0; i + 1 < b.Count; i++)
+                fitArcs(c, b[i], b[i + 1], tol, 0, segs);
+        }
+
+        /// <summary>An arc (or a line) through the ends and middle of [a, b], halved until within tol.</summary>
+        void fitArcs(EllanoCurve c, double a, double b, double tol, int depth, List<EllanoTrimmedCurve> segs)
+        {
+            double m = 0.5 * (a + b);
+            EllanoPoint p0 = c.coordinatesAt(a), pm = c.coordinatesAt(m), p1 = c.coordinatesAt(b);
+            EllanoCurve piece = dimension() == 2
+                ? (EllanoCurve)Ellano2dTrimmedCurve.FromArc3p(new Ellano2dPoint(p0.X, p0.Y), new Ellano2dPoint(pm.X, pm.Y), new Ellano2dPoint(p1.X, p1.Y))
+                : Ellano3dTrimmedCurve.FromArc3p(new Ellano3dPoint(p0.X, p0.Y, p0.Z), new Ellano3dPoint(pm.X, pm.Y, pm.Z), new Ellano3dPoint(p1.X, p1.Y, p1.Z));
+            if (piece == null)
+                piece = trimmed(dimension() == 2
+                    ? (EllanoCurve)Ellano2dLine.PointPoint(new Ellano2dPoint(p0.X, p0.Y), new Ellano2dPoint(p1.X, p1.Y))
+                    : Ellano3dLine.PointPoint(new Ellano3dPoint(p0.X, p0.Y, p0.Z), new Ellano3dPoint(p1.X, p1.Y, p1.Z)), new EllanoParameterSection(0.0, 1.0));
+            double dev = 0.0;
+            for (int k = 1; k < 4; k += 2)
+                dev = Math.Max(dev, piece.distance(c.coordinatesAt(a + (b - a) * k / 4.0)));
+            if (dev > tol && depth < 12)
+            {
+                fitArcs(c, a, m, tol, depth + 1, segs);
+                fitArcs(c, m, b, tol, depth + 1, segs);
+                return;
+            }
+            segs.Add((EllanoTrimmedCurve)piece);
         }
 
         #endregion
@@ -634,64 +688,5 @@ namespace Dramelia.Ellano
         }
 
         #endregion
-    }
-
-    /// <summary>Small vector helpers on double[3].</summary>
-    internal static class Vec
-    {
-        internal static double[] Sub(double[] a, double[] b) { return new double[] { a[0] - b[0], a[1] - b[1], a[2] - b[2] }; }
-        internal static double[] Add(double[] a, double[] b) { return new double[] { a[0] + b[0], a[1] + b[1], a[2] + b[2] }; }
-        internal static double[] Scale(double[] a, double s) { return new double[] { a[0] * s, a[1] * s, a[2] * s }; }
-        internal static double Dot(double[] a, double[] b) { return a[0] * b[0] + a[1] * b[1] + a[2] * b[2]; }
-        internal static double[] Cross(double[] a, double[] b) { return new double[] { a[1] * b[2] - a[2] * b[1], a[2] * b[0] - a[0] * b[2], a[0] * b[1] - a[1] * b[0] }; }
-        internal static double Len(double[] a) { return Math.Sqrt(Dot(a, a)); }
-        internal static double Dist(double[] a, double[] b) { return Len(Sub(a, b)); }
-
-        /// <summary>Whether the boxes of segments a0-a1 and b0-b1 (grown by a tenth of their length and tol) miss each other.</summary>
-        internal static bool Apart(double[] a0, double[] a1, double[] b0, double[] b1, double tol)
-        {
-            double g = 0.1 * Math.Max(Dist(a0, a1), Dist(b0, b1)) + tol;
-            for (int k = 0; k < 3; k++)
-                if (Math.Min(a0[k], a1[k]) > Math.Max(b0[k], b1[k]) + g || Math.Min(b0[k], b1[k]) > Math.Max(a0[k], a1[k]) + g)
-                    return true;
-            return false;
-        }
-
-        /// <summary>Distance from p to the segment a-b.</summary>
-        internal static double SegDist(double[] p, double[] a, double[] b)
-        {
-            double[] ab = Sub(b, a);
-            double l2 = Dot(ab, ab);
-            double t = l2 == 0.0 ? 0.0 : Math.Max(0.0, Math.Min(1.0, Dot(Sub(p, a), ab) / l2));
-            return Dist(p, Add(a, Scale(ab, t)));
-        }
-
-        /// <summary>
-        /// Whether segments a0-a1 and b0-b1 meet (2D: cross; 3D: come closer than a tenth of
-        /// their length), with the fractions u, v of the meeting point.
-        /// </summary>
-        internal static bool SegSeg(double[] a0, double[] a1, double[] b0, double[] b1, bool flat, out double u, out double v)
-        {
-            u = v = 0.0;
-            double[] da = Sub(a1, a0), db = Sub(b1, b0), w = Sub(a0, b0);
-            const double e = 1e-9;
-            if (flat)
-            {
-                double den = da[0] * db[1] - da[1] * db[0];
-                if (Math.Abs(den) < 1e-300)
-                    return false;
-                u = (db[0] * w[1] - db[1] * w[0]) / den;
-                v = (da[0] * w[1] - da[1] * w[0]) / den;
-                return u >= -e && u <= 1 + e && v >= -e && v <= 1 + e;
-            }
-            double a = Dot(da, da), b = Dot(da, db), c = Dot(db, db), d = Dot(da, w), f = Dot(db, w);
-            double dn = a * c - b * b;
-            if (dn < 1e-300)
-                return false;
-            u = Math.Max(0.0, Math.Min(1.0, (b * f - c * d) / dn));
-            v = Math.Max(0.0, Math.Min(1.0, (a * f - b * d) / dn));
-            double gap = Dist(Add(a0, Scale(da, u)), Add(b0, Scale(db, v)));
-            return gap <= 0.1 * Math.Max(Math.Sqrt(a), Math.Sqrt(c)) + EllanoSystem.Tolerance;
-        }
     }
 }
