@@ -301,7 +301,8 @@ namespace Dramelia{
             Ge3dPoint  pt = extPt;
             Ge3dPoint  dd = Ge3dPoint.Zero;
             Ge3dPoint  du = Ge3dPoint.Zero;
-            switch(m_align){
+            // The Horizontal flag (inclined text) is not part of the corner.
+            switch(m_align & ~TextAlign.Horizontal){
                 case TextAlign.Left_Bottom:   dd = m_position.u; du = m_position.v; du.negate(); break;
                 case TextAlign.Middle_Bottom:                    du = m_position.v; du.negate(); break;
                 case TextAlign.Right_Bottom:  dd = m_position.u; dd.negate(); du = m_position.v; du.negate(); break;
@@ -330,7 +331,7 @@ namespace Dramelia{
             {
                 return org;
             }
-            switch(this.m_align){
+            switch(this.m_align & ~TextAlign.Horizontal){
                 case TextAlign.Left_Bottom:   org = this.originLeftBottom();   break;
                 case TextAlign.Middle_Bottom: org = this.originMiddleBottom(); break;
                 case TextAlign.Right_Bottom:  org = this.originRightBottom();  break;

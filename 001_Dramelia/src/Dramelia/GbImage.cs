@@ -120,9 +120,14 @@ namespace Dramelia
 		{
 			int i;
 
-			// The corners already include the joint matrix, and it is applied again here for this
-			// projection.
-			Dramelia.Ge3dPoint[] points = this.points;
+			// The corners are taken without the joint matrix (this.points already applies it), which
+			// is applied once here for this projection.
+			Dramelia.Ge3dMatrix pos = texture.position;
+			Dramelia.Ge3dPoint[] points = { pos.t, pos.t, pos.t, pos.t };
+			points[1].polar(ref pos.u, texture.width);
+			points[2].polar(ref pos.u, texture.width);
+			points[2].polar(ref pos.v, texture.height);
+			points[3].polar(ref pos.v, texture.height);
 			Dramelia.Ge3dMatrix jointMatrix = getJointMatrix(projection);
 			i = 0;
 			if (0 < points.Length)

@@ -376,6 +376,17 @@ namespace Dramelia
                 m_variable = newVariable;
                 newVariable.model = this;
 
+                // Tags, reports and the backdrop belong to the copy, not shared with the source.
+                if (m_tagSettings != null) m_tagSettings = new List<KeyValuePair<String, String>>(m_tagSettings);
+                if (m_reports != null)
+                {
+                    var reports = new Dictionary<String, GbReport>(m_reports.Count);
+                    foreach (KeyValuePair<String, GbReport> kv in m_reports)
+                        reports[kv.Key] = kv.Value == null ? null : (GbReport)kv.Value.Clone();
+                    m_reports = reports;
+                }
+                if (m_backdropImage != null) m_backdropImage = (Bitmap)m_backdropImage.Clone();
+
                 m_currentLayer = null;
                 m_currentGroup = null;
                 m_currentClass = null;

@@ -349,7 +349,7 @@ namespace Dramelia
 					r.SkipTail = m_skip_tail;
 					r.Step = m_step;
 					r.Replication = m_replication;
-					r.ControlPoints = pts;
+					r.ControlPoints = (Ge3dPoint[])pts.Clone(); // a copy: rounding type 3 lengthens pts below
 
 					if (m_mode == 0) {
 						// Count mode places (int)(count * replication) copies spaced evenly from
@@ -381,8 +381,7 @@ namespace Dramelia
 					} else {
 						// Rounding type 3 extends the last segment so the length becomes a whole
 						// number of steps, e.g. length 1100 with step 500 adds 400 and gives
-						// length 1500. This changes the pts array that is also stored in
-						// ControlPoints above.
+						// length 1500. Only pts changes; ControlPoints keeps the path as it is.
 						if (m_step_rounding_type == 3) {
 							double step = m_step * m_replication;
 							double mod = totalLength % step;

@@ -330,7 +330,7 @@ namespace Dramelia
             else
             {
                 double tx = vw / (m_scale * m_perspectiveDistance), ty = vh / (m_scale * m_perspectiveDistance);
-                double dist = Math.Max(hw / tx, hh / ty) + hz + m_near;
+                double dist = Math.Max(Math.Max(hw / tx, hh / ty), m_near) + hz;
                 Ge3dPoint centre = new Ge3dPoint(cx, cy, cz);
                 m_vcsInv.applyToPoint(ref centre);
                 Ge3dPoint back = m_vcsInv.w;

@@ -253,8 +253,8 @@ namespace Dramelia
 
         /// <summary>
         /// Reverses what getGripPoints does, in the opposite order, using transposes in place of
-        /// inverses. It changes the caller's points and expects at least two of them. Only skin 0
-        /// is undone, and it is used for both points.
+        /// inverses. It changes the caller's points and expects at least two of them. Skin i is
+        /// undone for point i.
         /// </summary>
         public override void setGripPoints(Ge3dPoint[] points, int[] indexes)
         {
@@ -275,16 +275,17 @@ namespace Dramelia
                 {
                     right = blockMatrix.transposedCopy();
                 }
-                Ge3dMatrix skinMatrix = getSkinMatrix(0);
-                if (skinMatrix != null)
+                // Point j carries skin j (as in getGripPoints), so skin j is undone for it.
+                for (int j = 0; j < points.Length; j++)
                 {
-                    if (blockMatrix != null)
+                    Ge3dMatrix skinMatrix = getSkinMatrix(j);
+                    if (skinMatrix != null)
                     {
-                        skinMatrix = (right * skinMatrix * blockMatrix);
-                    }
-                    skinMatrix.transpose();
-                    for (int j = 0; j < points.Length; j++)
-                    {
+                        if (blockMatrix != null)
+                        {
+                            skinMatrix = (right * skinMatrix * blockMatrix);
+                        }
+                        skinMatrix.transpose();
                         skinMatrix.applyToPoint(ref points[j]);
                     }
                 }

@@ -66,7 +66,9 @@ namespace Dramelia
         public void last()
         {
             GbText parentText = this.pText;
-            if (parentText != null)
+            // A text without rows has no last character: the same as first(), already done.
+            if (parentText != null && parentText.rows.Count == 0) first();
+            else if (parentText != null)
             {
                 // seek adds up the offsets of the rows and characters before the last one.
                 int rowindex = parentText.rows.Count - 1;

@@ -1292,14 +1292,14 @@ namespace Dramelia
 			// holds that edge's direction.
 			if (i < len)
 			{
-				ctrPoint2 = normal * ge3dPoint2;
+				ctrPoint2 = Ge3dPoint.CrossProduct(ref normal, ref ge3dPoint2);
 				// The edge direction is flipped so the second axis never has a negative z.
 				if (ctrPoint2.z < 0.0)
 				{
 					ge3dPoint = ctrPoint * -1.0;
 					ctrPoint = ge3dPoint;
 
-					ctrPoint2 = normal * ge3dPoint;
+					ctrPoint2 = Ge3dPoint.CrossProduct(ref normal, ref ge3dPoint);
 				}
 				return new Ge3dMatrix(ref ctrPoint, ref ctrPoint2, ref normal, ref Ge3dPoint.Zero);
 			}

@@ -81,6 +81,7 @@ namespace Dramelia
             // the plane where the 2D center formula applies, and transformBy(matrix) maps the
             // result back.
             Ge3dMatrix matrix=Ge3dMatrix.FromPoints(ref pt0, ref pt1, ref pt2);
+            if(matrix==null) return null;
             Ge3dMatrix matrix2=matrix.transposedCopy();
             matrix2.applyToPoint(ref pt0);
             matrix2.applyToPoint(ref pt1);
@@ -153,6 +154,7 @@ namespace Dramelia
             double negDet;
             double sq2;
             Ge3dMatrix matrix=Ge3dMatrix.FromPoints(ref p0, ref p1, ref p2);
+            if(matrix==null) return null;
             Ge3dMatrix matrix2=matrix.transposedCopy();
             matrix2.applyToPoint(ref p0);
             matrix2.applyToPoint(ref p1);
@@ -1295,6 +1297,7 @@ namespace Dramelia
         public static double RadiusFrom(Ge3dPoint pt1, Ge3dPoint pt2, Ge3dPoint pt3, ref Ge3dPoint center)
         {
             Ge3dMatrix matrix=Ge3dMatrix.FromPoints(ref pt1, ref pt2, ref pt3);
+            if(matrix==null) return 0;
             Ge3dMatrix matrix2=matrix.transposedCopy();
             // The points are value copies, so the caller's points stay as given.
             pt1.transformBy(matrix2);

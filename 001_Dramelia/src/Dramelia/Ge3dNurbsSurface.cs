@@ -665,7 +665,8 @@ namespace Dramelia
         public Ge3dSkinning asSkinning(double tol)
         {
             // The grid is indexed [u, v]. Each v column becomes an open polyline running along u.
-            Ellano3dPoint[,] pointArray = ((Ellano3dRationalBsplineSurface) this.asEllanoSurface()).grid(tol);
+            EllanoSurface es = this.asEllanoSurface();
+            Ellano3dPoint[,] pointArray = es is Ellano3dBsplineSurface ? ((Ellano3dBsplineSurface) es).grid(tol) : ((Ellano3dRationalBsplineSurface) es).grid(tol);
             int length = pointArray.GetLength(0);
             int num2 = pointArray.GetLength(1);
             List<Ge3dCurve> curves = new List<Ge3dCurve>(num2);
@@ -829,6 +830,7 @@ namespace Dramelia
             // keeps this Debug.Assert compiled into this file in every build.
             bool flag = (num2 * length) == points.Length;
             global::System.Diagnostics.Debug.Assert(flag);
+            this.m_sampleCurves = null;
             int index = 0;
             for (int i = 0; i < length; i++)
             {
@@ -850,6 +852,7 @@ namespace Dramelia
         {
             int length = this.m_controlPoints.GetLength(0);
             int num2 = this.m_controlPoints.GetLength(1);
+            this.m_sampleCurves = null;
             for (int i = 0; i < length; i++)
             {
                 for (int j = 0; j < num2; j++)
@@ -1099,6 +1102,7 @@ namespace Dramelia
             this.m_vClosed = surface3.m_vClosed;
             this.m_uDegree = surface3.m_uDegree;
             this.m_vDegree = surface3.m_vDegree;
+            this.m_sampleCurves = null;
             return true;
         }
 

@@ -223,12 +223,15 @@ namespace Dramelia
         {
             return m_basisSurface == null ? null : m_basisSurface.localToWorldMatrix();
         }
+        /// <summary>
+        /// As for the other surfaces (Ge3dSweep, Ge3dNurbsSurface): the tessellation's facets, each
+        /// one closed polygon.
+        /// </summary>
         public List<Ge3dCurve> explode()
         {
-            GbGraphicsWork w = new GbGraphicsWork(100);
-            expand(w, 0, Tolerance2.Tol);
-            List<Ge3dCurve> list = new List<Ge3dCurve>(w.count / 2);
-            for (int i = 0; i + 1 < w.count; i += 2) list.Add(new Ge3dLine(ref w.vertices[i], ref w.vertices[i + 1]));
+            List<Ge3dPoint[]> tris = _triangles(Tolerance2.Tol);
+            List<Ge3dCurve> list = new List<Ge3dCurve>(tris == null ? 0 : tris.Count);
+            if (tris != null) foreach (Ge3dPoint[] t in tris) list.Add(new Ge3dPolyline((Ge3dPoint[])t.Clone(), true));
             return list;
         }
         public void boundingBox(Ge3dBox box, GbProjection projection)

@@ -458,6 +458,7 @@ namespace Dramelia
             // Orientation spreads from face to face across shared edges.
             int n = polys.Count;
             int[] state = new int[n];   // 0 unvisited, 1 fixed
+            List<List<int>> groups = new List<List<int>>();
             for (int seed = 0; seed < n; seed++)
             {
                 if (state[seed] != 0) continue;
@@ -476,7 +477,12 @@ namespace Dramelia
                         group.Add(k);
                     }
                 }
-                // A group enclosing a negative volume is turned inside out.
+                groups.Add(group);
+            }
+            // A group encloses a positive volume, except a cavity (a group inside an odd number
+            // of other groups), which encloses a negative one.
+            foreach (List<int> group in groups)
+            {
                 double vol = 0;
                 foreach (int i in group)
                 {
@@ -484,7 +490,15 @@ namespace Dramelia
                     Ge3dPoint nv = _normal(pts);
                     vol += nv.dotProduct(ref pts[0]);
                 }
-                if (vol < 0) foreach (int i in group) ((Ge3dCurve)polys[i]).reversed(false);
+                int depth = 0;
+                foreach (List<int> other in groups)
+                {
+                    if (other == group) continue;
+                    List<Ge3dCurve> shell = new List<Ge3dCurve>(other.Count);
+                    foreach (int i in other) shell.Add(polys[i]);
+                    if (Ge3dInside.Test(polys[group[0]].points[0], shell) == 1) depth++;
+                }
+                if ((vol < 0) != (depth % 2 == 1)) foreach (int i in group) ((Ge3dCurve)polys[i]).reversed(false);
             }
             List<Ge3dCurve> result = new List<Ge3dCurve>(n + others.Count);
             foreach (Ge3dPolyline p in polys) result.Add(p);

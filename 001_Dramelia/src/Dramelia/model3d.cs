@@ -724,7 +724,8 @@ namespace Dramelia
             // into the grid; a smaller value gives more rows and columns and therefore more
             // polylines in the result.
             double eps = Dramelia.GbSystemVariable.GetDouble(8221);
-            Ellano.Ellano3dPoint[,] grid = ((Ellano.Ellano3dRationalBsplineSurface)((Ge3dNurbsSurface)m_geometry).asEllanoSurface()).grid(eps);
+            Ellano.EllanoSurface es = ((Ge3dNurbsSurface)m_geometry).asEllanoSurface();
+            Ellano.Ellano3dPoint[,] grid = es is Ellano.Ellano3dBsplineSurface ? ((Ellano.Ellano3dBsplineSurface)es).grid(eps) : ((Ellano.Ellano3dRationalBsplineSurface)es).grid(eps);
             int i, j, vertsCount, uvertCount;
             Ge3dPoint[] temp;
             GbTexture texture;

@@ -558,9 +558,14 @@ namespace Dramelia.Ellano
                     if (Vec.Dist(xyzAt(t1), other.xyzAt(t2)) > tol * 10)
                         continue;
                     bool dup = false;
+                    double ptol = 1e-6 * Math.Max(1.0, Math.Abs(sb.increase));
                     foreach (double[] h in hits)
-                        if (Vec.Dist(xyzAt(h[0]), xyzAt(t1)) <= tol * 10 && Math.Abs(h[1] - t2) <= 1e-6 * Math.Max(1.0, Math.Abs(sb.increase)))
+                    {
+                        // the start and end of a periodic curve (a circle's seam) are one point
+                        double dt = Math.Abs(h[1] - t2);
+                        if (Vec.Dist(xyzAt(h[0]), xyzAt(t1)) <= tol * 10 && (dt <= ptol || other.isPeriodic() && Math.Abs(dt - Math.Abs(sb.increase)) <= ptol))
                             dup = true;
+                    }
                     if (!dup)
                         hits.Add(new double[] { t1, t2 });
                 }

@@ -54,12 +54,12 @@ namespace Dramelia.SG
             // ランダムなファイル名作れるのでそれを使う
             string dirname = System.IO.Path.GetRandomFileName();
             // TEMP + dir名
-            string path = tmp + @"\" + dirname;
+            string path = Path.Combine(tmp, dirname);
 
             string randFile = System.IO.Path.GetRandomFileName();
             // The FBX is first written into a new random folder under the temp path, so any
             // textures the exporter writes next to it can be collected from that folder.
-            string outfilename = string.Concat(path, "\\", randFile, ".fbx");
+            string outfilename = Path.Combine(path, randFile + ".fbx");
             // フォルダー作成
             System.IO.Directory.CreateDirectory(path);
 
@@ -85,7 +85,7 @@ namespace Dramelia.SG
 
                 if (ext == ".BMP" || ext == ".PNG" || ext == ".JPG")
                 {
-                    string copyPath = string.Concat(saveFold, @"\", Path.GetFileName(curfile));
+                    string copyPath = Path.Combine(saveFold, Path.GetFileName(curfile));
                     System.IO.File.Copy(curfile, copyPath, true);
                 }
 

@@ -8,8 +8,7 @@ namespace Dramelia.SketchUp
 		public static bool Load(string fileName, GbComposite objects)
 		{
 			ReadSkp readSkp = new ReadSkp();
-			readSkp.read(fileName, objects);
-			return true;
+			return readSkp.read(fileName, objects);
 		}
 	}
 }

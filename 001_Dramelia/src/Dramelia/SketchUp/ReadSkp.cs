@@ -60,7 +60,7 @@ namespace Dramelia.SketchUp
 						}
 						entity.material = material;
 					}
-					into.insert(entity);
+					into.add(entity);
 				}
 			}
 			finally
