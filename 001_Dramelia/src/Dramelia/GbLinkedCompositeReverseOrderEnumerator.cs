@@ -14,8 +14,6 @@ public class GbLinkedCompositeReverseOrderEnumerator : IEnumerator<GbObject>, ID
 
 	private LinkedListNode<GbObject> m_node;
 
-	private LinkedListNode<GbObject> m_prev;
-
 	public virtual GbObject Current => m_node.Value;
 
 	public GbLinkedCompositeReverseOrderEnumerator(GbLinkedComposite o)
@@ -35,10 +33,8 @@ public class GbLinkedCompositeReverseOrderEnumerator : IEnumerator<GbObject>, ID
 		}
 		else
 		{
-			m_node = m_prev;
+			m_node = linkedListNode.Previous;
 		}
-		// Taken now, so the walk goes on when the current child leaves the list (is disposed).
-		m_prev = m_node == null ? null : m_node.Previous;
 		int result;
 		if (m_node == null)
 		{
