@@ -121,11 +121,12 @@ namespace Dramelia.Tests
             d.reset();
             List<GbText> parts = d.text();
             Assert.Equal("[L=][100][mm]", Shown(d));
-            // Laid left to right from the text point: 2.5, 3.75 and 2.5 wide.
-            Assert.Equal(50, parts[0].extentPoly()[0].x, 6);
-            Assert.Equal(52.5, parts[1].extentPoly()[0].x, 6);
-            Assert.Equal(56.25, parts[2].extentPoly()[0].x, 6);
-            Assert.Equal(58.75, parts[2].extentPoly()[2].x, 6);
+            // Laid left to right (2.5, 3.75 and 2.5 wide) from the start that centres the value
+            // (3.75 wide) on the line middle: 50 - 1.875.
+            Assert.Equal(48.125, parts[0].extentPoly()[0].x, 6);
+            Assert.Equal(50.625, parts[1].extentPoly()[0].x, 6);
+            Assert.Equal(54.375, parts[2].extentPoly()[0].x, 6);
+            Assert.Equal(56.875, parts[2].extentPoly()[2].x, 6);
 
             d.stringText = "ABC";
             d.reset();
@@ -201,19 +202,19 @@ namespace Dramelia.Tests
         [Fact]
         public void LinearFitAndTextMoveRules()
         {
-            // 2 long: text "2" and arrows don't both fit. TextAndArrow keeps the arrows in and
-            // puts the text past the second line on an extended dimension line.
-            GbDimLinear d = GbDimLinear.New(V(0, 0), V(2, 0), V(1, 5), X, Y);
+            // 1 long: text "1" (1.25 wide) and arrows don't both fit. TextAndArrow keeps the arrows
+            // in and puts the text past the second line on an extended dimension line.
+            GbDimLinear d = GbDimLinear.New(V(0, 0), V(1, 0), V(0.5, 5), X, Y);
             d.reset();
-            Assert.StartsWith("|(2,5)(3.43,5)|(0.18,5)(1.82,5)|", Lines(d));
-            Assert.Equal(2.18, d.text()[0].extentPoly()[0].x, 6);
+            Assert.StartsWith("|(1,5)(2.43,5)|(0.18,5)(0.82,5)|", Lines(d));
+            Assert.Equal(1.18, d.text()[0].extentPoly()[0].x, 6);
             // OutsideFit puts the arrows outside with short stubs and centres the text inside.
             GbDimProperty p = d.dimProperty;
             p.fitMeans = DimFit.OutsideFit;
             d.dimProperty = p;
             d.reset();
-            Assert.StartsWith("|(0,5)(2,5)|(-0.18,5)(-0.36,5)|(2.18,5)(2.36,5)|", Lines(d));
-            Assert.Equal(0.375, d.text()[0].extentPoly()[0].x, 6);
+            Assert.StartsWith("|(0,5)(1,5)|(-0.18,5)(-0.36,5)|(1.18,5)(1.36,5)|", Lines(d));
+            Assert.Equal(-0.125, d.text()[0].extentPoly()[0].x, 6);
             Assert.Equal(-0.18, ((Ge3dPolyline)d.arrowS.arrow).points[1].x, 2);
 
             // Moving the text: with LineWithText the dimension line follows it (and runs out under
@@ -236,7 +237,58 @@ namespace Dramelia.Tests
             Assert.StartsWith("|(50,20)(130,40)(133.75,40)|(0.18,20)(99.82,20)|", Lines(l));
             l.resetTextMove();
             Assert.StartsWith("|(0.18,20)(99.82,20)|", Lines(l));
-            Assert.Equal(50, l.text()[0].extentPoly()[0].x, 6);
+            Assert.Equal(48.125, l.text()[0].extentPoly()[0].x, 6);
+        }
+
+        static GbDimension Placed(GbDimension d, DimAlignV alignV, byte inclination)
+        {
+            GbDimProperty p = d.dimProperty;
+            p.alignV = alignV; p.textInclination = inclination;
+            d.dimProperty = p;
+            d.reset();
+            return d;
+        }
+
+        static void Box(GbDimension d, double x0, double y0, double x1, double y1)
+        {
+            Ge3dPoint[] e = d.text()[0].extentPoly();
+            Near(e[0], x0, y0);
+            Near(e[2], x1, y1);
+        }
+
+        [Fact]
+        public void TextSidesFollowTheAlignment()
+        {
+            // Align Bottom names the point's edge on the text, so the text sits above its point.
+            // Default (Above): "ABCD" (5 wide) centred on the middle of an 8 long line, above it;
+            // it fits between the arrows, so the line stays whole.
+            GbDimLinear w = GbDimLinear.New(V(0, 0), V(8, 0), V(4, 5), X, Y);
+            w.stringText = "ABCD";
+            w.reset();
+            Box(w, 1.5, 5, 6.5, 7.5);
+            Assert.StartsWith("|(0.18,5)(7.82,5)|", Lines(w));
+            // Outside: above a line above the points, below a line below them.
+            Box(Placed(GbDimLinear.New(V(0, 0), V(100, 0), V(50, 20), X, Y), DimAlignV.Outside, 0), 48.125, 20, 51.875, 22.5);
+            Box(Placed(GbDimLinear.New(V(0, 0), V(100, 0), V(50, -20), X, Y), DimAlignV.Outside, 0), 48.125, -22.5, 51.875, -20);
+            // Horizontal text outside: up-left of a 45-degree line's middle (-10,60), and left
+            // of a vertical line at x=-20, never across the line.
+            Box(Placed(GbDimAligned.New(V(0, 0), V(50, 50), V(-10, 60), X, Y), DimAlignV.Outside, 1), -12.5, 60, -10, 62.5);
+            Box(Placed(GbDimLinear.New(V(0, 0), V(0, 100), V(-20, 50), X, Y), DimAlignV.Outside, 1), -23.75, 48.75, -20, 51.25);
+            // Radius and ordinate (Above): the text sits on its tail line (y=0, y=20).
+            Box(Placed(GbDimRadius.New(V(0, 0), V(10, 0), V(15, 0), X, Y), DimAlignV.Above, 0), 15, 0, 17.5, 2.5);
+            Box(Placed(GbDimOrdinate.New(V(12.5, 7), V(30, 20), X, Y), DimAlignV.Above, 0), 30.805, 20, 33.305, 22.5);
+            // Angular (Above): the box stands on the arc (radius 7.071) at (5,5), outside it; its
+            // centre is 1.25 further out on the bisector.
+            Ge3dPoint[] a = Placed(GbDimAngular.New(V(0, 0), V(10, 0), V(0, 0), V(0, 10), V(5, 5), X, Y), DimAlignV.Above, 0).text()[0].extentPoly();
+            Near((a[0] + a[2]) * 0.5, 5.8839, 5.8839);
+            Near((a[0] + a[3]) * 0.5, 5, 5);
+            // Moved text with a leader: the text sits on the landing (130,40)-(133.75,40).
+            GbDimLinear m = GbDimLinear.New(V(0, 0), V(100, 0), V(50, 20), X, Y);
+            GbDimProperty mp = m.dimProperty; mp.movementMeans = DimMove.MoveTextAddLeader; m.dimProperty = mp;
+            m.reset();
+            m.textLocation(V(130, 40));
+            m.reset();
+            Box(m, 130, 40, 133.75, 42.5);
         }
 
         [Fact]
@@ -289,19 +341,19 @@ namespace Dramelia.Tests
                 d.reset();
                 Assert.Equal(expected[i], Shown(d));
             }
-            // Basic turns a positive gap negative: the text moves off by twice the gap and gets a
-            // frame grown by the gap (text box 51..54.75 x 21..23.5).
+            // Basic turns a positive gap negative: the text moves up by twice the gap and gets a
+            // frame grown by the gap (text box 48.125..51.875 x 21..23.5, centred on x=50).
             GbDimLinear b = GbDimLinear.New(V(0, 0), V(100, 0), V(50, 20), X, Y);
             GbDimProperty bp = b.dimProperty;
             bp.gap = 0.5; bp.toleranceDisplay = DimTol_Flag.Basic;
             b.dimProperty = bp;
             b.reset();
             Assert.Equal(-0.5, b.gap, 9);
-            Near(b.text()[0].extentPoly()[0], 51, 21);
+            Near(b.text()[0].extentPoly()[0], 48.125, 21);
             List<GbObject> parts = b.explode();
             Ge3dPoint[] frame = ((Ge3dPolyline)((Gb3dPolyline)parts[parts.Count - 1]).curve).points;
-            Near(frame[0], 50.5, 20.5);
-            Near(frame[2], 55.25, 24);
+            Near(frame[0], 47.625, 20.5);
+            Near(frame[2], 52.375, 24);
 
             // Limits of an angle are in degrees: 30.25 + 0.5 and 30.25 - 0.25.
             GbDimAngular a = Angular(30.25, V(5, 1), UNIT_Angle.Angle_Mark_10, 0, false);

@@ -289,6 +289,11 @@ namespace Dramelia{
             }
             return org;
         }
+        // The align bits name the point's edge on the text, as GbText and the dimension classes
+        // read them (Bottom: the point is on the text's bottom edge, the text sits above it). The
+        // corner cases below name the side the text lies on, so Top and Bottom are swapped first.
+        // The Horizontal flag (inclined text) is not part of the corner.
+        private TextAlign corner { get { TextAlign a = m_align & ~TextAlign.Horizontal; return (a & TextAlign.Middle) != 0 ? a : a ^ TextAlign.Bottom; } }
         /// <summary>
         /// Moves a point by the gap according to the alignment.
         /// </summary>
@@ -301,8 +306,7 @@ namespace Dramelia{
             Ge3dPoint  pt = extPt;
             Ge3dPoint  dd = Ge3dPoint.Zero;
             Ge3dPoint  du = Ge3dPoint.Zero;
-            // The Horizontal flag (inclined text) is not part of the corner.
-            switch(m_align & ~TextAlign.Horizontal){
+            switch(this.corner){
                 case TextAlign.Left_Bottom:   dd = m_position.u; du = m_position.v; du.negate(); break;
                 case TextAlign.Middle_Bottom:                    du = m_position.v; du.negate(); break;
                 case TextAlign.Right_Bottom:  dd = m_position.u; dd.negate(); du = m_position.v; du.negate(); break;
@@ -331,7 +335,7 @@ namespace Dramelia{
             {
                 return org;
             }
-            switch(this.m_align & ~TextAlign.Horizontal){
+            switch(this.corner){
                 case TextAlign.Left_Bottom:   org = this.originLeftBottom();   break;
                 case TextAlign.Middle_Bottom: org = this.originMiddleBottom(); break;
                 case TextAlign.Right_Bottom:  org = this.originRightBottom();  break;

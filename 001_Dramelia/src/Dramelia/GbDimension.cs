@@ -2213,11 +2213,11 @@ public abstract partial class GbDimension : GbEntity
 		}
 		else if (m_alignV == DimAlignV.JIS)
 		{
-			m_text.align = TextAlign.Middle_Top;
+			m_text.align = TextAlign.Middle_Bottom;
 		}
 		else
 		{
-			m_text.align = TextAlign.Left_Top;
+			m_text.align = TextAlign.Middle_Bottom;
 		}
 	}
 
@@ -2235,7 +2235,7 @@ public abstract partial class GbDimension : GbEntity
 		// multiples of π/2 are handled first, and the quadrant ranges after them.
 		if (angleX < 1E-06)
 		{
-			result = ((!(angleY < Math.PI)) ? TextAlign.Center : TextAlign.Left_Top);
+			result = ((!(angleY < Math.PI)) ? TextAlign.Center : TextAlign.Middle_Bottom);
 		}
 		else
 		{
@@ -2243,7 +2243,7 @@ public abstract partial class GbDimension : GbEntity
 			double num2 = ((!(num < 0.0)) ? num : (0.0 - num));
 			if (num2 < 1E-06)
 			{
-				result = ((!(angleY > Math.PI)) ? TextAlign.Left_Top : TextAlign.Center);
+				result = ((!(angleY > Math.PI)) ? TextAlign.Middle_Bottom : TextAlign.Center);
 			}
 			else
 			{
@@ -2278,7 +2278,7 @@ public abstract partial class GbDimension : GbEntity
 						return result;
 					}
 				}
-				result = ((!(angleY < 1E-06)) ? ((m_textInclination != 0) ? TextAlign.Middle_Bottom : TextAlign.Left_Top) : ((m_textInclination != 0) ? TextAlign.Middle : TextAlign.Center));
+				result = ((!(angleY < 1E-06)) ? ((m_textInclination != 0) ? TextAlign.Right_Middle : TextAlign.Middle_Bottom) : ((m_textInclination != 0) ? TextAlign.Middle : TextAlign.Center));
 			}
 		}
 		return result;

@@ -1392,6 +1392,10 @@ namespace Dramelia
 				// If none of this face's edges survive there is nothing to keep orientation by, so
 				// the face is left unchanged.
 				if(eqv==null) return false;				
+				// Edges left inside the merged outline (run by both faces) drop their link to it.
+				foreach(int eq in this.eNos){
+					if(!el.Contains(eq)) pMeshs.edges[eq].removeFaceList(this);
+				}
 				this.vtxNos=vl;
 				this.eNos=el;
 				this._pline=null;

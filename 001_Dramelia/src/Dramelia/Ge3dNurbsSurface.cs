@@ -657,7 +657,7 @@ namespace Dramelia
             EllanoSurface surface = this.asEllanoSurface();
             if (this.m_uClosed && this.m_vClosed)
             {
-                surface = ((Ellano3dRationalBsplineSurface) surface).uOpened().vOpened();
+                surface = surface is Ellano3dBsplineSurface ? (EllanoSurface) ((Ellano3dBsplineSurface) surface).uOpened().vOpened() : ((Ellano3dRationalBsplineSurface) surface).uOpened().vOpened();
             }
             return Ge3dTrimmedSurface.FromEllano(surface.asEllano3dPolylineBoundedSurface(tol));
         }

@@ -485,11 +485,12 @@ namespace Dramelia
             {
                 double vol = 0;
                 foreach (int i in group)
-                {
-                    Ge3dPoint[] pts = polys[i].points;
-                    Ge3dPoint nv = _normal(pts);
-                    vol += nv.dotProduct(ref pts[0]);
-                }
+                    foreach (Ge3dPolyline ring in _rings(polys[i]))
+                    {
+                        Ge3dPoint[] pts = ring.points;
+                        Ge3dPoint nv = _normal(pts);
+                        vol += nv.dotProduct(ref pts[0]);
+                    }
                 int depth = 0;
                 foreach (List<int> other in groups)
                 {
@@ -521,10 +522,27 @@ namespace Dramelia
         }
 
         // 1 when the faces run a common stretch of edge in the same direction, -1 when in
-        // opposite directions, 0 when they share no edge.
+        // opposite directions, 0 when they share no edge. Hole rings count as edges too.
         private static int _edgeRelation(Ge3dPolyline a, Ge3dPolyline b)
         {
-            Ge3dPoint[] pa = a.points, pb = b.points;
+            foreach (Ge3dPolyline ra in _rings(a))
+                foreach (Ge3dPolyline rb in _rings(b))
+                {
+                    int r = _edgeRelation(ra.points, rb.points);
+                    if (r != 0) return r;
+                }
+            return 0;
+        }
+
+        private static List<Ge3dPolyline> _rings(Ge3dPolyline p)
+        {
+            List<Ge3dPolyline> r = new List<Ge3dPolyline> { p };
+            if (p.hasHole()) r.AddRange(p.holes);
+            return r;
+        }
+
+        private static int _edgeRelation(Ge3dPoint[] pa, Ge3dPoint[] pb)
+        {
             double tol = Tolerance2.Tol;
             for (int i = 0; i < pa.Length; i++)
             {

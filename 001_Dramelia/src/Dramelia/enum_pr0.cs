@@ -803,7 +803,8 @@ namespace Dramelia
 		Bottom = 8,
 		VertMask = 28,
 		Horizontal = 32,
-		// Corner names of the dimension text unit: horizontal part, then vertical part.
+		// Corner names: horizontal part, then vertical part, naming the point's edge on the text
+		// (Middle_Bottom: the text stands centred above its point; GbDimTextUnit.corner).
 		Left_Top = 0, Middle_Top = 1, Right_Top = 2,
 		Left_Middle = 4, Middle_Middle = 5, Right_Middle = 6,
 		Left_Bottom = 8, Middle_Bottom = 9, Right_Bottom = 10
