@@ -116,11 +116,11 @@ namespace Dramelia.Tests
             model.addEntity(new GbImage(used));
             GbIlluminant lamp = new GbIlluminant("lamp");
             model.addEntity(lamp);
-            TestPointLight fixture = new TestPointLight();
+            GbPointLight fixture = new GbPointLight();
             fixture.illuminant = lamp;
             model.addLight(fixture);
-            model.addLight(new TestPointLight());
-            TestPointLight head = new TestPointLight { name = "headLight" };
+            model.addLight(new GbPointLight());
+            GbPointLight head = new GbPointLight { name = "headLight" };
             model.addLight(head);
 
             model.DisposeUnusedObject();

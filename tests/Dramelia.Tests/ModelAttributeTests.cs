@@ -8,13 +8,6 @@ using Xunit;
 
 namespace Dramelia.Tests
 {
-    // GbLight is abstract and the library has no concrete kind; a point light as the program makes one.
-    public class TestPointLight : GbLight
-    {
-        public override ObjectType objectType { get { return ObjectType.PointLight; } }
-        public override bool isPointLight() { return true; }
-    }
-
     public class ModelAttributeTests
     {
         internal static GbGraphicsContext Context(Color background)
@@ -242,7 +235,7 @@ namespace Dramelia.Tests
             GbModel model = ModelTests.NewModel(out GbLinkedLayer layer);
             GbIlluminant lamp = new GbIlluminant("lamp");
             model.addEntity(lamp);
-            TestPointLight light = new TestPointLight { color = Color.Orange, intensity = 4 };
+            GbPointLight light = new GbPointLight { color = Color.Orange, intensity = 4, position = new Ge3dPoint(1, 2, 3) };
             light.illuminant = lamp;
             model.addLight(light);
             Assert.Same(light, lamp.light);
@@ -265,6 +258,8 @@ namespace Dramelia.Tests
             GbLight l2 = (GbLight)loaded.lightList[0];
             Assert.Equal(Color.Orange.ToArgb(), l2.color.ToArgb());
             Assert.Equal(4, l2.intensity);
+            Assert.True(l2.isPointLight());
+            Assert.Equal(3, l2.position.z);
             GbComposite walls = loaded.findLayer("walls");
             Assert.Same(walls[0], l2.illuminant);
             GbImage i2 = (GbImage)walls[1];
@@ -320,11 +315,11 @@ namespace Dramelia.Tests
         [Fact]
         public void LightRules()
         {
-            TestPointLight head = new TestPointLight { name = "headLight" };
+            GbPointLight head = new GbPointLight { name = "headLight" };
             head.isEnableShadow = true;
             Assert.False(head.isEnableShadow); // head lights never cast shadows
-            TestPointLight a = new TestPointLight { color = Color.Red, intensity = 2 };
-            TestPointLight b = new TestPointLight { color = Color.FromArgb(255, 0, 0), intensity = 2 };
+            GbPointLight a = new GbPointLight { color = Color.Red, intensity = 2 };
+            GbPointLight b = new GbPointLight { color = Color.FromArgb(255, 0, 0), intensity = 2 };
             Assert.True(a.Equals(b));
             b.enabled = false;
             Assert.False(a.Equals(b));

@@ -172,6 +172,12 @@ namespace Dramelia
                         // vs[uSize + 1] is the vertex one row on and one column over from vs[0],
                         // so delta points the way the sweep advances from the first row.
                         var delta = (vs[buffer.uSize + 1] - p).unitVector();
+                        // A corner on a revolve axis does not move; the first corner that does
+                        // gives the way instead.
+                        for (int k = 0; System.Math.Abs(delta.dotProduct(ref m.w)) < Tolerance2.CTol && k < buffer.uSize; k++)
+                        {
+                            delta = (vs[buffer.uSize + k] - vs[k]).unitVector();
+                        }
                         var dot = delta.dotProduct(ref m.w);
                         // Exactly one cap is reversed, chosen by the side of the first cap's plane
                         // (its local w axis) the sweep moves to, so the two caps always face
