@@ -332,7 +332,7 @@ internal partial class Module1
                     p2 = ll[k];
                     p2.merge(p1, prec);
 
-                    if (pos[i, 2] == 1)
+                    if (pos[i, 3] == 1)
                     {
                         //Set byStart to start
                         pos[k, 0] = pos[i, 0]; pos[k, 2] = pos[i, 2];

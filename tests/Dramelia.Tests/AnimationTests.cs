@@ -666,5 +666,22 @@ namespace Dramelia.Tests
             view.draw();
             Assert.Equal("Line 450,300 450,200 | Line 400,300 500,300", string.Join(" | ", rec.Primitives.ConvertAll(p => p.ToString())));
         }
+
+        // A symbol without marked lines turns proportional, so the next resize scales it.
+        [Fact]
+        public void UnstretchableSymbolTurnsProportional()
+        {
+            GbModel model = ModelTests.NewModel(out GbLinkedLayer layer);
+            GbParts parts = new GbParts();
+            parts.size = V(10, 10);
+            parts.add(new Gb3dPolyline(new Ge3dPolyline(new[] { V(0, 0), V(10, 0), V(10, 10), V(0, 10) }, true)));
+            GbSymbol symbol = new GbSymbol(parts);
+            model.addEntity(symbol);
+            GbParametric pm = new GbParametric(symbol);
+            pm.doParametric(V(20, 20), true);
+            Assert.True(symbol.isPropotional);
+            pm.doParametric(V(20, 20), true);
+            Near(V(20, 20), Points(pm.parts[0])[2]);
+        }
     }
 }

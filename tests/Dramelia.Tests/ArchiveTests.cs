@@ -269,5 +269,29 @@ namespace Dramelia.Tests
                 Assert.Throws<EndOfStreamException>(() => new ObjectReader(new MemoryStream(half), 100).read());
             }
         }
+
+        // A document class that hands its system variables an initializer and a version check.
+        class VersionedModel : GbModel
+        {
+            internal List<string> calls = new List<string>();
+            public override void initialize()
+            {
+                base.initialize();
+                m_variable.initializeFunc = v => { calls.Add("init"); v.put(7, 1); };
+                m_variable.versionCheckFunc = (v, read, current) => { calls.Add("check " + read + " " + current + " " + v.getInt32(7)); v.put(8, v.getInt32(7) * 10); };
+            }
+        }
+
+        [Fact]
+        public void LoadedSystemVariablesAreInitializedThenVersionChecked()
+        {
+            VersionedModel model = new VersionedModel();
+            model.setValue(7, 5);
+            VersionedModel loaded = (VersionedModel)ModelTests.SaveAndLoad(model);
+            // initializer first, then the stored list (7 = 5), then the check with file and current version
+            Assert.Equal(new[] { "init", "check 12 12 5" }, loaded.calls);
+            Assert.Equal(5, loaded.getVInt32(7));
+            Assert.Equal(50, loaded.getVInt32(8));
+        }
     }
 }

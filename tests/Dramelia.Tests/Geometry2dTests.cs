@@ -110,5 +110,18 @@ namespace Dramelia.Tests
             sq2.offsetEdge(-2, 0);
             Assert.Equal(120, Math.Abs(sq2.Area()), 6);
         }
+
+        // The quadrant points of a rotated ellipse lie on it.
+        [Fact]
+        public void RotatedEllipseQuadrantsOnCurve()
+        {
+            Ge2dPoint c = new Ge2dPoint(10, 5), up = new Ge2dPoint(0, 1);
+            Ge2dEllipse el = new Ge2dEllipse(Ge2dMatrix.FromVector(ref c, ref up), 4, 2, 0, 2 * Math.PI, false);
+            Ge2dPoint[] q = el.getQuadrant();
+            Assert.Equal(10, q[0].x, 9);
+            Assert.Equal(9, q[0].y, 9);
+            Assert.Equal(8, q[1].x, 9);
+            Assert.Equal(5, q[1].y, 9);
+        }
     }
 }

@@ -255,5 +255,22 @@ namespace Dramelia.Tests
             Ellano3dPoint q = ns.coordinatesAt(ns.uParameterSection.at(0.3), ns.vParameterSection.at(0.6));
             Assert.Equal(2, Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z), 4);
         }
+
+        // Two touching polylines are joined even when the last one in the list stands apart.
+        [Fact]
+        public void JoinConnectedPolylinesKeepsEarlierChains()
+        {
+            Func<double, double, double, double, EllanoCurve> seg = (x0, y0, x1, y1) =>
+                new Ge2dPolyline(new[] { new Ge2dPoint(x0, y0), new Ge2dPoint(x1, y1) }, false).asEllanoCurve();
+            List<EllanoCurve> joined = Module1.JoinConnectedPolylines(new List<EllanoCurve> { seg(0, 0, 1, 0), seg(1, 0, 2, 0), seg(5, 5, 6, 5) });
+            Assert.Equal(2, joined.Count);
+            List<string> ends = joined.ConvertAll(c =>
+            {
+                Ge2dPolyline p = Ge2dPolyline.FromEllano(c);
+                return Math.Min(p.startPoint.x, p.endPoint.x) + "-" + Math.Max(p.startPoint.x, p.endPoint.x);
+            });
+            ends.Sort();
+            Assert.Equal("0-2 5-6", string.Join(" ", ends));
+        }
     }
 }

@@ -585,5 +585,53 @@ namespace Dramelia.Tests
                 AssertPoint(5, 6, 7, t.position.t);
             }
         }
+
+        // An arrayed layer draws a child of a gray class in gray (no fill), as a linked one does; a
+        // billboard copy leaves out the children hidden in the view.
+        [Fact]
+        public void GrayAndHiddenChildrenOfSymbolsAndArrays()
+        {
+            GbView view = SquareView(out GbModel model, out RecordingGraphicsContext rec);
+            Fit(view, 10);
+            GbArrayedLayer arr = new GbArrayedLayer("a");
+            Gb2dPolyline plain = ModelTests.Square(20, 20, 10), gray = ModelTests.Square(40, 40, 10);
+            plain.brush = new GbBrush(Color.Red);
+            gray.brush = new GbBrush(Color.Red);
+            gray._class = new GbClass("grayed");
+            gray._class.state |= (int)VisibleFlag.Gray;
+            arr.add(plain);
+            arr.add(gray);
+            rec.Primitives.Clear();
+            arr.displayOn(rec, new GbGraphicsWork(10));
+            Assert.Single(rec.Primitives.FindAll(p => p.Brush != null));
+
+            GbParts parts = new GbParts();
+            parts.size = new Ge3dPoint(10, 10, 0);
+            parts.add(ModelTests.Square(0, 0, 10));
+            Gb2dPolyline hidden = ModelTests.Square(2, 2, 2);
+            hidden.isVisible3D = false;
+            parts.add(hidden);
+            GbSymbol symbol = new GbSymbol(parts);
+            model.addEntity(symbol);
+            view.projection.projectionType = ProjectionType.Parallel3D;
+            view.projection.m_eyePoint = new Ge3dPoint(0, -100, 0);
+            GlRenderingContext rc = new GlRenderingContext(view);
+            Ge3dPoint pt = Ge3dPoint.Zero, ang = Ge3dPoint.Zero;
+            GbSymbol copy = symbol.billboarded(rc, ref pt, ref ang, false, false);
+            Assert.Equal(2, symbol.parts().childCount);
+            Assert.Equal(1, copy.parts().childCount);
+        }
+
+        // A wait cursor begun when no cursor was set gives way to the arrow.
+        [Fact]
+        public void WaitCursorEndsOnArrow()
+        {
+            typeof(GbCursor).GetField("currentColerCode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
+            GbCursor.EndWaitCursor();
+            GbCursor.BeginWaitCursor();
+            Assert.Equal((int)CursorID.Wait, GbCursor.GetCursorID());
+            GbCursor.EndWaitCursor();
+            Assert.Equal((int)CursorID.Arrow, GbCursor.GetCursorID());
+        }
     }
 }

@@ -631,7 +631,7 @@ namespace Dramelia
                         // When not picking, a locked child is still drawn but in gray mode. The
                         // flag is set for every drawn child, so one locked child does not leave
                         // later ones gray.
-                        gc.grayMode = (flag == DrawStatus.Lock);
+                        gc.grayMode = (flag > DrawStatus.Visible); // Gray and Lock, as in GbLinkedComposite
                         m_list[i].displayOn(gc, buffer);
                     }
                     gc.doEvents();
@@ -699,7 +699,7 @@ namespace Dramelia
                 {
                     if (DrawStatus.Invisible != flag)
                     {
-                        gc.grayMode = (flag == DrawStatus.Lock);
+                        gc.grayMode = (flag > DrawStatus.Visible); // Gray and Lock, as in GbLinkedComposite
                         o.displayText(gc, buffer);
                     }
                 }
@@ -745,7 +745,7 @@ namespace Dramelia
                     }
                     mem = m_list[i];
                     flag = mem.testShowing(rc.projection);
-                    rc.grayMode = (flag == DrawStatus.Lock);
+                    rc.grayMode = (flag > DrawStatus.Visible); // Gray and Lock, as in GbLinkedComposite
                     if (flag != DrawStatus.Invisible)
                     {
                         mem.renderOn(rc, buffer);
@@ -793,7 +793,7 @@ namespace Dramelia
                 DrawStatus flag = m_list[i].testShowing(rc.projection);
                 if (DrawStatus.Invisible != flag)
                 {
-                    rc.grayMode = (flag == DrawStatus.Lock);
+                    rc.grayMode = (flag > DrawStatus.Visible); // Gray and Lock, as in GbLinkedComposite
                     m_list[i].renderText(rc, buffer);
                 }
                 if (i >= count - 1)
@@ -825,7 +825,7 @@ namespace Dramelia
                 flag = o.testShowing(rc.projection);
                 if (DrawStatus.Invisible != flag)
                 {
-                    rc.grayMode = (flag == DrawStatus.Lock);
+                    rc.grayMode = (flag > DrawStatus.Visible); // Gray and Lock, as in GbLinkedComposite
                     o.renderEdge(rc, buffer, pen, enableBreak);
                 }
                 if (i >= count - 1)
@@ -855,7 +855,7 @@ namespace Dramelia
                 flag = o.testShowing(rc.projection);
                 if (DrawStatus.Invisible != flag)
                 {
-                    rc.grayMode = (flag == DrawStatus.Lock);
+                    rc.grayMode = (flag > DrawStatus.Visible); // Gray and Lock, as in GbLinkedComposite
                     o.renderEdge(rc, buffer, enableBreak);
                 }
                 if (i >= count - 1)

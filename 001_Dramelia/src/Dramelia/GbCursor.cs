@@ -353,7 +353,8 @@ namespace Dramelia
         {
             if (GbCursor.oldCursorCode == -1)
             {
-                GbCursor.oldCursorCode = GbCursor.currentColerCode;
+                // With no cursor set yet, End goes back to the arrow rather than leaving Wait.
+                GbCursor.oldCursorCode = GbCursor.currentColerCode == -1 ? (int)CursorID.Arrow : GbCursor.currentColerCode;
                 GbCursor.SetCursor(CursorID.Wait);
             }
         }

@@ -1651,6 +1651,7 @@ namespace Dramelia
                 initializeDelegate init = initializer;
                 if (init != null) init(m_variable);
                 m_variable.fromLispList(LispCons.Load(reader), null);// change local system valiables in document;
+                if (versionCheck != null) versionCheck(m_variable, m_readingVersion, ArchiveRecordVersion);
             }
 
             // Each later section is present only from the file version tested, so the tests must

@@ -104,12 +104,12 @@ namespace Dramelia
 
 				int[] count = null;
 				// With no plain marked lines the symbol cannot stretch. Repeats are regenerated
-				// and the copy is switched to proportional.
+				// and the symbol is switched to proportional.
 				if ( false == CountParametricLine( symbol , ref count , true ) )
 				{	// 繰り返しの線が無い場合
 					symbolParametric.deleteRepeated();		// 重なった部分を削除
 					symbolParametric.applyRepeat();			// 繰り返しを再生成
-					symbol.isPropotional = true;
+					m_symbol.isPropotional = true;	// the symbol itself, not the working copy disposed below
 				}
 				else
 				{

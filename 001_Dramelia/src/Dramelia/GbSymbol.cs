@@ -974,7 +974,7 @@ namespace Dramelia
 				{
 					List<GbObject> cos = ( ( GbComposite )dst ).ToArray();
 					List<GbObject> cs = ( ( GbComposite )src ).ToArray();
-					// Walking from the last index down means RemoveAt never shifts an index that
+					// Walking from the last index down means a removal never shifts an index that
 					// has not been visited yet. dst and src are indexed alike, so they must have
 					// the same child order.
 					int csn = cs.Count - 1;
@@ -988,7 +988,7 @@ namespace Dramelia
 							}
 							else
 							{
-								cos.RemoveAt( csn );
+								cos[csn].unlink(); // cos is a snapshot: the hidden child leaves dst itself
 							}
 						}
 						while( --csn >= 0 );

@@ -420,10 +420,8 @@ namespace Dramelia
 			points[1].y = this.m_yRadius;
 			points[2].x = -m_xRadius;
 			points[3].y = -this.m_yRadius;
-			points[0].translateBy(ref this.m_position.Translation);
-			points[1].translateBy(ref this.m_position.Translation);
-			points[2].translateBy(ref this.m_position.Translation);
-			points[3].translateBy(ref this.m_position.Translation);
+			// The whole frame is applied, as in Ge3dEllipse, so a rotated ellipse keeps them on the curve.
+			for (int i = 0; i < 4; i++) points[i].transformBy(this.m_position);
 			return points;
 		}
 		#endregion

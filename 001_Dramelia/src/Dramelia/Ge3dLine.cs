@@ -403,8 +403,6 @@ namespace Dramelia
                 {
                     m = ibm * m * bm;
                 }
-                // Here the skin matrix is transposed before it is applied.
-                m.transpose();
                 m.applyToPoint(ref sp);
             }
             m = getSkinMatrix(1);
@@ -414,7 +412,6 @@ namespace Dramelia
                 {
                     m = ibm * m * bm;
                 }
-                m.transpose();
                 m.applyToPoint(ref ep);
             }
             Ge3dPoint[] ptmp = new Ge3dPoint[1]; ptmp[0] = ep;

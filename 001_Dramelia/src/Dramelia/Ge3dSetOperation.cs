@@ -820,6 +820,7 @@ namespace Dramelia
                         {
                             ((Ge2dCurve)clp).reversed();
                         }
+                        break; // itm is gone: go on with the next hole
                     }
                 }
             }

@@ -1471,7 +1471,7 @@ namespace Dramelia
 				foreach( Ge3dSolid.Vertex v in sh.vertices )
 				{
 					p = v.point;
-					if (!param.parametricPoint(ref p)) return false;
+					if (!param.parametricPoint(ref p)) return false; v.point = p;
 				}
 			}
 			return true;

@@ -183,7 +183,11 @@ namespace Dramelia
                         // (its local w axis) the sweep moves to, so the two caps always face
                         // opposite ways.
                         if (dot < Tolerance2.CTol)
+                        {
                             p2.reversed();
+                            // The section turns against the sweep, so the sides face inward too.
+                            foreach (var side in list) side.reversed();
+                        }
                         else
                             p1.reversed();
                         list.Add(p1);

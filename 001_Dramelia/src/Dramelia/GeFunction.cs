@@ -69,7 +69,8 @@ namespace Dramelia
         /// <summary>
         /// Points of a (rational) B-spline curve, each knot span subdivided until the chord is
         /// within tol of the curve (at most 64 pieces a span). A closed curve is taken as periodic:
-        /// the first degree control points are repeated and the knots run uniformly.
+        /// the first degree control points are repeated, and period knots (one more than the
+        /// points) are unwrapped; knots in another form are replaced by uniform ones.
         /// </summary>
         internal static Ge3dPoint[] NurbsPoints(Ge3dPoint[] cp, double[] w, double[] knots, int degree, bool closed, double tol)
         {
@@ -85,9 +86,21 @@ namespace Dramelia
                     cp2[i] = cp[i % n];
                     if (w2 != null) w2[i] = w[i % n];
                 }
+                double[] k2 = new double[n + 2 * p + 1];
+                if (knots != null && knots.Length == n + 1)
+                {
+                    // period knots (the kernel's closed form): unwrapped by p on each side
+                    double period = knots[n] - knots[0];
+                    for (int i = 0; i < k2.Length; i++)
+                    {
+                        int j = i - p, q = (int)Math.Floor((double)j / n);
+                        k2[i] = knots[j - q * n] + q * period;
+                    }
+                }
+                else if (knots != null && knots.Length == k2.Length) k2 = knots;
+                else for (int i = 0; i < k2.Length; i++) k2[i] = i - p;
                 cp = cp2; w = w2; n += p;
-                knots = new double[n + p + 1];
-                for (int i = 0; i < knots.Length; i++) knots[i] = i - p;
+                knots = k2;
             }
             if (knots.Length < n + p + 1) return null;
             List<Ge3dPoint> list = new List<Ge3dPoint>();
