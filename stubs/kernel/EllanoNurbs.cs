@@ -3,6 +3,7 @@
 // global interpolation / least-squares approximation through points. Real work, managed.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Dramelia.Ellano
 {
@@ -49,6 +50,10 @@ namespace Dramelia.Ellano
             for (int i = 0; i < cnt; i++)
                 P[i] = H(pts[i].X, pts[i].Y, pts[i].Z, weights != null && i < weights.Length ? weights[i] : 1.0);
             double[] flat = kd.flatKnots();
+            // A closed curve in the n + p + 1 form (Ge*dNurbsCurve(degree, points, true): -p..n) is
+            // periodic on its last n + 1 knots; a clamped one is the open form of a closed loop.
+            if (kd.closed && p >= 1 && flat.Length == cnt + p + 1 && !(flat[0] == flat[p] && flat[cnt] == flat[cnt + p]))
+                flat = flat.Skip(p).ToArray();
             if (kd.closed && flat.Length == cnt + 1)
             {
                 double period = flat[cnt] - flat[0];

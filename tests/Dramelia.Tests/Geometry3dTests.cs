@@ -759,5 +759,43 @@ namespace Dramelia.Tests
             Assert.Equal(24, Volume(drilled.explode()), 6);
             Assert.Equal(2, drilled.faces.FindAll(f => f.hasLoop()).Count);
         }
+
+        [Fact]
+        public void ClosedNurbsCurveRunsTheWholeLoop()
+        {
+            // closed uniform cubic on the diamond (3,0),(0,3),(-3,0),(0,-3): periodic on [0,4], at
+            // knot j it is (P[j]+4P[j+1]+P[j+2])/6, halfway (P[j]+23P[j+1]+23P[j+2]+P[j+3])/48
+            Ge3dPoint[] d = { Q(3, 0, 0), Q(0, 3, 0), Q(-3, 0, 0), Q(0, -3, 0) };
+            var c = new Ge3dNurbsCurve(3, d, true);
+            Ge3dPoint[] loop = Expand(c, 0.001);
+            Ge3dPoint[] atKnot = { Q(0, 2, 0), Q(-2, 0, 0), Q(0, -2, 0), Q(2, 0, 0), Q(0, 2, 0) };
+            for (int j = 0; j <= 4; j++)
+            {
+                Ge3dPoint p = c.coordinatesAt(j);
+                Assert.True(p.distance(ref atKnot[j]) < 1e-9, "knot " + j);
+                Assert.True(PathDistance(loop, p) < 1e-9, "drawn " + j);
+            }
+            Ge3dPoint h = c.coordinatesAt(0.5);
+            Assert.Equal(-1.375, h.x, 9);
+            Assert.Equal(1.375, h.y, 9);
+            Assert.True(c.coordinatesAt(6).distance(ref atKnot[2]) < 1e-9, "wraps by the period");
+            // opened: the same whole loop, clamped, starting and ending at C(0)
+            Ge3dNurbsCurve o = c.opened();
+            Assert.False(o.closed);
+            Assert.Equal(7, o.controlPointSize());
+            Assert.True(o.startPoint.distance(ref atKnot[0]) < 1e-9 && o.endPoint.distance(ref atKnot[0]) < 1e-9, "opened ends");
+            Ge3dPoint[] op = Expand(o, 0.001);
+            foreach (Ge3dPoint p in op) Assert.True(PathDistance(loop, p) < 1e-3, "opened on loop");
+            for (int j = 1; j < 4; j++) Assert.True(PathDistance(op, atKnot[j]) < 1e-9, "opened reaches " + j);
+            // a knot inserted halfway keeps the loop: one more control point, same points, same drawing
+            Assert.True(c.insertKnot(h));
+            Assert.True(c.closed);
+            Assert.Equal(8, c.controlPointSize());
+            for (int j = 0; j <= 4; j++) Assert.True(c.coordinatesAt(j).distance(ref atKnot[j]) < 1e-9, "after insert " + j);
+            Assert.Equal(-1.375, c.coordinatesAt(0.5).x, 9);
+            Ge3dPoint[] after = Expand(c, 0.001);
+            foreach (Ge3dPoint p in after) Assert.True(PathDistance(loop, p) < 1e-3, "drawn after insert on loop");
+            for (int j = 1; j < 4; j++) Assert.True(PathDistance(after, atKnot[j]) < 1e-9, "drawn after insert " + j);
+        }
     }
 }

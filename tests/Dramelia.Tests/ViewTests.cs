@@ -258,8 +258,13 @@ namespace Dramelia.Tests
             model.selection.add(new List<GbObject> { model.currentGroup[0] });
             Assert.True(view.snapToSelection(new Point(688, 12), ref s));
             AssertPoint(100, 100, 0, s);
-            // OSMODE (2 by default) keeps selected objects out of the plain object snap.
+            // Bit 2 of key 0 (OSMODE) keeps selected objects out of the plain object snap and
+            // turns the selection snap off; the snap kinds (ObjectSnap) do not.
+            Assert.True(view.snapToObject(new Point(688, 12), ref s));
+            GbSystemVariable.Put(0, 2);
             Assert.False(view.snapToObject(new Point(688, 12), ref s));
+            Assert.False(view.snapToSelection(new Point(688, 12), ref s));
+            GbSystemVariable.Put(0, 0);
             model.selection.clear();
 
             // A 3D view from in front and above: the snap is made in view coordinates and mapped

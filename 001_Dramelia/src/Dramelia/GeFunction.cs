@@ -77,7 +77,11 @@ namespace Dramelia
             int n = cp.Length, p = degree;
             if (n < 2 || p < 1) return null;
             if (tol <= 0) tol = Tolerance2.Tol;
-            if (closed)
+            // a clamped knot vector of a closed curve (as insertKnot leaves it) is the open form of the
+            // loop; the n + p + 1 form of the constructors is periodic on its last n + 1 knots
+            bool npp1 = knots != null && knots.Length == n + p + 1, clamped = npp1 && knots[0] == knots[p] && knots[n] == knots[n + p];
+            if (closed && npp1 && !clamped) { double[] t = new double[n + 1]; Array.Copy(knots, p, t, 0, n + 1); knots = t; }
+            if (closed && !clamped)
             {
                 Ge3dPoint[] cp2 = new Ge3dPoint[n + p];
                 double[] w2 = w == null ? null : new double[n + p];

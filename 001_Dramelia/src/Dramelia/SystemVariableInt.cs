@@ -1,8 +1,8 @@
 namespace Dramelia
 {
-    // 整数のシステム変数キー (VReg の値と同じ)
+    // 整数のシステム変数キー
     public enum SystemVariableInt
     {
-        OSMODE = VReg.ObjectSnap
+        OSMODE = 0 // the snap preference bits GbView.snapToSelection and GbSwitchEffector.oSnap read as key 0
     }
 }
