@@ -149,29 +149,6 @@ namespace Dramelia
             curve = c;
             return true;
         }
-        [return: MarshalAs(UnmanagedType.U1)]
-        public override bool parametricProportional(GbParametricParam param)
-        {
-            Ge3dPoint p = getSamplePoint(), q = p;
-            if (!param.parametricPoint(ref q)) return false;
-            q.sub(ref p);
-            translateBy(ref q);
-            return true;
-        }
-        [return: MarshalAs(UnmanagedType.U1)]
-        public override bool parametricNoParametric(GbParametricParam param)
-        {
-            if (param.isMovementPoints(getGripPoints()))
-            {
-                Ge3dPoint p = getSamplePoint(), q = p;
-                if (param.parametricPoint(ref q))
-                {
-                    q.sub(ref p);
-                    translateBy(ref q);
-                }
-            }
-            return true;
-        }
 
         public override void writeObject(ObjectWriter writer)
         {

@@ -5,6 +5,32 @@ namespace Dramelia
 {
     public abstract partial class Ge3dSweep
     {
+        // Whole-body moves for sweeps built on one section (extrude, revolve): the section's
+        // sample point is the reference. Skinning keeps its own, by its first grip.
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public override bool parametricProportional(GbParametricParam param)
+        {
+            Ge3dPoint p = getSamplePoint(), q = p;
+            if (!param.parametricPoint(ref q)) return false;
+            q.sub(ref p);
+            translateBy(ref q);
+            return true;
+        }
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public override bool parametricNoParametric(GbParametricParam param)
+        {
+            if (param.isMovementPoints(getGripPoints()))
+            {
+                Ge3dPoint p = getSamplePoint(), q = p;
+                if (param.parametricPoint(ref q))
+                {
+                    q.sub(ref p);
+                    translateBy(ref q);
+                }
+            }
+            return true;
+        }
+
         /// <summary>
         /// Draws the mesh the sweep expands to: its rows as strokes, then its columns.
         /// </summary>
