@@ -72,6 +72,22 @@ namespace Dramelia
 			}
 			get { return texture.position; }
 		}
+		// Corners go counter-clockwise: origin, +u·width, +u·width+v·height, +v·height.
+		// For example, with width 4, height 3 and unit axes the corners are (0,0), (4,0),
+		// (4,3) and (0,3). No joint matrix is applied.
+		private Dramelia.Ge3dPoint[] corners()
+		{
+			Dramelia.Ge3dPoint[] _return = new Dramelia.Ge3dPoint[4];
+			_return[0] = texture.position.t;
+			_return[1] = texture.position.t;
+			_return[2] = texture.position.t;
+			_return[3] = texture.position.t;
+			_return[1].polar(ref texture.position.u, this.texture.width);
+			_return[2].polar(ref texture.position.u, this.texture.width);
+			_return[2].polar(ref texture.position.v, this.texture.height);
+			_return[3].polar(ref texture.position.v, this.texture.height);
+			return _return;
+		}
 		public Dramelia.Ge3dPoint[] points
 		{
 			get
@@ -79,18 +95,7 @@ namespace Dramelia
 				int i;
 				Dramelia.Ge3dMatrix jointMatrix;
 
-				// Corners go counter-clockwise: origin, +u·width, +u·width+v·height, +v·height.
-				// For example, with width 4, height 3 and unit axes the corners are (0,0), (4,0),
-				// (4,3) and (0,3).
-				Dramelia.Ge3dPoint[] _return = new Dramelia.Ge3dPoint[4];
-				_return[0] = texture.position.t;
-				_return[1] = texture.position.t;
-				_return[2] = texture.position.t;
-				_return[3] = texture.position.t;
-				_return[1].polar(ref texture.position.u, this.texture.width);
-				_return[2].polar(ref texture.position.u, this.texture.width);
-				_return[2].polar(ref texture.position.v, this.texture.height);
-				_return[3].polar(ref texture.position.v, this.texture.height);
+				Dramelia.Ge3dPoint[] _return = corners();
 				jointMatrix = getJointMatrix(null);
 				if (jointMatrix != null)
 				{
@@ -122,12 +127,7 @@ namespace Dramelia
 
 			// The corners are taken without the joint matrix (this.points already applies it), which
 			// is applied once here for this projection.
-			Dramelia.Ge3dMatrix pos = texture.position;
-			Dramelia.Ge3dPoint[] points = { pos.t, pos.t, pos.t, pos.t };
-			points[1].polar(ref pos.u, texture.width);
-			points[2].polar(ref pos.u, texture.width);
-			points[2].polar(ref pos.v, texture.height);
-			points[3].polar(ref pos.v, texture.height);
+			Dramelia.Ge3dPoint[] points = corners();
 			Dramelia.Ge3dMatrix jointMatrix = getJointMatrix(projection);
 			i = 0;
 			if (0 < points.Length)
