@@ -665,8 +665,7 @@ namespace Dramelia
         public Ge3dSkinning asSkinning(double tol)
         {
             // The grid is indexed [u, v]. Each v column becomes an open polyline running along u.
-            EllanoSurface es = this.asEllanoSurface();
-            Ellano3dPoint[,] pointArray = es is Ellano3dBsplineSurface ? ((Ellano3dBsplineSurface) es).grid(tol) : ((Ellano3dRationalBsplineSurface) es).grid(tol);
+            Ellano3dPoint[,] pointArray = this.grid(tol);
             int length = pointArray.GetLength(0);
             int num2 = pointArray.GetLength(1);
             List<Ge3dCurve> curves = new List<Ge3dCurve>(num2);

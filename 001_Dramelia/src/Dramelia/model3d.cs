@@ -724,8 +724,7 @@ namespace Dramelia
             // into the grid; a smaller value gives more rows and columns and therefore more
             // polylines in the result.
             double eps = Dramelia.GbSystemVariable.GetDouble(8221);
-            Ellano.EllanoSurface es = ((Ge3dNurbsSurface)m_geometry).asEllanoSurface();
-            Ellano.Ellano3dPoint[,] grid = es is Ellano.Ellano3dBsplineSurface ? ((Ellano.Ellano3dBsplineSurface)es).grid(eps) : ((Ellano.Ellano3dRationalBsplineSurface)es).grid(eps);
+            Ellano.Ellano3dPoint[,] grid = ((Ge3dNurbsSurface)m_geometry).grid(eps);
             int i, j, vertsCount, uvertCount;
             Ge3dPoint[] temp;
             GbTexture texture;
