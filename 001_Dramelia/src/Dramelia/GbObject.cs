@@ -316,12 +316,14 @@ namespace Dramelia
 
         // Children visited by do_: a snapshot, so closures may edit the tree; a switch effector
         // offers only its chosen member unless GbSwitchEffector.IsDoAllMember is set.
-        private List<GbObject> doMembers(bool reverse)
+        private static readonly GbObject[] NoMembers = new GbObject[0];
+
+        private IList<GbObject> doMembers(bool reverse)
         {
-            List<GbObject> list = new List<GbObject>();
             GbComposite c = this as GbComposite;
             if (c == null)
-                return list;
+                return NoMembers; // a leaf: no list is made for it
+            List<GbObject> list = new List<GbObject>();
             if (isSwitchEffector() && !GbSwitchEffector.IsDoAllMember)
             {
                 GbObject o = c[((GbSwitchEffector)this).which];
