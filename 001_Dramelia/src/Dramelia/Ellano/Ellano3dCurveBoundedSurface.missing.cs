@@ -56,78 +56,38 @@ namespace Dramelia.Ellano
         }
 
         /// <summary>
-        /// Triangles covering the region (boundaries flattened within tol in the (u, v) plane,
-        /// holes bridged into the outer loop, ear clipping), mapped onto the basis surface.
+        /// Triangles covering the region (boundaries flattened within tol in the (u, v) plane and
+        /// triangulated by GeFunction.Triangulate, holes bridged into the outer loop), mapped onto
+        /// the basis surface.
         /// </summary>
         public List<List<Ellano3dPoint>> asArrayOfTriangles(double tol, double angleTol)
         {
             List<double[]> poly = loop(m_outerBoundary, tol, true);
             if (poly.Count < 3)
                 return null;
+            List<Ge3dPolyline> rings = new List<Ge3dPolyline> { ring(poly) };
             if (m_innerBoundaries != null)
             {
-                List<List<double[]>> holes = new List<List<double[]>>();
                 foreach (Ellano2dCompositeCurve h in m_innerBoundaries)
                 {
                     List<double[]> l = loop(h, tol, false);
                     if (l.Count >= 3)
-                        holes.Add(l);
+                        rings.Add(ring(l));
                 }
-                holes.Sort((a, b) => maxX(b).CompareTo(maxX(a)));
-                foreach (List<double[]> h in holes)
-                    poly = bridge(poly, h);
             }
             List<List<Ellano3dPoint>> tris = new List<List<Ellano3dPoint>>();
-            List<double[]> rest = new List<double[]>(poly);
-            while (rest.Count > 3)
-            {
-                bool cut = false;
-                for (int i = 0; i < rest.Count && !cut; i++)
-                {
-                    double[] a = rest[(i - 1 + rest.Count) % rest.Count], b = rest[i], c = rest[(i + 1) % rest.Count];
-                    if (cross(a, b, c) <= 0.0)
-                        continue;
-                    bool empty = true;
-                    foreach (double[] q in rest)
-                    {
-                        if (q == a || q == b || q == c || (q[0] == a[0] && q[1] == a[1]) || (q[0] == b[0] && q[1] == b[1]) || (q[0] == c[0] && q[1] == c[1]))
-                            continue;
-                        if (cross(a, b, q) >= 0.0 && cross(b, c, q) >= 0.0 && cross(c, a, q) >= 0.0)
-                        {
-                            empty = false;
-                            break;
-                        }
-                    }
-                    if (!empty)
-                        continue;
-                    tris.Add(triangle(a, b, c));
-                    rest.RemoveAt(i);
-                    cut = true;
-                }
-                if (!cut)
-                    break;
-            }
-            for (int i = 1; i + 1 < rest.Count; i++)
-                if (cross(rest[0], rest[i], rest[i + 1]) != 0.0)
-                    tris.Add(triangle(rest[0], rest[i], rest[i + 1]));
+            Ge3dPoint[] t = GeFunction.Triangulate(rings);
+            for (int i = 0; t != null && i + 2 < t.Length; i += 3)
+                tris.Add(new List<Ellano3dPoint> { coordinatesAt(t[i].x, t[i].y), coordinatesAt(t[i + 1].x, t[i + 1].y), coordinatesAt(t[i + 2].x, t[i + 2].y) });
             return tris;
         }
 
-        List<Ellano3dPoint> triangle(double[] a, double[] b, double[] c)
+        static Ge3dPolyline ring(List<double[]> l)
         {
-            return new List<Ellano3dPoint> { coordinatesAt(a[0], a[1]), coordinatesAt(b[0], b[1]), coordinatesAt(c[0], c[1]) };
-        }
-
-        static double cross(double[] a, double[] b, double[] c)
-        {
-            return (b[0] - a[0]) * (c[1] - a[1]) - (b[1] - a[1]) * (c[0] - a[0]);
-        }
-
-        static double maxX(List<double[]> l)
-        {
-            double m = double.MinValue;
-            foreach (double[] p in l) m = Math.Max(m, p[0]);
-            return m;
+            Ge3dPoint[] pts = new Ge3dPoint[l.Count];
+            for (int i = 0; i < pts.Length; i++)
+                pts[i] = new Ge3dPoint(l[i][0], l[i][1], 0.0);
+            return new Ge3dPolyline(pts, true);
         }
 
         /// <summary>The boundary as a loop without a repeated end, counter-clockwise when ccw.</summary>
@@ -145,44 +105,6 @@ namespace Dramelia.Ellano
             if ((s > 0.0) != ccw)
                 l.Reverse();
             return l;
-        }
-
-        /// <summary>Joins a (clockwise) hole into the loop by a cut from its rightmost point.</summary>
-        static List<double[]> bridge(List<double[]> poly, List<double[]> hole)
-        {
-            int im = 0;
-            for (int i = 1; i < hole.Count; i++)
-                if (hole[i][0] > hole[im][0]) im = i;
-            double[] m = hole[im];
-            int best = -1;
-            double bestX = double.MaxValue;
-            for (int i = 0; i < poly.Count; i++)
-            {
-                double[] a = poly[i], b = poly[(i + 1) % poly.Count];
-                if ((a[1] > m[1]) == (b[1] > m[1]))
-                    continue;
-                double x = a[0] + (m[1] - a[1]) * (b[0] - a[0]) / (b[1] - a[1]);
-                if (x >= m[0] && x < bestX)
-                {
-                    bestX = x;
-                    best = a[0] > b[0] ? i : (i + 1) % poly.Count;
-                }
-            }
-            if (best < 0)
-            {
-                double d = double.MaxValue;
-                for (int i = 0; i < poly.Count; i++)
-                {
-                    double e = (poly[i][0] - m[0]) * (poly[i][0] - m[0]) + (poly[i][1] - m[1]) * (poly[i][1] - m[1]);
-                    if (e < d) { d = e; best = i; }
-                }
-            }
-            List<double[]> r = new List<double[]>(poly.Count + hole.Count + 2);
-            for (int i = 0; i <= best; i++) r.Add(poly[i]);
-            for (int k = 0; k <= hole.Count; k++) r.Add(hole[(im + k) % hole.Count]);
-            r.Add(poly[best]);
-            for (int i = best + 1; i < poly.Count; i++) r.Add(poly[i]);
-            return r;
         }
     }
 }
