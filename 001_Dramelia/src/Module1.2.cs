@@ -785,9 +785,9 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Returns the largest power of two strictly below number, or 1 when number is 2 or less.
-	/// Examples: 5 gives 4, 8 gives 4, 9 gives 8. Keep number at or below 2^30 so the shift stays
-	/// within int range.
+	/// Returns the smallest power of two at or above number, or 2 when number is 2 or less.
+	/// Examples: 3 gives 4, 5 gives 8, 8 gives 8, 100 gives 128. Keep number at or below 2^30 so
+	/// the shift stays within int range.
 	/// </summary>
 	internal static int NextPowerOfTwo(int number)
 	{
@@ -796,7 +796,7 @@ internal partial class Module1
 		{
 			num <<= 1;
 		}
-		return num >> 1;
+		return num;
 	}
 
 	internal unsafe static void ResetMbFromLv(LvRecord* pStyle)

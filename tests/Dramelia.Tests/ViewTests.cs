@@ -146,6 +146,9 @@ namespace Dramelia.Tests
                     Assert.Equal(new byte[] { 0, 0, 255, 255, 255, 255, 255, 0, 0, 0, 255, 0 }, px);
                 }
             }
+            // Sides that are not powers of two grow to the next one up.
+            using (GlTexture gl = new GlTexture(new Bitmap(3, 5)))
+                Assert.Equal(new[] { 4, 8 }, new[] { gl.width, gl.height });
         }
 
         // J34
