@@ -289,6 +289,46 @@ namespace Dramelia.Tests
         }
 
         [Fact]
+        public void ObjectSnapCenterQuadrantIntersection()
+        {
+            // An 800 x 400 view of a line along y = 20, a rectangle 0..200 x 0..100 and a circle
+            // about (400, 50) of radius 50; the circle is tried first, the line last.
+            GbModel model = ModelTests.NewModel(out GbLinkedLayer layer);
+            model.currentGroup = layer;
+            model.currentClass = new GbClass("c");
+            model.addEntity(new Gb2dPolyline(new Ge2dPolyline(new[] { new Ge2dPoint(-50, 20), new Ge2dPoint(500, 20) }, false)));
+            model.addEntity(new Gb2dPolyline(new Ge2dPolyline(new[] { new Ge2dPoint(0, 0), new Ge2dPoint(200, 0), new Ge2dPoint(200, 100), new Ge2dPoint(0, 100) }, true)));
+            model.addEntity(new Gb2dCircle(new Ge2dCircle(new Ge2dPoint(400, 50), 50)));
+            GbView view = new GbView();
+            view.model = model;
+            view.projection._setViewport(IntPtr.Zero, 800, 400);
+            Fit(view, 10);
+            GbSystemVariable.Put((int)VReg.SnapBoxSize, 8);
+            Ge3dPoint s = new Ge3dPoint();
+            Func<OSnap, double, double, bool> snapNear = (mode, x, y) =>
+            {
+                GbSystemVariable.Put((int)VReg.ObjectSnap, (int)mode);
+                Ge3dPoint p = new Ge3dPoint(x, y, 0);
+                view.projection.viewportTransform(ref p);
+                return view.snapToObject(new Point((int)p.x + 3, (int)p.y - 2), ref s);
+            };
+            Assert.True(snapNear(OSnap.Center, 400, 50));
+            Assert.Equal(OSnap.Center, view.oSnapCode);
+            AssertPoint(400, 50, 0, s);
+            Assert.False(snapNear(OSnap.Center, 400, 100));
+            Assert.True(snapNear(OSnap.Quadrant, 400, 100));
+            Assert.Equal(OSnap.Quadrant, view.oSnapCode);
+            AssertPoint(400, 100, 0, s);
+            // The rectangle's edge, then the circle, is met by the line tried after it.
+            Assert.True(snapNear(OSnap.Intersection, 200, 20));
+            Assert.Equal(OSnap.Intersection, view.oSnapCode);
+            AssertPoint(200, 20, 0, s);
+            Assert.True(snapNear(OSnap.Intersection, 360, 20));
+            Assert.Equal(OSnap.Intersection, view.oSnapCode);
+            AssertPoint(360, 20, 0, s);
+        }
+
+        [Fact]
         public void DrawClipsToWindowAndNearPlane()
         {
             GbView view = SquareView(out GbModel model, out RecordingGraphicsContext rec);

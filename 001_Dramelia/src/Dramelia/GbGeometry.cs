@@ -265,8 +265,14 @@ namespace Dramelia
 
         public override bool oSnap(GbView view, Point point, ref Ge3dPoint snapPoint)
         {
+            Ge3dLine line = view.oSnapLine;
             if (m_geometry == null || !m_geometry.oSnap(view, point, ref snapPoint))
+            {
+                // A geometry that only left its snap line (for the intersection snap) is the
+                // entity the next curve meets.
+                if (view.oSnapLine != line) view.oSnapEntity = this;
                 return false;
+            }
             view.oSnapEntity = this;
             return true;
         }

@@ -206,7 +206,9 @@ namespace Dramelia
         /// SnapBoxSize, pixels). End points (stroke ends and corners turning by more than 10°) win
         /// over mid points of the runs between them, which win over the nearest point on a segment;
         /// only the snap kinds set in ObjectSnap are tried. The snap point is left in view
-        /// coordinates and view.oSnapCode/oSnapLine are set.
+        /// coordinates and view.oSnapCode/oSnapLine are set. With Intersection set but not Nearest,
+        /// the nearest segment is only kept as view.oSnapLine (for the next curve to meet) and
+        /// false is returned.
         /// </summary>
         public bool oSnap(GbView view, Point point, ref Ge3dPoint snapPoint, bool enableBreak)
         {
@@ -262,7 +264,7 @@ namespace Dramelia
                     }
                     runStart = i;
                 }
-                if ((code == OSnap.Null || code == OSnap.Nearest) && (mode & (int)OSnap.Nearest) != 0)
+                if ((code == OSnap.Null || code == OSnap.Nearest) && (mode & (int)(OSnap.Nearest | OSnap.Intersection)) != 0)
                 {
                     double nbest = best;
                     for (int i = s; i < e; i++)
@@ -284,10 +286,40 @@ namespace Dramelia
                 s = e + 1;
             }
             if (code == OSnap.Null) return false;
+            if (code == OSnap.Nearest && (mode & (int)OSnap.Nearest) == 0)
+            {
+                view.oSnapLine = line;
+                return false;
+            }
             snapPoint = result;
             view.oSnapCode = code;
             view.oSnapLine = line;
             return true;
+        }
+
+        /// <summary>
+        /// Snaps to the nearest of the given world points (a circle's or ellipse's centre or
+        /// quadrant points), moved by jointMatrix when there is one, within the snap box, when
+        /// code is set in ObjectSnap. The snap point is left in view coordinates and
+        /// view.oSnapCode is set to code.
+        /// </summary>
+        public static bool oSnapPoints(GbView view, Point point, ref Ge3dPoint snapPoint, Ge3dPoint[] points, Ge3dMatrix jointMatrix, OSnap code)
+        {
+            GbProjection projection = view.projection;
+            if (projection == null || (GbSystemVariable.GetInt32((int)VReg.ObjectSnap) & (int)code) == 0) return false;
+            double best = GbSystemVariable.GetInt32((int)VReg.SnapBoxSize);
+            if (best <= 0.0) best = 8.0;
+            bool hit = false;
+            foreach (Ge3dPoint w in points)
+            {
+                Ge3dPoint p = w, v, s;
+                if (jointMatrix != null) jointMatrix.applyToPoint(ref p);
+                if (!toScreen(projection, p, out v, out s)) continue;
+                double d = dist(s, point.X, point.Y);
+                if (d <= best) { best = d; snapPoint = v; hit = true; }
+            }
+            if (hit) view.oSnapCode = code;
+            return hit;
         }
 
         /// <summary>

@@ -798,6 +798,19 @@ namespace Dramelia
             pointArray[3].transformBy(matrix);
             return pointArray;
         }
+        /// <summary>
+        /// Snaps to the centre, then to the quadrant points that lie on the circle or arc, each
+        /// when its bit is set in ObjectSnap, before the curve's other snaps.
+        /// </summary>
+        public override bool oSnap(GbView view, Point point, ref Ge3dPoint snapPoint)
+        {
+            Ge3dCircle circle=(Ge3dCircle)this.applySkin();
+            Ge3dMatrix jointMatrix=this.getJointMatrix(view.projection);
+            Ge3dPoint[] quadrants=Array.FindAll(circle.getQuadrant(), q => circle.isPeriodic() || circle.contains(ref q));
+            return GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, new Ge3dPoint[] { circle.location }, jointMatrix, OSnap.Center)
+                || GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, quadrants, jointMatrix, OSnap.Quadrant)
+                || base.oSnap(view, point, ref snapPoint);
+        }
         public override Ge2dCurve as2dCurve()
         {
             double startValue;

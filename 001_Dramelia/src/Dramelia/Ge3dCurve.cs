@@ -585,6 +585,23 @@ namespace Dramelia
             }
             return true;
         }
+        /// <summary>
+        /// The intersection snap (with the entity or snap line found before this curve) and then
+        /// the perpendicular snap (from view.basePoint), each when its bit is set in ObjectSnap,
+        /// within the snap box around point; sets view.oSnapCode.
+        /// </summary>
+        internal bool oSnapCurve(GbView view, System.Drawing.Point point, ref Ge3dPoint snapPoint)
+        {
+            int mode = GbSystemVariable.GetInt32((int)VReg.ObjectSnap);
+            OSnap code = OSnap.Null;
+            view.projection.setClippingRect(point);
+            if ((mode & (int)OSnap.Intersection) != 0 && this.snapIntersection2d(view, ref snapPoint)) code = OSnap.Intersection;
+            else if ((mode & (int)OSnap.Perpendicular) != 0 && this.snapPerpendicular2d(view, ref snapPoint)) code = OSnap.Perpendicular;
+            view.projection.releaseClippingRect();
+            if (code == OSnap.Null) return false;
+            view.oSnapCode = code;
+            return true;
+        }
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         protected bool snapIntersection2d(GbView view, ref Ge3dPoint snapPoint)
         {

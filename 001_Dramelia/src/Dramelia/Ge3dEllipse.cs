@@ -744,6 +744,20 @@ namespace Dramelia
             return pointArray;
         }
 
+        /// <summary>
+        /// Snaps to the centre, then to the quadrant points that lie on the ellipse or arc, each
+        /// when its bit is set in ObjectSnap, before the curve's other snaps.
+        /// </summary>
+        public override bool oSnap(GbView view, Point point, ref Ge3dPoint snapPoint)
+        {
+            Ge3dEllipse ellipse = (Ge3dEllipse)this.applySkin();
+            Ge3dMatrix jointMatrix = this.getJointMatrix(view.projection);
+            Ge3dPoint[] quadrants = Array.FindAll(ellipse.getQuadrant(), q => ellipse.isPeriodic() || ellipse.contains(ref q));
+            return GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, new Ge3dPoint[] { ellipse.location }, jointMatrix, OSnap.Center)
+                || GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, quadrants, jointMatrix, OSnap.Quadrant)
+                || base.oSnap(view, point, ref snapPoint);
+        }
+
         public override Ge2dCurve as2dCurve()
         {
             GeEntity entity = this.applySkin();

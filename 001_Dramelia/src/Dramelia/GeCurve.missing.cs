@@ -7,6 +7,17 @@ namespace Dramelia
     public abstract partial class GeCurve
     {
         /// <summary>
+        /// Tries the intersection and perpendicular snaps on the 3D curve (this one, or the 3D
+        /// twin of a 2D curve) before the snaps on the expanded strokes.
+        /// </summary>
+        public override bool oSnap(GbView view, System.Drawing.Point point, ref Ge3dPoint snapPoint)
+        {
+            Ge3dCurve c = as3dCurve();
+            c.obj = m_obj;
+            return c.oSnapCurve(view, point, ref snapPoint) || base.oSnap(view, point, ref snapPoint);
+        }
+
+        /// <summary>
         /// Draws the curve as its expansion at the view's pixel accuracy, moved by the joint
         /// matrix. A closed curve given a brush is filled first (its rings as one even-odd polygon,
         /// so holes stay empty).

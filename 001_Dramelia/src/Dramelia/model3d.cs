@@ -148,13 +148,16 @@ namespace Dramelia
         /// <returns></returns>
         public override bool oSnap(GbView view, System.Drawing.Point point, ref Ge3dPoint snapPoint)
         {
-            // The view records the snapping entity only when the geometry reports a hit; on a miss
-            // both the view and snapPoint are left to the geometry call.
+            // The view records the snapping entity when the geometry reports a hit, or when it only
+            // left its snap line (for the intersection snap of the next curve); on a miss
+            // snapPoint is left to the geometry call.
+            Ge3dLine line = view.oSnapLine;
             if (((Ge3dCircle)m_geometry).oSnap(view, point, ref snapPoint))
             {
                 view.oSnapEntity = this;
                 return true;
             }
+            if (view.oSnapLine != line) view.oSnapEntity = this;
             return false;
         }
     }
@@ -231,11 +234,14 @@ namespace Dramelia
         /// <returns></returns>
         public override bool oSnap(GbView view, System.Drawing.Point point, ref Ge3dPoint snapPoint)
         {
+            Ge3dLine line = view.oSnapLine;
             if (((Ge3dEllipse)m_geometry).oSnap(view, point, ref snapPoint))
             {
                 view.oSnapEntity = this;
                 return true;
             }
+            // Only its snap line left (for the intersection snap): the entity the next curve meets.
+            if (view.oSnapLine != line) view.oSnapEntity = this;
             return false;
         }
     }
