@@ -272,5 +272,27 @@ namespace Dramelia.Tests
             ends.Sort();
             Assert.Equal("0-2 5-6", string.Join(" ", ends));
         }
+
+        // J10: a Fillet vertex expands to the arc through it, its two ends given once, by the
+        // neighbouring vertices: the D-shape (0,0) (1,1) (2,0) is a half unit circle about (1,0)
+        [Fact]
+        public void FilletVertexExpandsToItsArc()
+        {
+            VertexType[] f = { VertexType.Normal, VertexType.Fillet, VertexType.Normal };
+            var w2 = new GbGraphicsWork(10);
+            var w3 = new GbGraphicsWork(10);
+            new Ge2dPolyline(new[] { P(0, 0), P(1, 1), P(2, 0) }, f, true).expand(w2, 0, 0.01);
+            new Ge3dPolyline(new[] { Q(0, 0, 1), Q(1, 1, 1), Q(2, 0, 1) }, f, true).expand(w3, 0, 0.01);
+            foreach (GbGraphicsWork w in new[] { w2, w3 })
+            {
+                Assert.Equal(GbSystemVariable.GetInt32(8205) / 2 + 2, w.count);
+                for (int i = 0; i + 1 < w.count; i++)
+                {
+                    Ge3dPoint c = Q(1, 0, w.vertices[i].z), next = w.vertices[i + 1];
+                    Assert.Equal(1, w.vertices[i].distance(ref c), 9);
+                    Assert.True(w.vertices[i].distance(ref next) > 0.01);
+                }
+            }
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace Dramelia
                     buffer.addPoint(ref m_points[index], VertexType.Normal);
                     return;
                 }
-                GeFunction.AddArcPoints(buffer, m_points[prev], m_points[index], m_points[next]);
+                GeFunction.AddArcInnerPoints(buffer, Ge2dCircle.Arc(m_points[prev], m_points[index], m_points[next]), m_points[index]);
             }
         }
     }

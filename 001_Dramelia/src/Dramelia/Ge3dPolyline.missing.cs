@@ -19,7 +19,7 @@ namespace Dramelia
                     buffer.addPoint(ref points[index], VertexType.Normal);
                     return;
                 }
-                GeFunction.AddArcPoints(buffer, points[prev], points[index], points[next]);
+                GeFunction.AddArcInnerPoints(buffer, Ge3dCircle.Arc(points[prev], points[index], points[next]), points[index]);
             }
         }
         /// <summary>

@@ -32,38 +32,24 @@ namespace Dramelia
         }
 
         /// <summary>
-        /// Adds the inner points of the arc from p0 through p1 to p2 (ends excluded), as many as
-        /// the arc's share of the curve segment count (system variable 8205), at least one. Points
-        /// in a line give p1 alone.
+        /// Adds the inner points of the arc as its expand gives them (ends excluded, flagged
+        /// Normal). Without an arc (points in a line) p1 alone.
         /// </summary>
-        internal static void AddArcPoints(GbGraphicsWork buffer, Ge3dPoint p0, Ge3dPoint p1, Ge3dPoint p2)
+        internal static void AddArcInnerPoints(GbGraphicsWork buffer, GeCurve arc, Ge3dPoint p1)
         {
-            Ge3dPoint a = p1 - p0, b = p2 - p0;
-            Ge3dPoint n = Ge3dPoint.CrossProduct(ref a, ref b);
-            double nn = n.dotProduct(ref n);
-            if (nn < 1e-12)
+            if (arc == null)
             {
                 buffer.addPoint(ref p1, VertexType.Normal);
                 return;
             }
-            Ge3dPoint t1 = Ge3dPoint.CrossProduct(ref b, ref n), t2 = Ge3dPoint.CrossProduct(ref n, ref a);
-            double aa = a.dotProduct(ref a), bb = b.dotProduct(ref b);
-            Ge3dPoint c = new Ge3dPoint(p0.x + (aa * t1.x + bb * t2.x) / (2 * nn), p0.y + (aa * t1.y + bb * t2.y) / (2 * nn), p0.z + (aa * t1.z + bb * t2.z) / (2 * nn));
-            Ge3dPoint u = p0 - c;
-            double r = u.length();
-            u = u.unitVector();
-            Ge3dPoint w = n.unitVector();
-            Ge3dPoint v = Ge3dPoint.CrossProduct(ref w, ref u);
-            Ge3dPoint e = p2 - c;
-            double sweep = GeAngle.Regulate(Math.Atan2(e.dotProduct(ref v), e.dotProduct(ref u)));
-            int segs = (int)(GbSystemVariable.GetInt32(8205) * sweep / (2 * Math.PI));
-            if (segs < 2) segs = 2;
-            for (int k = 1; k < segs; k++)
+            int first = buffer.count;
+            arc.expand(buffer, first, 0);
+            for (int k = first + 1; k < buffer.count - 1; k++)
             {
-                double ang = sweep * k / segs, cs = Math.Cos(ang) * r, sn = Math.Sin(ang) * r;
-                Ge3dPoint q = new Ge3dPoint(c.x + u.x * cs + v.x * sn, c.y + u.y * cs + v.y * sn, c.z + u.z * cs + v.z * sn);
-                buffer.addPoint(ref q, VertexType.Normal);
+                buffer.vertices[k - 1] = buffer.vertices[k];
+                buffer.flags[k - 1] = VertexType.Normal;
             }
+            buffer.count -= 2;
         }
 
         /// <summary>
