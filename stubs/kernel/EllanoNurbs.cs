@@ -240,6 +240,15 @@ namespace Dramelia.Ellano
             return sub(s.end, s.start).reverse();
         }
 
+        /// <summary>The same curve with its knots mapped onto 0..1 (a piece as split off).</summary>
+        internal EllanoNurbs unit()
+        {
+            double[] V = new double[U.Length];
+            for (int i = 0; i < V.Length; i++)
+                V[i] = (U[i] - t0) / (t1 - t0);
+            return new EllanoNurbs(p, V, Pw);
+        }
+
         internal EllanoNurbs reverse()
         {
             int m = U.Length;

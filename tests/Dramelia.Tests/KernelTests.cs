@@ -294,5 +294,21 @@ namespace Dramelia.Tests
                 }
             }
         }
+
+        // J9: the pieces of a split NURBS curve run on 0..1, as middlePoint (t = 0.5) reads them:
+        // the parabola (0,0) (1,2) (2,0) meets y = 0.75 at t = 1/4 and 3/4
+        [Fact]
+        public void SplitNurbsPiecesRunOnZeroToOne()
+        {
+            var c = new Ge3dNurbsCurve(new[] { Q(0, 0, 0), Q(1, 2, 0), Q(2, 0, 0) }, new double[] { 0, 0, 0, 1, 1, 1 }, false);
+            List<GeCurve> parts = c.divisionBy(new Ge3dPolyline(Q(-1, 0.75, 0), Q(3, 0.75, 0)));
+            Assert.Equal(3, parts.Count);
+            double[] mx = { 0.25, 1, 1.75 }, my = { 0.4375, 1, 0.4375 };
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(mx[i], ((Ge3dCurve)parts[i]).middlePoint.x, 9);
+                Assert.Equal(my[i], ((Ge3dCurve)parts[i]).middlePoint.y, 9);
+            }
+        }
     }
 }

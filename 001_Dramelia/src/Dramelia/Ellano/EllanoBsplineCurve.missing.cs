@@ -33,10 +33,10 @@ namespace Dramelia.Ellano
             return nurbs().sub(section);
         }
 
-        /// <summary>The piece over the section as a B-spline.</summary>
+        /// <summary>The piece over the section as a B-spline, its knots on 0..1.</summary>
         public override EllanoCurve truncateBy(EllanoParameterSection section)
         {
-            return toNurbs(section).toCurve(dimension(), false);
+            return toNurbs(section).unit().toCurve(dimension(), false);
         }
 
         /// <summary>
