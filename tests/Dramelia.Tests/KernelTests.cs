@@ -272,5 +272,43 @@ namespace Dramelia.Tests
             ends.Sort();
             Assert.Equal("0-2 5-6", string.Join(" ", ends));
         }
+
+        // J10: a Fillet vertex expands to the arc through it, its two ends given once, by the
+        // neighbouring vertices: the D-shape (0,0) (1,1) (2,0) is a half unit circle about (1,0)
+        [Fact]
+        public void FilletVertexExpandsToItsArc()
+        {
+            VertexType[] f = { VertexType.Normal, VertexType.Fillet, VertexType.Normal };
+            var w2 = new GbGraphicsWork(10);
+            var w3 = new GbGraphicsWork(10);
+            new Ge2dPolyline(new[] { P(0, 0), P(1, 1), P(2, 0) }, f, true).expand(w2, 0, 0.01);
+            new Ge3dPolyline(new[] { Q(0, 0, 1), Q(1, 1, 1), Q(2, 0, 1) }, f, true).expand(w3, 0, 0.01);
+            foreach (GbGraphicsWork w in new[] { w2, w3 })
+            {
+                Assert.Equal(GbSystemVariable.GetInt32(8205) / 2 + 2, w.count);
+                for (int i = 0; i + 1 < w.count; i++)
+                {
+                    Ge3dPoint c = Q(1, 0, w.vertices[i].z), next = w.vertices[i + 1];
+                    Assert.Equal(1, w.vertices[i].distance(ref c), 9);
+                    Assert.True(w.vertices[i].distance(ref next) > 0.01);
+                }
+            }
+        }
+
+        // J9: the pieces of a split NURBS curve run on 0..1, as middlePoint (t = 0.5) reads them:
+        // the parabola (0,0) (1,2) (2,0) meets y = 0.75 at t = 1/4 and 3/4
+        [Fact]
+        public void SplitNurbsPiecesRunOnZeroToOne()
+        {
+            var c = new Ge3dNurbsCurve(new[] { Q(0, 0, 0), Q(1, 2, 0), Q(2, 0, 0) }, new double[] { 0, 0, 0, 1, 1, 1 }, false);
+            List<GeCurve> parts = c.divisionBy(new Ge3dPolyline(Q(-1, 0.75, 0), Q(3, 0.75, 0)));
+            Assert.Equal(3, parts.Count);
+            double[] mx = { 0.25, 1, 1.75 }, my = { 0.4375, 1, 0.4375 };
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(mx[i], ((Ge3dCurve)parts[i]).middlePoint.x, 9);
+                Assert.Equal(my[i], ((Ge3dCurve)parts[i]).middlePoint.y, 9);
+            }
+        }
     }
 }
