@@ -14,7 +14,9 @@ namespace Dramelia.Tests
         public void BlockFileSavesLoadsAndReloads()
         {
             GbModel model = ModelTests.NewModel(out GbLinkedLayer layer);
-            GbBlock block = GbBlock.FromObjects(new List<GbObject> { ModelTests.Square(0, 0, 2), ModelTests.Square(3, 0, 1) }, Ge3dMatrix.Unity);
+            GbBlock leg = GbBlock.FromObjects(new List<GbObject> { ModelTests.Square(0, 0, 1) }, Ge3dMatrix.Unity);
+            model.blockList.add(leg); // the file holds the saved block first, then the blocks it uses
+            GbBlock block = GbBlock.FromObjects(new List<GbObject> { ModelTests.Square(0, 0, 2), ModelTests.Square(3, 0, 1), new GbBlockRef(leg) }, Ge3dMatrix.Unity);
             model.blockList.add(block);
             string file = Path.Combine(Path.GetTempPath(), "dramelia-block-test.blk");
             Assert.True(CstSpeed.SaveBlock(file, model, block));
@@ -22,13 +24,14 @@ namespace Dramelia.Tests
 
             GbModel loaded = CstSpeed.LoadBlock(file);
             Assert.NotNull(loaded);
-            Assert.Equal(2, ((GbBlock)loaded.blockList.first()).childCount);
+            Assert.Equal(3, ((GbBlock)loaded.blockList.first()).childCount);
+            Assert.Equal(2, loaded.blockList.childCount);
 
             GbBlock linked = GbBlock.FromObjects(new List<GbObject> { ModelTests.Square(0, 0, 9) }, Ge3dMatrix.Unity);
             model.blockList.add(linked);
             linked.externalFile = file;
             Assert.True(CstSpeed.ReloadExternalBlock(linked, model, file));
-            Assert.Equal(2, linked.childCount);
+            Assert.Equal(3, linked.childCount);
             Assert.True(linked.isLinked);
         }
 

@@ -1863,8 +1863,13 @@ namespace Dramelia
         // for save as block
         protected void writeOneBlockList(ObjectWriter writer, GbObject o)
         {
-            GbComposite ot = m_objectTable[4];//m_blockList
+            // The saved block goes first, as mergeBlock loads the first block; the blocks it uses follow.
+            GbLinkedComposite ot = new GbLinkedComposite("blockList");
+            ot.list().AddLast(o);
+            foreach (GbObject op in m_objectTable[4])//m_blockList
+                if (o.isUsed(op.m_objectID)) ot.list().AddLast(op);
             writer.write(ot, true);
+            ot.list().Clear();
         }
 
         // for save as parts
