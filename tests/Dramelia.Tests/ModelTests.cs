@@ -99,6 +99,23 @@ namespace Dramelia.Tests
             Assert.Equal(14, box.p1.x, 9);
         }
 
+        // J28
+        [Fact]
+        public void GroupAndPathCopiesExplode()
+        {
+            GbModel model = NewModel(out GbLinkedLayer layer);
+            GbGroup g = new GbGroup();
+            g.add(new Gb3dPolyline(new Ge3dPolyline(new[] { new Ge3dPoint(0, 0, 0), new Ge3dPoint(10, 0, 0), new Ge3dPoint(10, 10, 0) }, false)));
+            GbPathReplicator rp = new GbPathReplicator();
+            g.add(rp);
+            rp.add(Square(0, 0, 1));
+            rp.count = 5;
+            model.addEntity(g);
+            rp.makeReplicated();
+            Assert.Equal(6, rp.explode().Count); // the template and the 5 copy groups' members
+            Assert.Equal(7, g.explode().Count); // the path too: nested composites flatten
+        }
+
         // J20
         [Fact]
         public void SelectionAddXorTransformDelete()

@@ -86,6 +86,24 @@ namespace Dramelia
             return this;
         }
 
+        // Flattened as GbRepeat.explode does: nested composites explode in place, leaves are copied.
+        public override List<GbObject> explode()
+        {
+            List<GbObject> resultList = new List<GbObject>();
+            foreach (GbObject obj in this)
+            {
+                if (obj.isComposite())
+                {
+                    List<GbObject> tmp = obj.explode();
+                    if (tmp != null)
+                        resultList.AddRange(tmp);
+                }
+                else
+                    resultList.Add(obj.copy());
+            }
+            return (resultList.Count == 0) ? null : resultList;
+        }
+
         /// <summary>
         /// Each change to the child list below clears the rendering cache, because the cached set
         /// and the shared material come from the current children.
