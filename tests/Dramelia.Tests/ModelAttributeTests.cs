@@ -249,6 +249,7 @@ namespace Dramelia.Tests
 
             model.tagSettings.Add(new KeyValuePair<string, string>("room", "Room number"));
             image.m_xdata = new Dictionary<string, object> { { "other", "x" }, { "room", 101 } };
+            Assert.NotNull(typeof(GbObject).GetField("m_xdata")); // public: a caller outside the library sets the tag values
             List<KeyValuePair<string, string>> tags = model.registedObjectTag(image);
             Assert.Single(tags);
             Assert.Equal("101", tags[0].Value);

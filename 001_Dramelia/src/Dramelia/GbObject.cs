@@ -23,7 +23,7 @@ namespace Dramelia
         // クラス参照
         protected internal GbObjectID m_classID;
         // 拡張データ (タグ)
-        protected internal Dictionary<string, object> m_xdata;
+        public Dictionary<string, object> m_xdata;
         // スキン
         protected internal List<GbSkin> m_skins;
         // 再構築フラグ
