@@ -61,12 +61,15 @@ namespace Dramelia
         /// <summary>
         /// Renders the current group (GbModel.renderOn), as GbGraphicsContext.DrawComposite does
         /// outside 2D: a layer renders every showing object of its parent, another composite itself.
+        /// The scene graph then keeps only what this draw added.
         /// </summary>
         public void renderComposite(GbGraphicsWork work, GbComposite composite)
         {
-            if (!composite.isLayer()) { composite.renderOn(this, work); return; }
-            foreach (GbObject obj in composite.m_parent)
-                if (obj.isShowing(m_projection)) obj.renderOn(this, work);
+            if (!composite.isLayer()) composite.renderOn(this, work);
+            else
+                foreach (GbObject obj in composite.m_parent)
+                    if (obj.isShowing(m_projection)) obj.renderOn(this, work);
+            sceneGraph.EndModelDraw();
         }
 
         /// <summary>The same walk for the edges, drawn with one pen.</summary>

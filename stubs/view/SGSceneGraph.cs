@@ -1,8 +1,9 @@
 // Stand-in for SGSceneGraph, the native scene graph behind the OpenGL renderer. Nothing is
 // rendered: it records what the library hands it (meshes and line sets per object, groups,
-// lights) and keeps the shared line buffer that GbGraphicsWork.writeLines fills. Picking through
-// the renderer finds nothing here (null), so callers fall back to their graphics picks. Export
-// (.fbx) writes the recorded meshes, lines and light count as plain text instead.
+// lights) and keeps the shared line buffer that GbGraphicsWork.writeLines fills; a draw of the
+// model drops what it did not add again. Picking through the renderer finds nothing here (null),
+// so callers fall back to their graphics picks. Export (.fbx) writes the recorded meshes, lines
+// and light count as plain text instead; an archive (writeObject) holds them in binary.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +28,7 @@ namespace Dramelia
             public GraphicsPen Pen;
             public GbMaterial Material;
             public Ge3dPoint[] Points;
+            public bool Drawn;
         }
 
         public GbModel m_model;
@@ -36,6 +38,7 @@ namespace Dramelia
         public readonly List<GbLight> Lights = new List<GbLight>();
         public int GroupDepth;
         private bool m_live;
+        private readonly List<GbLight> m_drawnLights = new List<GbLight>();
 
         private static readonly List<Ge3dPoint> s_lineBuffer = new List<Ge3dPoint>();
         private static ulong s_lineBufferCapacity;
@@ -106,6 +109,7 @@ namespace Dramelia
             if (r == null) return;
             Records.RemoveAll(o => ReferenceEquals(o.Owner, owner) && o.IsLine == r.IsLine);
             r.Owner = owner;
+            r.Drawn = true;
             Records.Add(r);
         }
 
@@ -116,11 +120,29 @@ namespace Dramelia
         public void BeginSimplifyBox() { m_simplifyBox = true; }
         public void EndSimplifyBox() { m_simplifyBox = false; }
 
-        public void AddLight(GbLight light) { if (!Lights.Contains(light)) Lights.Add(light); }
+        // Lights are kept by reference: two lights of equal value are both lights.
+        public void AddLight(GbLight light)
+        {
+            if (!Lights.Exists(l => ReferenceEquals(l, light))) Lights.Add(light);
+            if (!m_drawnLights.Exists(l => ReferenceEquals(l, light))) m_drawnLights.Add(light);
+        }
 
         public void DrawBegin(GbView view, RenderingMode mode) { GroupDepth = 0; }
 
         public void DrawEnd(GbView view) { }
+
+        /// <summary>
+        /// The model has been drawn (GlRenderingContext.renderComposite, after GbModel.lightingOn):
+        /// what was not added since the model's last draw, such as a removed object, is dropped.
+        /// </summary>
+        public void EndModelDraw()
+        {
+            Records.RemoveAll(r => !r.Drawn);
+            Records.ForEach(r => r.Drawn = false);
+            Lights.RemoveAll(l => !m_drawnLights.Exists(d => ReferenceEquals(d, l)));
+            m_drawnLights.Clear();
+        }
+
         public bool IsAtmosphere() { return false; }
         public bool IsLive() { return m_live; }
         public void StartLive() { m_live = true; }
@@ -140,9 +162,55 @@ namespace Dramelia
         public List<PickingInfo> PickByRender(GlRenderingContext rc, int x, int y, int width, int height) { return null; }
         public PickingInfo PickWorld(GlRenderingContext rc, Ge3dPoint origin, Ge3dPoint direction, ref Ge3dPoint hit) { return null; }
 
-        /// <summary>The scene graph keeps no state of its own in an archive: version 0, no data.</summary>
-        public void writeObject(ObjectWriter writer) { writer.write7BitEncodedInt(0); }
-        public void readFrom(BinaryReader reader) { }
+        /// <summary>
+        /// Version 1; the records (line or mesh, point count, points); the lights (type, ARGB colour,
+        /// intensity, position, direction). A version 0 archive holds nothing.
+        /// </summary>
+        public void writeObject(ObjectWriter writer)
+        {
+            writer.write7BitEncodedInt(1);
+            writer.write7BitEncodedInt(Records.Count);
+            foreach (Record r in Records)
+            {
+                writer.write(r.IsLine);
+                writer.write7BitEncodedInt(r.Points.Length);
+                foreach (Ge3dPoint p in r.Points) p.writeTo(writer.writer);
+            }
+            writer.write7BitEncodedInt(Lights.Count);
+            foreach (GbLight l in Lights)
+            {
+                writer.write(l.GetType().FullName);
+                writer.write(l.color.ToArgb());
+                writer.write(l.intensity);
+                l.position.writeTo(writer.writer);
+                l.direction.writeTo(writer.writer);
+            }
+        }
+
+        public void readFrom(BinaryReader reader)
+        {
+            Records.Clear();
+            Lights.Clear();
+            if (StObject.Read7BitEncodedInt(reader) == 0) return;
+            for (int n = StObject.Read7BitEncodedInt(reader); n > 0; n--)
+            {
+                Record r = new Record { IsLine = reader.ReadBoolean(), Points = new Ge3dPoint[StObject.Read7BitEncodedInt(reader)] };
+                for (int i = 0; i < r.Points.Length; i++) r.Points[i].readFrom(reader);
+                Records.Add(r);
+            }
+            for (int n = StObject.Read7BitEncodedInt(reader); n > 0; n--)
+            {
+                GbLight l = (GbLight)Activator.CreateInstance(typeof(GbLight).Assembly.GetType(StObject.ReadString(reader)));
+                l.color = System.Drawing.Color.FromArgb(reader.ReadInt32());
+                l.intensity = reader.ReadDouble();
+                Ge3dPoint p = new Ge3dPoint(), d = new Ge3dPoint();
+                p.readFrom(reader);
+                d.readFrom(reader);
+                l.position = p;
+                l.direction = d;
+                Lights.Add(l);
+            }
+        }
 
         /// <summary>
         /// Export. The native exporter's format is not available, so the recorded scene is written
@@ -178,6 +246,7 @@ namespace Dramelia
             m_handles.Clear();
             Records.Clear();
             Lights.Clear();
+            m_drawnLights.Clear();
         }
     }
 }

@@ -389,16 +389,37 @@ namespace Dramelia.Tests
         {
             GbModel model = ModelTests.NewModel(out GbLinkedLayer layer);
             model.addEntity(Box(0, 0, 0, 1));
+            Gb3dIndexedFaceSet pyramid = new Gb3dIndexedFaceSet(new Ge3dIndexedFaceSet(Square3d(5, 0, 2, 0).Concat(new[] { new Ge3dPoint(6, 1, 2) }).ToArray(),
+                new List<int[]> { new[] { 0, 3, 2, 1 }, new[] { 0, 1, 4 }, new[] { 1, 2, 4 }, new[] { 2, 3, 4 }, new[] { 3, 0, 4 } }, null, null));
+            model.addEntity(pyramid);
             model.currentGroup = layer;
+            // a sky light equal in value to the sun is a light of its own
+            model.addLight(new GbPointLight { position = new Ge3dPoint(1, 2, 3), intensity = 2 });
+            model.addLight(new GbParallelLight());
+            model.addLight(new GbSkyLight());
             GbView view = new GbView();
             view.model = model;
-            model.renderOn(new GlRenderingContext(view));
+            GlRenderingContext rc = new GlRenderingContext(view);
+            model.lightingOn(rc);
+            model.renderOn(rc);
 
+            // the archive holds the recorded meshes with their points and the lights, and reads back
             string sg = Path.Combine(Path.GetTempPath(), "dramelia-scene-test.sg");
             File.WriteAllText(sg, "older and longer content");
             Assert.True(SGSaver.Save(sg, model));
-            Assert.Equal(new byte[] { 0 }, File.ReadAllBytes(sg));
+            SGSceneGraph back = new SGSceneGraph(null);
+            using (BinaryReader reader = new BinaryReader(File.OpenRead(sg)))
+                back.readFrom(reader);
+            Assert.Equal(model.sceneGraph.Records.Select(r => Fmt(r.Points)), back.Records.Select(r => Fmt(r.Points)));
+            Assert.Equal(new[] { 36, 18 }, back.Records.Select(r => r.Points.Length));
+            Assert.Equal(new[] { typeof(GbPointLight), typeof(GbParallelLight), typeof(GbSkyLight) }, back.Lights.Select(l => l.GetType()));
+            Assert.Equal(new Ge3dPoint(1, 2, 3), back.Lights[0].position);
+            Assert.Equal(2.0, back.Lights[0].intensity);
 
+            // drawn again without the pyramid: the export has the box alone
+            model.removeEntity(pyramid, 0);
+            model.lightingOn(rc);
+            model.renderOn(rc);
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dramelia-fbx-test")).FullName;
             string fbx = Path.Combine(folder, "scene.fbx");
             File.Delete(fbx);
@@ -407,9 +428,10 @@ namespace Dramelia.Tests
             // the export goes through a temporary folder that is removed afterwards
             Assert.Equal(tempFiles, Directory.GetFileSystemEntries(Path.GetTempPath(), "*.fbx").Length);
             string[] lines = File.ReadAllLines(fbx);
+            Assert.Equal(3, lines.Length);
             Assert.Equal("SG-STANDIN 1", lines[0]);
             Assert.Equal("mesh 36", string.Join(" ", lines[1].Split(' ').Take(2)));
-            Assert.Equal("lights 0", lines.Last());
+            Assert.Equal("lights 3", lines.Last());
         }
     }
 }
