@@ -381,6 +381,10 @@ namespace Dramelia.Tests
             GbMaterial red = new GbMaterial(Color.Red);
             plate.material = red;
             Assert.Equal(15.0, ExportAndLoadAreas(model, plate, red).Sum(), 9);
+            // a circle (a polyline of arc vertices) is written flattened, not cut to its vertex points
+            Gb3dCircle circle = new Gb3dCircle(new Ge3dCircle(new Ge3dMatrix(), 2.0, true));
+            model.addEntity(circle);
+            Assert.InRange(ExportAndLoadAreas(model, circle, red).Single(), 12.4, 4 * Math.PI);
         }
 
         // J40

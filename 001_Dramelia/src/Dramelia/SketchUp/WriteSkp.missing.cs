@@ -35,11 +35,12 @@ namespace Dramelia.SketchUp
 		}
 
 		/// <summary>
-		/// Adds a closed polyline as one face: its points (without a repeated closing point) as the
-		/// outer loop, its holes as inner loops.
+		/// Adds a closed polyline as one face: its points, arcs flattened (without a repeated closing
+		/// point), as the outer loop, its holes as inner loops.
 		/// </summary>
 		public void writePolyline(hf geom_input, Ge3dPolyline polyline, GbMaterial material)
 		{
+			polyline = polyline.asPolylineSegments();
 			int[] outer = addLoopVertices(geom_input, polyline.points);
 			List<int[]> inner = new List<int[]>();
 			if (polyline.hasHole())
