@@ -388,9 +388,6 @@ internal partial class Module1
 			if (DoWrap.IsQuit)
 			{
 				*(sbyte*)status = 22;
-				// Unlike the other two progress callbacks, a quit here ends the whole process
-				// instead of only stopping the operation.
-				Process.GetCurrentProcess().Kill();
 				return j.Stop;
 			}
 		}

@@ -163,13 +163,12 @@ namespace Dramelia.Tests
         }
 
         // Runs a wrap; returns the triangles written (three corners each), or null when execute fails.
-        // The octree stage gets no callback: a quit there kills the process (Module1.InvokeOctreeCallback).
         static List<Ge3dPoint[]> Wrap(DoWrap wrap, List<Gb3dIndexedFaceSet> body, List<Gb3dIndexedFaceSet> holes, double pixel,
-            ProgressFunc thick = null, ProgressFunc wrapping = null, ProgressFunc output = null)
+            ProgressFunc thick = null, ProgressFunc wrapping = null, ProgressFunc output = null, ProgressFunc octree = null)
         {
             MemoryStream ms = new MemoryStream();
             ObjectWriter writer = new ObjectWriter(ms, 10);
-            bool ok = wrap.execute(thick, null, wrapping, output, null,
+            bool ok = wrap.execute(thick, octree, wrapping, output, null,
                 pixel, 1.0, false, 0.0, body, new List<Gb3dIndexedFaceSet>(), holes, writer);
             if (!ok)
                 return null;
@@ -257,6 +256,14 @@ namespace Dramelia.Tests
             Assert.Null(Wrap(quitOutput, cube, null, 1.0, null, null, (p, f) => quitOutput.setQuit()));
             Assert.Equal(WrapStatus.WrapQuit, quitOutput.wrapStatus);
             Assert.Equal(Math.Min(1024, solidCount), quitOutput.m_nTotalTriangles);
+            // a quit in the octree stage stops the wrap alone, and the next run starts clean
+            List<Gb3dIndexedFaceSet> twoBoxes = new List<Gb3dIndexedFaceSet> { Box(0, 0, 0, 4), Box(10, 0, 0, 2) };
+            DoWrap quitOctree = new DoWrap();
+            Assert.Null(Wrap(quitOctree, twoBoxes, null, 1.0, null, null, null, (p, f) => quitOctree.setQuit()));
+            Assert.Equal(WrapStatus.WrapQuit, quitOctree.wrapStatus);
+            DoWrap after = new DoWrap();
+            Assert.NotEmpty(Wrap(after, twoBoxes, null, 1.0));
+            Assert.Equal(WrapStatus.WrapErr_None, after.wrapStatus);
 
             DoWrap empty = new DoWrap();
             Assert.Null(Wrap(empty, new List<Gb3dIndexedFaceSet> { new Gb3dIndexedFaceSet(new Ge3dIndexedFaceSet(new Ge3dPoint[0], new List<int[]>(), null, null)) }, null, 1.0));
