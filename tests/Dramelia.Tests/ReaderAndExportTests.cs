@@ -163,13 +163,12 @@ namespace Dramelia.Tests
         }
 
         // Runs a wrap; returns the triangles written (three corners each), or null when execute fails.
-        // The octree stage gets no callback: a quit there kills the process (Module1.InvokeOctreeCallback).
         static List<Ge3dPoint[]> Wrap(DoWrap wrap, List<Gb3dIndexedFaceSet> body, List<Gb3dIndexedFaceSet> holes, double pixel,
-            ProgressFunc thick = null, ProgressFunc wrapping = null, ProgressFunc output = null)
+            ProgressFunc thick = null, ProgressFunc wrapping = null, ProgressFunc output = null, ProgressFunc octree = null)
         {
             MemoryStream ms = new MemoryStream();
             ObjectWriter writer = new ObjectWriter(ms, 10);
-            bool ok = wrap.execute(thick, null, wrapping, output, null,
+            bool ok = wrap.execute(thick, octree, wrapping, output, null,
                 pixel, 1.0, false, 0.0, body, new List<Gb3dIndexedFaceSet>(), holes, writer);
             if (!ok)
                 return null;
@@ -257,6 +256,14 @@ namespace Dramelia.Tests
             Assert.Null(Wrap(quitOutput, cube, null, 1.0, null, null, (p, f) => quitOutput.setQuit()));
             Assert.Equal(WrapStatus.WrapQuit, quitOutput.wrapStatus);
             Assert.Equal(Math.Min(1024, solidCount), quitOutput.m_nTotalTriangles);
+            // a quit in the octree stage stops the wrap alone, and the next run starts clean
+            List<Gb3dIndexedFaceSet> twoBoxes = new List<Gb3dIndexedFaceSet> { Box(0, 0, 0, 4), Box(10, 0, 0, 2) };
+            DoWrap quitOctree = new DoWrap();
+            Assert.Null(Wrap(quitOctree, twoBoxes, null, 1.0, null, null, null, (p, f) => quitOctree.setQuit()));
+            Assert.Equal(WrapStatus.WrapQuit, quitOctree.wrapStatus);
+            DoWrap after = new DoWrap();
+            Assert.NotEmpty(Wrap(after, twoBoxes, null, 1.0));
+            Assert.Equal(WrapStatus.WrapErr_None, after.wrapStatus);
 
             DoWrap empty = new DoWrap();
             Assert.Null(Wrap(empty, new List<Gb3dIndexedFaceSet> { new Gb3dIndexedFaceSet(new Ge3dIndexedFaceSet(new Ge3dPoint[0], new List<int[]>(), null, null)) }, null, 1.0));
@@ -381,6 +388,10 @@ namespace Dramelia.Tests
             GbMaterial red = new GbMaterial(Color.Red);
             plate.material = red;
             Assert.Equal(15.0, ExportAndLoadAreas(model, plate, red).Sum(), 9);
+            // a circle (a polyline of arc vertices) is written flattened, not cut to its vertex points
+            Gb3dCircle circle = new Gb3dCircle(new Ge3dCircle(new Ge3dMatrix(), 2.0, true));
+            model.addEntity(circle);
+            Assert.InRange(ExportAndLoadAreas(model, circle, red).Single(), 12.4, 4 * Math.PI);
         }
 
         // J40
@@ -389,16 +400,37 @@ namespace Dramelia.Tests
         {
             GbModel model = ModelTests.NewModel(out GbLinkedLayer layer);
             model.addEntity(Box(0, 0, 0, 1));
+            Gb3dIndexedFaceSet pyramid = new Gb3dIndexedFaceSet(new Ge3dIndexedFaceSet(Square3d(5, 0, 2, 0).Concat(new[] { new Ge3dPoint(6, 1, 2) }).ToArray(),
+                new List<int[]> { new[] { 0, 3, 2, 1 }, new[] { 0, 1, 4 }, new[] { 1, 2, 4 }, new[] { 2, 3, 4 }, new[] { 3, 0, 4 } }, null, null));
+            model.addEntity(pyramid);
             model.currentGroup = layer;
+            // a sky light equal in value to the sun is a light of its own
+            model.addLight(new GbPointLight { position = new Ge3dPoint(1, 2, 3), intensity = 2 });
+            model.addLight(new GbParallelLight());
+            model.addLight(new GbSkyLight());
             GbView view = new GbView();
             view.model = model;
-            model.renderOn(new GlRenderingContext(view));
+            GlRenderingContext rc = new GlRenderingContext(view);
+            model.lightingOn(rc);
+            model.renderOn(rc);
 
+            // the archive holds the recorded meshes with their points and the lights, and reads back
             string sg = Path.Combine(Path.GetTempPath(), "dramelia-scene-test.sg");
             File.WriteAllText(sg, "older and longer content");
             Assert.True(SGSaver.Save(sg, model));
-            Assert.Equal(new byte[] { 0 }, File.ReadAllBytes(sg));
+            SGSceneGraph back = new SGSceneGraph(null);
+            using (BinaryReader reader = new BinaryReader(File.OpenRead(sg)))
+                back.readFrom(reader);
+            Assert.Equal(model.sceneGraph.Records.Select(r => Fmt(r.Points)), back.Records.Select(r => Fmt(r.Points)));
+            Assert.Equal(new[] { 36, 18 }, back.Records.Select(r => r.Points.Length));
+            Assert.Equal(new[] { typeof(GbPointLight), typeof(GbParallelLight), typeof(GbSkyLight) }, back.Lights.Select(l => l.GetType()));
+            Assert.Equal(new Ge3dPoint(1, 2, 3), back.Lights[0].position);
+            Assert.Equal(2.0, back.Lights[0].intensity);
 
+            // drawn again without the pyramid: the export has the box alone
+            model.removeEntity(pyramid, 0);
+            model.lightingOn(rc);
+            model.renderOn(rc);
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dramelia-fbx-test")).FullName;
             string fbx = Path.Combine(folder, "scene.fbx");
             File.Delete(fbx);
@@ -407,9 +439,10 @@ namespace Dramelia.Tests
             // the export goes through a temporary folder that is removed afterwards
             Assert.Equal(tempFiles, Directory.GetFileSystemEntries(Path.GetTempPath(), "*.fbx").Length);
             string[] lines = File.ReadAllLines(fbx);
+            Assert.Equal(3, lines.Length);
             Assert.Equal("SG-STANDIN 1", lines[0]);
             Assert.Equal("mesh 36", string.Join(" ", lines[1].Split(' ').Take(2)));
-            Assert.Equal("lights 0", lines.Last());
+            Assert.Equal("lights 3", lines.Last());
         }
     }
 }
