@@ -298,12 +298,23 @@ namespace Dramelia
         }
 
         /// <summary>
-        /// Snaps to the nearest of the given world points (a circle's or ellipse's centre or
-        /// quadrant points), moved by jointMatrix when there is one, within the snap box, when
-        /// code is set in ObjectSnap. The snap point is left in view coordinates and
-        /// view.oSnapCode is set to code.
+        /// Snaps a circle's or ellipse's curve (skinned) to its centre, then to those of its
+        /// quadrant points that lie on it (all of them when periodic), each when its bit is set in
+        /// ObjectSnap, moved by jointMatrix when there is one, within the snap box. The snap point
+        /// is left in view coordinates and view.oSnapCode is set.
         /// </summary>
-        public static bool oSnapPoints(GbView view, Point point, ref Ge3dPoint snapPoint, Ge3dPoint[] points, Ge3dMatrix jointMatrix, OSnap code)
+        public static bool oSnapCenterQuadrant(GbView view, Point point, ref Ge3dPoint snapPoint, Ge3dCurve curve, bool periodic, Ge3dPoint center, Ge3dPoint[] quadrants, Ge3dMatrix jointMatrix)
+        {
+            return oSnapPoints(view, point, ref snapPoint, new Ge3dPoint[] { center }, jointMatrix, OSnap.Center)
+                || oSnapPoints(view, point, ref snapPoint, Array.FindAll(quadrants, q => periodic || curve.contains(ref q)), jointMatrix, OSnap.Quadrant);
+        }
+
+        /// <summary>
+        /// Snaps to the nearest of the given world points, moved by jointMatrix when there is one,
+        /// within the snap box, when code is set in ObjectSnap. The snap point is left in view
+        /// coordinates and view.oSnapCode is set to code.
+        /// </summary>
+        private static bool oSnapPoints(GbView view, Point point, ref Ge3dPoint snapPoint, Ge3dPoint[] points, Ge3dMatrix jointMatrix, OSnap code)
         {
             GbProjection projection = view.projection;
             if (projection == null || (GbSystemVariable.GetInt32((int)VReg.ObjectSnap) & (int)code) == 0) return false;

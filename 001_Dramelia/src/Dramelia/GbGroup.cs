@@ -89,19 +89,7 @@ namespace Dramelia
         // Flattened as GbRepeat.explode does: nested composites explode in place, leaves are copied.
         public override List<GbObject> explode()
         {
-            List<GbObject> resultList = new List<GbObject>();
-            foreach (GbObject obj in this)
-            {
-                if (obj.isComposite())
-                {
-                    List<GbObject> tmp = obj.explode();
-                    if (tmp != null)
-                        resultList.AddRange(tmp);
-                }
-                else
-                    resultList.Add(obj.copy());
-            }
-            return (resultList.Count == 0) ? null : resultList;
+            return GbRepeat.Explode(this);
         }
 
         /// <summary>

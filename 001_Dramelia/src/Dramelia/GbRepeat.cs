@@ -106,8 +106,14 @@ namespace Dramelia
 
         public override List<GbObject> explode()
         {
+            return Explode(this);
+        }
+
+        // Nested composites explode in place, leaves are copied (also GbGroup.explode).
+        internal static List<GbObject> Explode(GbLinkedComposite composite)
+        {
             List<GbObject> resultList = new List<GbObject>();
-            foreach (GbObject obj in this)
+            foreach (GbObject obj in composite)
             {
                 if (obj.isComposite())
                 {

@@ -805,10 +805,7 @@ namespace Dramelia
         public override bool oSnap(GbView view, Point point, ref Ge3dPoint snapPoint)
         {
             Ge3dCircle circle=(Ge3dCircle)this.applySkin();
-            Ge3dMatrix jointMatrix=this.getJointMatrix(view.projection);
-            Ge3dPoint[] quadrants=Array.FindAll(circle.getQuadrant(), q => circle.isPeriodic() || circle.contains(ref q));
-            return GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, new Ge3dPoint[] { circle.location }, jointMatrix, OSnap.Center)
-                || GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, quadrants, jointMatrix, OSnap.Quadrant)
+            return GbGraphicsWork.oSnapCenterQuadrant(view, point, ref snapPoint, circle, circle.isPeriodic(), circle.location, circle.getQuadrant(), this.getJointMatrix(view.projection))
                 || base.oSnap(view, point, ref snapPoint);
         }
         public override Ge2dCurve as2dCurve()

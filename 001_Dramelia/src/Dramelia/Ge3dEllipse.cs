@@ -751,10 +751,7 @@ namespace Dramelia
         public override bool oSnap(GbView view, Point point, ref Ge3dPoint snapPoint)
         {
             Ge3dEllipse ellipse = (Ge3dEllipse)this.applySkin();
-            Ge3dMatrix jointMatrix = this.getJointMatrix(view.projection);
-            Ge3dPoint[] quadrants = Array.FindAll(ellipse.getQuadrant(), q => ellipse.isPeriodic() || ellipse.contains(ref q));
-            return GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, new Ge3dPoint[] { ellipse.location }, jointMatrix, OSnap.Center)
-                || GbGraphicsWork.oSnapPoints(view, point, ref snapPoint, quadrants, jointMatrix, OSnap.Quadrant)
+            return GbGraphicsWork.oSnapCenterQuadrant(view, point, ref snapPoint, ellipse, ellipse.isPeriodic(), ellipse.location, ellipse.getQuadrant(), this.getJointMatrix(view.projection))
                 || base.oSnap(view, point, ref snapPoint);
         }
 
