@@ -99,6 +99,22 @@ namespace Dramelia.Tests
             Assert.False(Ge2dSetOperation.IncludeCurve(new Ge2dLine(ref a, ref b), Square(0, 0, 10)));
         }
 
+        // A curve that touches another only up to rounding noise (sin π ≠ 0) still meets it.
+        [Fact]
+        public void RegionsAndBooleansMeetAtRoundingNoise()
+        {
+            var circle = new Ge2dCircle(new Ge2dPoint(0, 0), 1);
+            Ge2dPoint a = new Ge2dPoint(-2, 0), b = new Ge2dPoint(2, 0);
+            List<Ge2dPolyline> halves = Ge2dMakePolygon.Min(new List<Ge2dCurve> { circle, new Ge2dLine(ref a, ref b) });
+            Assert.Equal(2, halves.Count);
+            Assert.Equal(Math.PI / 2, Math.Abs(halves[0].Area()), 4);
+            Assert.Equal(Math.PI / 2, Math.Abs(halves[1].Area()), 4);
+            int result = 0;
+            Ge2dPolyline Rect() { return new Ge2dPolyline(new[] { a, b, new Ge2dPoint(2, 3), new Ge2dPoint(-2, 3) }, true); }
+            Assert.Equal(10.4292, Math.Abs(Ge2dSetOperation.Diff(Rect(), circle.asPolyline(), ref result)[0].Area()), 4);
+            Assert.Equal(13.5708, Math.Abs(Ge2dSetOperation.Union(Rect(), circle.asPolyline(), ref result)[0].Area()), 4);
+        }
+
         // J7
         [Fact]
         public void OffsetPolylineAndEdge()

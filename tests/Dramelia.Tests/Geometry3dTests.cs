@@ -164,6 +164,23 @@ namespace Dramelia.Tests
             Assert.Equal(12, areas[1], 9);
         }
 
+        // The prism (0,0),(4,0),(0,3) × z 0..2 with outward faces; its slanted face meets a box
+        // only up to rounding noise.
+        static List<Ge3dCurve> TriPrism()
+        {
+            Ge3dPoint a = Q(0, 0, 0), b = Q(4, 0, 0), c = Q(0, 3, 0), A = Q(0, 0, 2), B = Q(4, 0, 2), C = Q(0, 3, 2);
+            var f = new[] { new[] { a, c, b }, new[] { A, B, C }, new[] { a, b, B, A }, new[] { b, c, C, B }, new[] { c, a, A, C } };
+            return new List<Ge3dCurve>(Array.ConvertAll(f, p => (Ge3dCurve)new Ge3dPolyline(p, true)));
+        }
+
+        [Fact]
+        public void PolyhedralBooleansCutASlantedFace()
+        {
+            int r = 0;
+            Assert.Equal(23.0 / 6, Volume(Ge3dSetOperation.Inter(TriPrism(), Box(0, 0, 0, 2, 2, 1), ref r)), 6);
+            Assert.Equal(49.0 / 6, Volume(Ge3dSetOperation.Diff(TriPrism(), Box(0, 0, 0, 2, 2, 1), ref r)), 6);
+        }
+
         // J14
         [Fact]
         public void MeshBuildCutAndPushPull()

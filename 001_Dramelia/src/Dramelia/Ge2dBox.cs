@@ -39,8 +39,9 @@ namespace Dramelia
         public Ge2dPoint center() { return new Ge2dPoint((p0.x + p1.x) / 2, (p0.y + p1.y) / 2); }
         public double width() { return p1.x - p0.x; }
 
-        public bool containsOrTouches(ref Ge2dPoint p) { return p0.x <= p.x && p.x <= p1.x && p0.y <= p.y && p.y <= p1.y; }
+        // Touching allows a gap up to Tolerance2.Tol, so rounding noise does not part touching boxes.
+        public bool containsOrTouches(ref Ge2dPoint p) { double t = Tolerance2.Tol; return p0.x - t <= p.x && p.x <= p1.x + t && p0.y - t <= p.y && p.y <= p1.y + t; }
         public bool containsOrTouches(Ge2dBox b) { return containsOrTouches(ref b.p0) && containsOrTouches(ref b.p1); }
-        public bool intersectsOrTouches(Ge2dBox b) { return p0.x <= b.p1.x && b.p0.x <= p1.x && p0.y <= b.p1.y && b.p0.y <= p1.y; }
+        public bool intersectsOrTouches(Ge2dBox b) { double t = Tolerance2.Tol; return p0.x <= b.p1.x + t && b.p0.x <= p1.x + t && p0.y <= b.p1.y + t && b.p0.y <= p1.y + t; }
     }
 }

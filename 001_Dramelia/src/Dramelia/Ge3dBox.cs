@@ -36,13 +36,16 @@ namespace Dramelia
         public double width() { return p1.x - p0.x; }
         public double height() { return p1.y - p0.y; }
 
+        // Touching allows a gap up to Tolerance2.Tol, so rounding noise does not part touching boxes.
         public bool containsOrTouches(ref Ge3dPoint p)
         {
-            return p0.x <= p.x && p.x <= p1.x && p0.y <= p.y && p.y <= p1.y && p0.z <= p.z && p.z <= p1.z;
+            double t = Tolerance2.Tol;
+            return p0.x - t <= p.x && p.x <= p1.x + t && p0.y - t <= p.y && p.y <= p1.y + t && p0.z - t <= p.z && p.z <= p1.z + t;
         }
         public bool intersectsOrTouches(Ge3dBox b)
         {
-            return p0.x <= b.p1.x && b.p0.x <= p1.x && p0.y <= b.p1.y && b.p0.y <= p1.y && p0.z <= b.p1.z && b.p0.z <= p1.z;
+            double t = Tolerance2.Tol;
+            return p0.x <= b.p1.x + t && b.p0.x <= p1.x + t && p0.y <= b.p1.y + t && b.p0.y <= p1.y + t && p0.z <= b.p1.z + t && b.p0.z <= p1.z + t;
         }
     }
 }
