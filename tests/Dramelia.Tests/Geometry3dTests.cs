@@ -181,6 +181,18 @@ namespace Dramelia.Tests
             Assert.Equal(49.0 / 6, Volume(Ge3dSetOperation.Diff(TriPrism(), Box(0, 0, 0, 2, 2, 1), ref r)), 6);
         }
 
+        // B-rep booleans of the prism built from faces: the result's T-vertices lie on any edge
+        // of its triangles, and each must be split for the shell to close.
+        [Fact]
+        public void SolidBooleansSplitTVerticesOnAnyEdge()
+        {
+            Ge3dSolid prism = Ge3dSolid.FromCurves(TriPrism()), box = Ge3dSolid.FromCurves(Box(0, 0, 0, 2, 2, 1));
+            Assert.Equal(23.0 / 6, prism.setOpIntersection(box)[0].getVolume(), 6);
+            Assert.Equal(73.0 / 6, prism.setOpUnion(box)[0].getVolume(), 6);
+            Assert.Equal(49.0 / 6, prism.setOpDifference(box)[0].getVolume(), 6);
+            Assert.Equal(1.0 / 6, box.setOpDifference(prism)[0].getVolume(), 6);
+        }
+
         // J14
         [Fact]
         public void MeshBuildCutAndPushPull()

@@ -158,14 +158,18 @@ namespace Dramelia
 				{
 					// edgeの中腹に頂点があるか
 					v = divisionPoint(e0);
-					// The walk stops at the first edge with no inner vertex, so later edges of
-					// this face are not checked in this pass.
+					// An edge with no inner vertex is passed over, so every edge of this face is
+					// checked.
 					if (v < 0)
 					{
-						break;
+						e0 = e0.next;
+						continue;
 					}
 					// edge を分ける
 					divisionEdge(e0, m_vertices[v].point);
+					// The face starts at A→P from now on, as its old start edge may have gone to
+					// the new triangle; the walk ends when it comes back round to A→P.
+					face.edge = e0;
 
 					// After a split the face is still a triangle, and next is the new edge P→C, so
 					// that edge is tested too.
