@@ -234,6 +234,25 @@ namespace Dramelia.Tests
             Assert.Equal(1.5 + Math.Sqrt(3) / 2, set.area(), 9);
         }
 
+        // A unit cube of 12 outward triangles: its side faces stand on a segment in xy, so a
+        // pyramid base there has zero length and adds nothing.
+        [Fact]
+        public void TriangleSetVolumeWithVerticalFaces()
+        {
+            Ge3dPoint[] c = { Q(0, 0, 0), Q(1, 0, 0), Q(1, 1, 0), Q(0, 1, 0), Q(0, 0, 1), Q(1, 0, 1), Q(1, 1, 1), Q(0, 1, 1) };
+            var v = new List<Ellano3dStriVertex>();
+            for (int i = 0; i < 8; i++) v.Add(new Ellano3dStriVertex(i, null, new Ellano3dPoint(c[i]), new Ellano3dPoint(Q(0, 0, 1)), false));
+            var f = new List<Ellano3dStriFace>();
+            foreach (int[] q in new[] { new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }, new[] { 0, 1, 5, 4 }, new[] { 1, 2, 6, 5 }, new[] { 2, 3, 7, 6 }, new[] { 3, 0, 4, 7 } })
+            {
+                f.Add(new Ellano3dStriFace(v[q[0]], v[q[1]], v[q[2]], null, null, null, false));
+                f.Add(new Ellano3dStriFace(v[q[0]], v[q[2]], v[q[3]], null, null, null, false));
+            }
+            var cube = new Ellano3dSetOfTriangles(v, null, f, null, null);
+            Assert.Equal(1, cube.volume(), 9);
+            Assert.Equal(1, cube.volumeWithPlane(new Ellano3dPlane(new Ellano3dPoint(c[0]), new Ellano3dPoint(Q(0, 0, 1)), new Ellano3dPoint(Q(1, 0, 0)))), 9);
+        }
+
         // J3
         [Fact]
         public void Circle3dThroughPointsEvaluateAndBox()

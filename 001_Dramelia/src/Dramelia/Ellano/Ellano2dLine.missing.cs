@@ -53,11 +53,12 @@ namespace Dramelia.Ellano
             return new EllanoNurbs(1, new double[] { 0.0, 0.0, 1.0, 1.0 }, new double[][] { EllanoNurbs.H(a.X, a.Y, a.Z, 1.0), EllanoNurbs.H(b.X, b.Y, b.Z, 1.0) });
         }
 
-        /// <summary>The one foot of the perpendicular from p.</summary>
+        /// <summary>The one foot of the perpendicular from p; a zero-length line projects to its own point (t = 0).</summary>
         public override List<EllanoPoint> projectionsWith(EllanoPoint p, [MarshalAs(UnmanagedType.U1)] bool withEnds)
         {
             double[] d = derivAt(0.0), q = new double[] { m_point.x, m_point.y, 0.0 };
-            double t = Vec.Dot(new double[] { p.X - q[0], p.Y - q[1], p.Z - q[2] }, d) / Vec.Dot(d, d);
+            double l2 = Vec.Dot(d, d);
+            double t = l2 == 0.0 ? 0.0 : Vec.Dot(new double[] { p.X - q[0], p.Y - q[1], p.Z - q[2] }, d) / l2;
             return new List<EllanoPoint> { pointOn(t) };
         }
     }
