@@ -164,6 +164,35 @@ namespace Dramelia.Tests
             Assert.Equal(12, areas[1], 9);
         }
 
+        // The prism (0,0),(4,0),(0,3) × z 0..2 with outward faces; its slanted face meets a box
+        // only up to rounding noise.
+        static List<Ge3dCurve> TriPrism()
+        {
+            Ge3dPoint a = Q(0, 0, 0), b = Q(4, 0, 0), c = Q(0, 3, 0), A = Q(0, 0, 2), B = Q(4, 0, 2), C = Q(0, 3, 2);
+            var f = new[] { new[] { a, c, b }, new[] { A, B, C }, new[] { a, b, B, A }, new[] { b, c, C, B }, new[] { c, a, A, C } };
+            return new List<Ge3dCurve>(Array.ConvertAll(f, p => (Ge3dCurve)new Ge3dPolyline(p, true)));
+        }
+
+        [Fact]
+        public void PolyhedralBooleansCutASlantedFace()
+        {
+            int r = 0;
+            Assert.Equal(23.0 / 6, Volume(Ge3dSetOperation.Inter(TriPrism(), Box(0, 0, 0, 2, 2, 1), ref r)), 6);
+            Assert.Equal(49.0 / 6, Volume(Ge3dSetOperation.Diff(TriPrism(), Box(0, 0, 0, 2, 2, 1), ref r)), 6);
+        }
+
+        // B-rep booleans of the prism built from faces: the result's T-vertices lie on any edge
+        // of its triangles, and each must be split for the shell to close.
+        [Fact]
+        public void SolidBooleansSplitTVerticesOnAnyEdge()
+        {
+            Ge3dSolid prism = Ge3dSolid.FromCurves(TriPrism()), box = Ge3dSolid.FromCurves(Box(0, 0, 0, 2, 2, 1));
+            Assert.Equal(23.0 / 6, prism.setOpIntersection(box)[0].getVolume(), 6);
+            Assert.Equal(73.0 / 6, prism.setOpUnion(box)[0].getVolume(), 6);
+            Assert.Equal(49.0 / 6, prism.setOpDifference(box)[0].getVolume(), 6);
+            Assert.Equal(1.0 / 6, box.setOpDifference(prism)[0].getVolume(), 6);
+        }
+
         // J14
         [Fact]
         public void MeshBuildCutAndPushPull()
@@ -203,6 +232,25 @@ namespace Dramelia.Tests
             Ellano3dSetOfTriangles set = Tetra();
             Assert.Equal(1.0 / 6, set.volume(), 9);
             Assert.Equal(1.5 + Math.Sqrt(3) / 2, set.area(), 9);
+        }
+
+        // A unit cube of 12 outward triangles: its side faces stand on a segment in xy, so a
+        // pyramid base there has zero length and adds nothing.
+        [Fact]
+        public void TriangleSetVolumeWithVerticalFaces()
+        {
+            Ge3dPoint[] c = { Q(0, 0, 0), Q(1, 0, 0), Q(1, 1, 0), Q(0, 1, 0), Q(0, 0, 1), Q(1, 0, 1), Q(1, 1, 1), Q(0, 1, 1) };
+            var v = new List<Ellano3dStriVertex>();
+            for (int i = 0; i < 8; i++) v.Add(new Ellano3dStriVertex(i, null, new Ellano3dPoint(c[i]), new Ellano3dPoint(Q(0, 0, 1)), false));
+            var f = new List<Ellano3dStriFace>();
+            foreach (int[] q in new[] { new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }, new[] { 0, 1, 5, 4 }, new[] { 1, 2, 6, 5 }, new[] { 2, 3, 7, 6 }, new[] { 3, 0, 4, 7 } })
+            {
+                f.Add(new Ellano3dStriFace(v[q[0]], v[q[1]], v[q[2]], null, null, null, false));
+                f.Add(new Ellano3dStriFace(v[q[0]], v[q[2]], v[q[3]], null, null, null, false));
+            }
+            var cube = new Ellano3dSetOfTriangles(v, null, f, null, null);
+            Assert.Equal(1, cube.volume(), 9);
+            Assert.Equal(1, cube.volumeWithPlane(new Ellano3dPlane(new Ellano3dPoint(c[0]), new Ellano3dPoint(Q(0, 0, 1)), new Ellano3dPoint(Q(1, 0, 0)))), 9);
         }
 
         // J3
