@@ -215,8 +215,7 @@ namespace Dramelia
             GbProjection projection = view.projection;
             if (projection == null || count == 0) return false;
             int mode = GbSystemVariable.GetInt32((int)VReg.ObjectSnap);
-            double box = GbSystemVariable.GetInt32((int)VReg.SnapBoxSize);
-            if (box <= 0.0) box = 8.0;
+            double box = snapBox();
             Ge3dPoint[] vpts = new Ge3dPoint[count];
             Ge3dPoint[] spts = new Ge3dPoint[count];
             bool[] ok = new bool[count];
@@ -318,8 +317,7 @@ namespace Dramelia
         {
             GbProjection projection = view.projection;
             if (projection == null || (GbSystemVariable.GetInt32((int)VReg.ObjectSnap) & (int)code) == 0) return false;
-            double best = GbSystemVariable.GetInt32((int)VReg.SnapBoxSize);
-            if (best <= 0.0) best = 8.0;
+            double best = snapBox();
             bool hit = false;
             foreach (Ge3dPoint w in points)
             {
@@ -342,8 +340,7 @@ namespace Dramelia
             GbProjection projection = view.projection;
             if (projection == null || uSize < 1 || vSize < 1) return false;
             int mode = GbSystemVariable.GetInt32((int)VReg.ObjectSnap);
-            double box = GbSystemVariable.GetInt32((int)VReg.SnapBoxSize);
-            if (box <= 0.0) box = 8.0;
+            double box = snapBox();
             int n = uSize * vSize;
             double best = box;
             OSnap code = OSnap.Null;
@@ -420,6 +417,13 @@ namespace Dramelia
         {
             double x = b.x - a.x, y = b.y - a.y, z = b.z - a.z;
             return Math.Sqrt(x * x + y * y + z * z);
+        }
+
+        // The snap box half-size in pixels (SnapBoxSize), 8 when it is not set.
+        private static double snapBox()
+        {
+            double box = GbSystemVariable.GetInt32((int)VReg.SnapBoxSize);
+            return box <= 0.0 ? 8.0 : box;
         }
 
         private static double dist(Ge3dPoint s, double x, double y)

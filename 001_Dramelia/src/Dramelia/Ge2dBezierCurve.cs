@@ -9,7 +9,7 @@ using Dramelia.StPL;
 
 namespace Dramelia
 {
-	public partial class Ge2dBezierCurve : Ge2dCurve
+	public class Ge2dBezierCurve : Ge2dCurve
 	{
 		protected Ge2dPoint[] m_controlPoints;
 		

@@ -32,6 +32,15 @@ namespace Dramelia
 		protected Ge2dCurve()
 		{}
 
+		/// <summary>
+		/// Expands through the 3D twin (same shape at z = 0, same skins); lines, polylines and
+		/// circles have their own.
+		/// </summary>
+		public override void expand(GbGraphicsWork buffer, int startIndex, double tol)
+		{
+			as3dTwin().expand(buffer, startIndex, tol);
+		}
+
         [return: MarshalAs(UnmanagedType.U1)]
 		public override bool is2d()
 		{

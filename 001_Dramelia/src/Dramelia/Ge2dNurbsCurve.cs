@@ -14,7 +14,7 @@ namespace Dramelia
   /// degree and a closed flag. A null weight array means the curve is non-rational, so every weight
   /// reads as 1.0. For an open curve the counts are tied: knots = control points + degree + 1.
   /// </summary>
-  public partial class Ge2dNurbsCurve : Ge2dCurve
+  public class Ge2dNurbsCurve : Ge2dCurve
   {
     protected Ge2dPoint[] m_controlPoints;
     protected double[]    m_weights;

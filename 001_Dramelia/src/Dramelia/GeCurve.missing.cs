@@ -12,9 +12,18 @@ namespace Dramelia
         /// </summary>
         public override bool oSnap(GbView view, System.Drawing.Point point, ref Ge3dPoint snapPoint)
         {
+            return as3dTwin().oSnapCurve(view, point, ref snapPoint) || base.oSnap(view, point, ref snapPoint);
+        }
+
+        /// <summary>
+        /// The 3D curve (this one, or the 3D twin of a 2D curve) carrying this curve's object, so
+        /// that it is skinned and moved as this one is.
+        /// </summary>
+        internal Ge3dCurve as3dTwin()
+        {
             Ge3dCurve c = as3dCurve();
             c.obj = m_obj;
-            return c.oSnapCurve(view, point, ref snapPoint) || base.oSnap(view, point, ref snapPoint);
+            return c;
         }
 
         /// <summary>
