@@ -152,6 +152,16 @@ namespace Dramelia.Tests
             vols.Sort();
             Assert.Equal(2.8, vols[0], 6);
             Assert.Equal(5.2, vols[1], 6);
+            // a FromCurves prism keeps each side as two triangles; the plane z = 1 + 0.1x crosses
+            // their diagonals and cuts it into 5.2 and 6.8
+            Ge3dPoint[] p = { Q(0, 0, 0), Q(4, 0, 0), Q(0, 3, 0), Q(0, 0, 2), Q(4, 0, 2), Q(0, 3, 2) };
+            Ge3dSolid prism = Ge3dSolid.FromCurves(new List<Ge3dCurve> { F(p[0], p[2], p[1]), F(p[3], p[4], p[5]), F(p[0], p[1], p[4], p[3]), F(p[1], p[2], p[5], p[4]), F(p[2], p[0], p[3], p[5]) });
+            pieces = prism.slice(Plane(Q(0, 0, 1), Q(1, 0, 0.1), Q(0, 1, 0)));
+            Assert.Equal(2, pieces.Count);
+            vols = new List<double> { pieces[0].getVolume(), pieces[1].getVolume() };
+            vols.Sort();
+            Assert.Equal(5.2, vols[0], 6);
+            Assert.Equal(6.8, vols[1], 6);
         }
 
         [Fact]

@@ -148,8 +148,8 @@ namespace Dramelia
 			Edge e0;
 			int v;
 
-			// isize is read once, so faces appended by divisionEdge are not walked by this loop.
-			for (int i = 0, isize = m_faces.Count; i < isize; i++)
+			// The bound is read each time round, so the triangles divisionEdge appends are walked too.
+			for (int i = 0; i < m_faces.Count; i++)
 			{
 				var face = m_faces[i];
 				e0 = face.edge;
