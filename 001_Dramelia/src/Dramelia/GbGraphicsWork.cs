@@ -79,6 +79,16 @@ namespace Dramelia
             for (int i = 0; i < count; i++) m.applyToPoint(ref vertices[i]);
         }
 
+        /// <summary>
+        /// Moves the points by the joint matrix owner has in projection; no owner or no matrix
+        /// leaves them where they are.
+        /// </summary>
+        public void transformByJointOf(GeEntity owner, GbProjection projection)
+        {
+            Ge3dMatrix m = owner == null ? null : owner.getJointMatrix(projection);
+            if (m != null) transformBy(m);
+        }
+
         public void boundingBox(Ge3dBox box)
         {
             for (int i = 0; i < count; i++) box.addPoint(ref vertices[i]);

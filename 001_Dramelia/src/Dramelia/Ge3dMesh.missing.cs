@@ -12,8 +12,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, gc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(gc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, gc.projection);
                 buffer.displayPolyline(gc, pen);
             }
         }
@@ -24,8 +23,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, rc.projection);
                 buffer.renderPolyline(rc, pen, enableBreak);
             }
         }
@@ -40,8 +38,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, rc.projection);
                 buffer.writeLines();
                 return buffer.count > 1;
             }

@@ -13,8 +13,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, gc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = m_mesh == null ? null : m_mesh.getJointMatrix(gc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(m_mesh, gc.projection);
                 buffer.displayPolyline(gc, pen);
             }
         }
@@ -25,8 +24,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = m_mesh == null ? null : m_mesh.getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(m_mesh, rc.projection);
                 buffer.renderPolyline(rc, pen, enableBreak);
             }
         }
@@ -41,8 +39,7 @@ namespace Dramelia
             {
                 SGSceneGraph.SetLineBufferSize(0uL);
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = m_mesh == null ? null : m_mesh.getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(m_mesh, rc.projection);
                 buffer.writeLines();
                 SgMesh* lines = rc.sceneGraph.CreateSGLines(pen);
                 if (lines != null) rc.sceneGraph.AddLine(obj, lines);

@@ -14,8 +14,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, gc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = pMeshs == null ? null : pMeshs.getJointMatrix(gc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(pMeshs, gc.projection);
                 buffer.displayPolyline(gc, pen);
             }
         }
@@ -26,8 +25,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = pMeshs == null ? null : pMeshs.getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(pMeshs, rc.projection);
                 buffer.renderPolyline(rc, pen, enableBreak);
             }
         }

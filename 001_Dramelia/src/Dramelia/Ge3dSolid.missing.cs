@@ -16,8 +16,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, rc.projection);
                 buffer.renderPolyline(rc, pen, enableBreak);
             }
         }

@@ -40,8 +40,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, gc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(gc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, gc.projection);
                 buffer.displayPolyline(gc, pen);
                 GbGraphicsWork columns = new GbGraphicsWork(buffer.uSize * buffer.vSize + 1);
                 for (int i = 0; i < buffer.uSize; i++)

@@ -154,8 +154,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, Module1.ComputeSurfaceAccuracy(buffer, gc.projection, this));
-                Ge3dMatrix m = getJointMatrix(gc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, gc.projection);
                 buffer.displayPolyline(gc, pen);
             }
         }
@@ -166,8 +165,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, Module1.ComputeSurfaceAccuracy(buffer, rc.projection, this));
-                Ge3dMatrix m = getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, rc.projection);
                 buffer.renderPolyline(rc, pen, enableBreak);
             }
         }
@@ -238,8 +236,7 @@ namespace Dramelia
         {
             GbGraphicsWork w = new GbGraphicsWork(100);
             expand(w, 0, projection == null ? Tolerance2.Tol : projection.m_pixelAccuracy);
-            Ge3dMatrix m = getJointMatrix(projection);
-            if (m != null) w.transformBy(m);
+            w.transformByJointOf(this, projection);
             w.boundingBox(box, projection, 0);
         }
         public void boundingBox(Ge2dBox box)

@@ -37,8 +37,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, gc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(gc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, gc.projection);
                 if (brush != null && closed && buffer.count > 2)
                 {
                     GbProjection proj = gc.projection;
@@ -70,8 +69,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, rc.projection);
                 if (buffer.count > 1) buffer.renderPolyline(rc, pen, enableBreak);
             }
         }
@@ -86,8 +84,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                Ge3dMatrix m = getJointMatrix(rc.projection);
-                if (m != null) buffer.transformBy(m);
+                buffer.transformByJointOf(this, rc.projection);
                 buffer.writeLines();
                 return buffer.count > 1;
             }
@@ -107,8 +104,7 @@ namespace Dramelia
             using (new Lock(StObject.GlobalLocker2))
             {
                 expand(buffer, 0, projection != null ? projection.m_pixelAccuracy : Tolerance2.Tol);
-                Ge3dMatrix jm = getJointMatrix(projection);
-                if (jm != null) buffer.transformBy(jm);
+                buffer.transformByJointOf(this, projection);
                 for (int k = 0; ; k++)
                 {
                     Ge3dPolyline r = buffer._as3dPolygon(k, 0, buffer.count);
