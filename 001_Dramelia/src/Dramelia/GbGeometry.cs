@@ -359,8 +359,7 @@ namespace Dramelia
         public override void writeToSpeed(BinaryWriter writer)
         {
             base.writeToSpeed(writer);
-            using (MemoryStream ms = new MemoryStream(256))
-            using (BinaryWriter w = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, w =>
             {
                 w.Write(m_geometry != null);
                 if (m_geometry != null)
@@ -368,32 +367,25 @@ namespace Dramelia
                     w.Write((int)m_geometry.geometryType);
                     m_geometry.writeToSpeed(w);
                 }
-                StObject.WriteToBlock(w, writer);
-            }
+            });
         }
 
         public override void readFromSpeed(BinaryReader reader, GbModel model)
         {
             base.readFromSpeed(reader, model);
-            int count = StObject.Read7BitEncodedInt(reader);
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(count)))
-            using (BinaryReader r = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, r =>
             {
-                try
+                if (r.ReadBoolean())
                 {
-                    if (r.ReadBoolean())
+                    GeEntity g = GeEntity.CreateInstance((GeometryType)r.ReadInt32());
+                    if (g != null)
                     {
-                        GeEntity g = GeEntity.CreateInstance((GeometryType)r.ReadInt32());
-                        if (g != null)
-                        {
-                            g.obj = this;
-                            m_geometry = g;
-                            g.readFromSpeed(r, model);
-                        }
+                        g.obj = this;
+                        m_geometry = g;
+                        g.readFromSpeed(r, model);
                     }
                 }
-                catch (EndOfStreamException) { }
-            }
+            });
         }
     }
 }

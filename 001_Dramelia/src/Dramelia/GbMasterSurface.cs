@@ -84,35 +84,27 @@ namespace Dramelia
         public override void writeToSpeed(BinaryWriter writer)
         {
             base.writeToSpeed(writer);
-            using (MemoryStream ms = new MemoryStream(96))
-            using (BinaryWriter w = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, w =>
             {
                 StObject.WriteString(w, m_externalFile);
                 w.Write(m_material != null);
                 if (m_material != null)
                     m_material.writeToSpeed(w);
-                StObject.WriteToBlock(w, writer);
-            }
+            });
         }
 
         public override void readFromSpeed(BinaryReader reader, GbModel model)
         {
             base.readFromSpeed(reader, model);
-            int count = StObject.Read7BitEncodedInt(reader);
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(count)))
-            using (BinaryReader r = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, r =>
             {
-                try
+                m_externalFile = StObject.ReadString(r);
+                if (r.ReadBoolean())
                 {
-                    m_externalFile = StObject.ReadString(r);
-                    if (r.ReadBoolean())
-                    {
-                        m_material = new GbMaterial();
-                        m_material.readFromSpeed(r, model);
-                    }
+                    m_material = new GbMaterial();
+                    m_material.readFromSpeed(r, model);
                 }
-                catch (EndOfStreamException) { }
-            }
+            });
         }
     }
 }

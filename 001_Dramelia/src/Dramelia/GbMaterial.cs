@@ -170,8 +170,7 @@ namespace Dramelia
 
         public virtual void writeToSpeed(BinaryWriter writer)
         {
-            using (MemoryStream ms = new MemoryStream(64))
-            using (BinaryWriter w = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, w =>
             {
                 w.Write(m_diffuse.ToArgb());
                 w.Write(m_ambient.ToArgb());
@@ -182,32 +181,25 @@ namespace Dramelia
                 w.Write(m_texture != null);
                 if (m_texture != null)
                     m_texture.writeToSpeed(w);
-                StObject.WriteToBlock(w, writer);
-            }
+            });
         }
 
         public virtual void readFromSpeed(BinaryReader reader, GbModel model)
         {
-            int count = StObject.Read7BitEncodedInt(reader);
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(count)))
-            using (BinaryReader r = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, r =>
             {
-                try
+                m_diffuse = Color.FromArgb(r.ReadInt32());
+                m_ambient = Color.FromArgb(r.ReadInt32());
+                m_specular = Color.FromArgb(r.ReadInt32());
+                m_emission = Color.FromArgb(r.ReadInt32());
+                m_shininess = r.ReadSingle();
+                m_alpha = r.ReadSingle();
+                if (r.ReadBoolean())
                 {
-                    m_diffuse = Color.FromArgb(r.ReadInt32());
-                    m_ambient = Color.FromArgb(r.ReadInt32());
-                    m_specular = Color.FromArgb(r.ReadInt32());
-                    m_emission = Color.FromArgb(r.ReadInt32());
-                    m_shininess = r.ReadSingle();
-                    m_alpha = r.ReadSingle();
-                    if (r.ReadBoolean())
-                    {
-                        m_texture = new GbTexture();
-                        m_texture.readFromSpeed(r, model);
-                    }
+                    m_texture = new GbTexture();
+                    m_texture.readFromSpeed(r, model);
                 }
-                catch (EndOfStreamException) { }
-            }
+            });
         }
     }
 }

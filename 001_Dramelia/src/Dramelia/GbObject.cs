@@ -771,8 +771,7 @@ namespace Dramelia
         // Speed block: length-prefixed name, state, ID number, class number, tags, skins.
         public virtual void writeToSpeed(BinaryWriter writer)
         {
-            using (MemoryStream ms = new MemoryStream(96))
-            using (BinaryWriter w = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, w =>
             {
                 StObject.WriteString(w, m_name);
                 StObject.Write7BitEncodedInt(w, m_state);
@@ -797,44 +796,37 @@ namespace Dramelia
                             s.writeToSpeed(w);
                     }
                 }
-                StObject.WriteToBlock(w, writer);
-            }
+            });
         }
 
         public virtual void readFromSpeed(BinaryReader reader, GbModel model)
         {
-            int count = StObject.Read7BitEncodedInt(reader);
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(count)))
-            using (BinaryReader r = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, r =>
             {
-                try
+                m_name = StObject.ReadString(r);
+                m_state = StObject.Read7BitEncodedInt(r);
+                setObjectNumber(StObject.Read7BitEncodedInt(r), model);
+                m_classID = referenceOf(StObject.Read7BitEncodedInt(r), model);
+                int n = StObject.Read7BitEncodedInt(r);
+                m_xdata = n > 0 ? new Dictionary<string, object>(n) : null;
+                for (int i = 0; i < n; i++)
                 {
-                    m_name = StObject.ReadString(r);
-                    m_state = StObject.Read7BitEncodedInt(r);
-                    setObjectNumber(StObject.Read7BitEncodedInt(r), model);
-                    m_classID = referenceOf(StObject.Read7BitEncodedInt(r), model);
-                    int n = StObject.Read7BitEncodedInt(r);
-                    m_xdata = n > 0 ? new Dictionary<string, object>(n) : null;
-                    for (int i = 0; i < n; i++)
-                    {
-                        string key = StObject.ReadString(r);
-                        m_xdata[key ?? ""] = StObject.ReadString(r);
-                    }
-                    n = StObject.Read7BitEncodedInt(r);
-                    m_skins = n > 0 ? new List<GbSkin>(n) : null;
-                    for (int i = 0; i < n; i++)
-                    {
-                        GbSkin s = null;
-                        if (r.ReadBoolean())
-                        {
-                            s = new GbSkin();
-                            s.readFromSpeed(r, model);
-                        }
-                        m_skins.Add(s);
-                    }
+                    string key = StObject.ReadString(r);
+                    m_xdata[key ?? ""] = StObject.ReadString(r);
                 }
-                catch (EndOfStreamException) { }
-            }
+                n = StObject.Read7BitEncodedInt(r);
+                m_skins = n > 0 ? new List<GbSkin>(n) : null;
+                for (int i = 0; i < n; i++)
+                {
+                    GbSkin s = null;
+                    if (r.ReadBoolean())
+                    {
+                        s = new GbSkin();
+                        s.readFromSpeed(r, model);
+                    }
+                    m_skins.Add(s);
+                }
+            });
         }
 
         // One record of the flat speed stream: object type and parent number, then the body.

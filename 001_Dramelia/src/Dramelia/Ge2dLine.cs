@@ -466,32 +466,23 @@ namespace Dramelia
         }
         public override void writeToSpeed(BinaryWriter writer)
         {
-            using (MemoryStream ms = new MemoryStream(64))
-            using (BinaryWriter bw = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, bw =>
             {
                 bw.Write(sx);
                 bw.Write(sy);
                 bw.Write(dx);
                 bw.Write(dy);
-                StObject.WriteToBlock(bw, writer);
-            }
+            });
         }
         public override void readFromSpeed(BinaryReader reader, GbModel model)
         {
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(StObject.Read7BitEncodedInt(reader))))
-            using (BinaryReader br = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, br =>
             {
-                try
-                {
-                    sx = br.ReadDouble();
-                    sy = br.ReadDouble();
-                    dx = br.ReadDouble();
-                    dy = br.ReadDouble();
-                }
-                catch (EndOfStreamException)
-                {
-                }
-            }
+                sx = br.ReadDouble();
+                sy = br.ReadDouble();
+                dx = br.ReadDouble();
+                dy = br.ReadDouble();
+            });
         }
     }
 }

@@ -169,34 +169,25 @@ namespace Dramelia
         public override void writeToSpeed(BinaryWriter writer)
         {
             base.writeToSpeed(writer);
-            using (MemoryStream ms = new MemoryStream(96))
-            using (BinaryWriter w = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, w =>
             {
                 StObject.Write7BitEncodedInt(w, (int)m_curve.geometryType);
                 m_curve.writeToSpeed(w);
                 StObject.Write7BitEncodedInt(w, m_vector.Length);
                 foreach (Ge3dPoint v in m_vector) v.writeToSpeed(w);
-                StObject.WriteToBlock(w, writer);
-            }
+            });
         }
         public override void readFromSpeed(BinaryReader reader, GbModel model)
         {
             base.readFromSpeed(reader, model);
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(StObject.Read7BitEncodedInt(reader))))
-            using (BinaryReader r = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, r =>
             {
-                try
-                {
-                    Ge3dCurve c = (Ge3dCurve)GeEntity.CreateInstance((GeometryType)StObject.Read7BitEncodedInt(r));
-                    c.readFromSpeed(r, model);
-                    curve = c;
-                    m_vector = new Ge3dPoint[StObject.Read7BitEncodedInt(r)];
-                    for (int i = 0; i < m_vector.Length; i++) m_vector[i].readFromSpeed(r, model);
-                }
-                catch (EndOfStreamException)
-                {
-                }
-            }
+                Ge3dCurve c = (Ge3dCurve)GeEntity.CreateInstance((GeometryType)StObject.Read7BitEncodedInt(r));
+                c.readFromSpeed(r, model);
+                curve = c;
+                m_vector = new Ge3dPoint[StObject.Read7BitEncodedInt(r)];
+                for (int i = 0; i < m_vector.Length; i++) m_vector[i].readFromSpeed(r, model);
+            });
         }
     }
 }

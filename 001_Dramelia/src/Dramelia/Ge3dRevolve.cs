@@ -154,35 +154,26 @@ namespace Dramelia
         public override void writeToSpeed(BinaryWriter writer)
         {
             base.writeToSpeed(writer);
-            using (MemoryStream ms = new MemoryStream(96))
-            using (BinaryWriter w = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, w =>
             {
                 StObject.Write7BitEncodedInt(w, (int)m_curve.geometryType);
                 m_curve.writeToSpeed(w);
                 m_axis.writeToSpeed(w);
                 w.Write(m_angle);
-                StObject.WriteToBlock(w, writer);
-            }
+            });
         }
         public override void readFromSpeed(BinaryReader reader, GbModel model)
         {
             base.readFromSpeed(reader, model);
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(StObject.Read7BitEncodedInt(reader))))
-            using (BinaryReader r = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, r =>
             {
-                try
-                {
-                    Ge3dCurve c = (Ge3dCurve)GeEntity.CreateInstance((GeometryType)StObject.Read7BitEncodedInt(r));
-                    c.readFromSpeed(r, model);
-                    curve = c;
-                    m_axis = new Ge3dLine();
-                    m_axis.readFromSpeed(r, model);
-                    m_angle = r.ReadDouble();
-                }
-                catch (EndOfStreamException)
-                {
-                }
-            }
+                Ge3dCurve c = (Ge3dCurve)GeEntity.CreateInstance((GeometryType)StObject.Read7BitEncodedInt(r));
+                c.readFromSpeed(r, model);
+                curve = c;
+                m_axis = new Ge3dLine();
+                m_axis.readFromSpeed(r, model);
+                m_angle = r.ReadDouble();
+            });
         }
     }
 }

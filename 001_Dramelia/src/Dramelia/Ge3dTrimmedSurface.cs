@@ -347,26 +347,17 @@ namespace Dramelia
         }
         public override void writeToSpeed(BinaryWriter writer)
         {
-            using (MemoryStream ms = new MemoryStream(256))
-            using (BinaryWriter w = new BinaryWriter(ms, StSystem.Encoding))
+            StObject.WriteBlock(writer, w =>
             {
                 _write(w, true);
-                StObject.WriteToBlock(w, writer);
-            }
+            });
         }
         public override void readFromSpeed(BinaryReader reader, GbModel model)
         {
-            using (MemoryStream ms = new MemoryStream(reader.ReadBytes(StObject.Read7BitEncodedInt(reader))))
-            using (BinaryReader r = new BinaryReader(ms, StSystem.Encoding))
+            StObject.ReadBlock(reader, r =>
             {
-                try
-                {
-                    _read(r, true, model);
-                }
-                catch (EndOfStreamException)
-                {
-                }
-            }
+                _read(r, true, model);
+            });
         }
     }
 }

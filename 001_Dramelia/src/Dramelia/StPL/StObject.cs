@@ -157,6 +157,38 @@ namespace Dramelia.StPL
 			((MemoryStream)block.BaseStream).WriteTo(writer.BaseStream);
 		}
 
+		/// <summary>
+		/// Writes what write puts out as one length-prefixed block (see WriteToBlock).
+		/// </summary>
+		public static void WriteBlock(BinaryWriter writer, Action<BinaryWriter> write)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			using (BinaryWriter block = new BinaryWriter(ms, StSystem.Encoding))
+			{
+				write(block);
+				WriteToBlock(block, writer);
+			}
+		}
+
+		/// <summary>
+		/// Takes one length-prefixed block from reader and parses it with read, so the reader stays
+		/// in step whatever the block holds; a block that ends early keeps what was read.
+		/// </summary>
+		public static void ReadBlock(BinaryReader reader, Action<BinaryReader> read)
+		{
+			using (MemoryStream ms = new MemoryStream(reader.ReadBytes(Read7BitEncodedInt(reader))))
+			using (BinaryReader block = new BinaryReader(ms, StSystem.Encoding))
+			{
+				try
+				{
+					read(block);
+				}
+				catch (EndOfStreamException)
+				{
+				}
+			}
+		}
+
 		public static int Read7BitEncodedInt(BinaryReader reader)
 		{
 			int num;
