@@ -10,9 +10,8 @@ namespace Dramelia
     /// Extrusion: a section curve moved along one or more vectors, each vector taking the section
     /// on from where the previous one left it.
     /// </summary>
-    public class Ge3dExtrude : Ge3dSweep
+    public class Ge3dExtrude : Ge3dSectionSweep
     {
-        protected Ge3dCurve m_curve;
         protected Ge3dPoint[] m_vector;
 
         public new Ge3dExtrude Duplicate() { return (Ge3dExtrude)Clone(); }
@@ -22,35 +21,23 @@ namespace Dramelia
         public Ge3dExtrude(Ge3dCurve curve, Ge3dPoint vector) : this(curve, new Ge3dPoint[] { vector }) { }
         public Ge3dExtrude(Ge3dCurve curve, Ge3dPoint[] vectors)
         {
-            m_curve = curve;
+            this.curve = curve;
             m_vector = vectors ?? new Ge3dPoint[0];
-            if (curve != null) curve.obj = obj;
         }
 
         public override GeometryType geometryType { get { return GeometryType.Extrude; } }
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool isExtrude() { return true; }
-        public override bool closed { get { return m_curve != null && m_curve.closed; } }
 
-        public Ge3dCurve curve
-        {
-            get { return m_curve; }
-            set { m_curve = value; if (value != null) value.obj = obj; }
-        }
         public Ge3dPoint[] vector
         {
             get { return m_vector; }
             set { m_vector = value ?? new Ge3dPoint[0]; }
         }
-        public override GbObject obj
-        {
-            set { m_obj = value; if (m_curve != null) m_curve.obj = value; }
-        }
 
         public override StObject postCopy()
         {
             base.postCopy();
-            if (m_curve != null) { m_curve = (Ge3dCurve)m_curve.Clone(); m_curve.obj = obj; }
             if (m_vector != null) m_vector = (Ge3dPoint[])m_vector.Clone();
             return this;
         }
@@ -99,10 +86,7 @@ namespace Dramelia
         }
         public override void setGripPoints(Ge3dPoint[] points, int[] flags)
         {
-            int n = m_curve.getGripPoints().Length;
-            Ge3dPoint[] own = new Ge3dPoint[n];
-            Array.Copy(points, own, Math.Min(n, points.Length));
-            m_curve.setGripPoints(own, flags);
+            int n = setSectionGrips(points, flags);
             Ge3dPoint prev = m_curve.getSamplePoint();
             for (int i = 0; i < m_vector.Length && n + i < points.Length; i++)
             {
@@ -110,8 +94,6 @@ namespace Dramelia
                 prev = points[n + i];
             }
         }
-        public override Ge3dPoint getSamplePoint() { return m_curve.getSamplePoint(); }
-        public override Ge3dMatrix localToWorldMatrix() { return m_curve.localToWorldMatrix(); }
 
         public override void transformBy(Ge3dMatrix m)
         {
@@ -123,12 +105,6 @@ namespace Dramelia
             m_curve.transformBy(m);
             for (int i = 0; i < m_vector.Length; i++) m.applyToVector(ref m_vector[i]);
         }
-        public override void reversed([MarshalAs(UnmanagedType.U1)] bool withSkins)
-        {
-            m_curve.reversed(false);
-            if (withSkins) m_curve.reversedSkins(0);
-        }
-        public override void reversed() { reversed(true); }
 
         /// <summary>
         /// The section and the path points go through param; nothing changes unless all succeed.
@@ -153,16 +129,12 @@ namespace Dramelia
         public override void writeObject(ObjectWriter writer)
         {
             base.writeObject(writer);
-            writer.write7BitEncodedInt(0);
-            writer.write((IArchivable)m_curve);
             writer.write7BitEncodedInt(m_vector.Length);
             foreach (Ge3dPoint v in m_vector) v.writeTo(writer.writer);
         }
         public override void readObject(ObjectReader reader)
         {
             base.readObject(reader);
-            reader.read7BitEncodedInt();
-            curve = (Ge3dCurve)reader.read();
             m_vector = new Ge3dPoint[reader.read7BitEncodedInt()];
             for (int i = 0; i < m_vector.Length; i++) m_vector[i].readFrom(reader.reader);
         }
@@ -171,8 +143,7 @@ namespace Dramelia
             base.writeToSpeed(writer);
             StObject.WriteBlock(writer, w =>
             {
-                StObject.Write7BitEncodedInt(w, (int)m_curve.geometryType);
-                m_curve.writeToSpeed(w);
+                writeSection(w);
                 StObject.Write7BitEncodedInt(w, m_vector.Length);
                 foreach (Ge3dPoint v in m_vector) v.writeToSpeed(w);
             });
@@ -182,9 +153,7 @@ namespace Dramelia
             base.readFromSpeed(reader, model);
             StObject.ReadBlock(reader, r =>
             {
-                Ge3dCurve c = (Ge3dCurve)GeEntity.CreateInstance((GeometryType)StObject.Read7BitEncodedInt(r));
-                c.readFromSpeed(r, model);
-                curve = c;
+                readSection(r, model);
                 m_vector = new Ge3dPoint[StObject.Read7BitEncodedInt(r)];
                 for (int i = 0; i < m_vector.Length; i++) m_vector[i].readFromSpeed(r, model);
             });

@@ -9,9 +9,8 @@ namespace Dramelia
     /// <summary>
     /// Revolution: a section curve turned about an axis line by an angle (radians; 2π a full turn).
     /// </summary>
-    public class Ge3dRevolve : Ge3dSweep
+    public class Ge3dRevolve : Ge3dSectionSweep
     {
-        protected Ge3dCurve m_curve;
         protected Ge3dLine m_axis;
         protected double m_angle;
 
@@ -21,33 +20,21 @@ namespace Dramelia
         public Ge3dRevolve() { m_axis = new Ge3dLine(0, 0, 0, 0, 0, 1); m_angle = 2 * Math.PI; }
         public Ge3dRevolve(Ge3dCurve curve, Ge3dLine axis, double angle)
         {
-            m_curve = curve;
+            this.curve = curve;
             m_axis = axis;
             m_angle = angle;
-            if (curve != null) curve.obj = obj;
         }
 
         public override GeometryType geometryType { get { return GeometryType.Revolve; } }
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool isRevolve() { return true; }
-        public override bool closed { get { return m_curve != null && m_curve.closed; } }
 
-        public Ge3dCurve curve
-        {
-            get { return m_curve; }
-            set { m_curve = value; if (value != null) value.obj = obj; }
-        }
         public Ge3dLine axis { get { return m_axis; } set { m_axis = value; } }
         public double angle { get { return m_angle; } set { m_angle = value; } }
-        public override GbObject obj
-        {
-            set { m_obj = value; if (m_curve != null) m_curve.obj = value; }
-        }
 
         public override StObject postCopy()
         {
             base.postCopy();
-            if (m_curve != null) { m_curve = (Ge3dCurve)m_curve.Clone(); m_curve.obj = obj; }
             if (m_axis != null) m_axis = (Ge3dLine)m_axis.Clone();
             return this;
         }
@@ -97,14 +84,9 @@ namespace Dramelia
         }
         public override void setGripPoints(Ge3dPoint[] points, int[] flags)
         {
-            int n = m_curve.getGripPoints().Length;
-            Ge3dPoint[] own = new Ge3dPoint[n];
-            Array.Copy(points, own, Math.Min(n, points.Length));
-            m_curve.setGripPoints(own, flags);
+            int n = setSectionGrips(points, flags);
             if (points.Length >= n + 2) m_axis.set(ref points[n], ref points[n + 1]);
         }
-        public override Ge3dPoint getSamplePoint() { return m_curve.getSamplePoint(); }
-        public override Ge3dMatrix localToWorldMatrix() { return m_curve.localToWorldMatrix(); }
 
         public override void transformBy(Ge3dMatrix m)
         {
@@ -116,12 +98,6 @@ namespace Dramelia
             m_curve.transformBy(m);
             m_axis.transformBy(m);
         }
-        public override void reversed([MarshalAs(UnmanagedType.U1)] bool withSkins)
-        {
-            m_curve.reversed(false);
-            if (withSkins) m_curve.reversedSkins(0);
-        }
-        public override void reversed() { reversed(true); }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool parametric(GbParametricParam param)
@@ -137,16 +113,12 @@ namespace Dramelia
         public override void writeObject(ObjectWriter writer)
         {
             base.writeObject(writer);
-            writer.write7BitEncodedInt(0);
-            writer.write((IArchivable)m_curve);
             m_axis.writeTo(writer.writer);
             writer.write(m_angle);
         }
         public override void readObject(ObjectReader reader)
         {
             base.readObject(reader);
-            reader.read7BitEncodedInt();
-            curve = (Ge3dCurve)reader.read();
             m_axis = new Ge3dLine();
             m_axis.readFrom(reader.reader);
             m_angle = reader.readDouble();
@@ -156,8 +128,7 @@ namespace Dramelia
             base.writeToSpeed(writer);
             StObject.WriteBlock(writer, w =>
             {
-                StObject.Write7BitEncodedInt(w, (int)m_curve.geometryType);
-                m_curve.writeToSpeed(w);
+                writeSection(w);
                 m_axis.writeToSpeed(w);
                 w.Write(m_angle);
             });
@@ -167,9 +138,7 @@ namespace Dramelia
             base.readFromSpeed(reader, model);
             StObject.ReadBlock(reader, r =>
             {
-                Ge3dCurve c = (Ge3dCurve)GeEntity.CreateInstance((GeometryType)StObject.Read7BitEncodedInt(r));
-                c.readFromSpeed(r, model);
-                curve = c;
+                readSection(r, model);
                 m_axis = new Ge3dLine();
                 m_axis.readFromSpeed(r, model);
                 m_angle = r.ReadDouble();
