@@ -119,24 +119,12 @@ namespace Dramelia
 
         public override void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
         {
-            using (new Lock(StObject.GlobalLocker))
-            using (new Lock(StObject.GlobalLocker2))
-            {
-                expand(buffer, 0, gc.projection.m_pixelAccuracy);
-                buffer.transformByJointOf(this, gc.projection);
-                buffer.displayPolyline(gc, pen);
-            }
+            displayExpansion(gc, buffer, pen, gc.projection.m_pixelAccuracy);
         }
 
         public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, [MarshalAs(UnmanagedType.U1)] bool enableBreak)
         {
-            using (new Lock(StObject.GlobalLocker))
-            using (new Lock(StObject.GlobalLocker2))
-            {
-                expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                buffer.transformByJointOf(this, rc.projection);
-                buffer.renderPolyline(rc, pen, enableBreak);
-            }
+            renderExpansion(rc, buffer, pen, enableBreak, rc.projection.m_pixelAccuracy);
         }
 
         /// <summary>

@@ -21,13 +21,7 @@ namespace Dramelia
         public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, [MarshalAs(UnmanagedType.U1)] bool enableBreak)
         {
             if (m_controlPoints == null) return;
-            using (new Lock(StObject.GlobalLocker))
-            using (new Lock(StObject.GlobalLocker2))
-            {
-                expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                buffer.transformByJointOf(this, rc.projection);
-                buffer.renderPolyline(rc, pen, enableBreak);
-            }
+            renderExpansion(rc, buffer, pen, enableBreak, rc.projection.m_pixelAccuracy);
         }
     }
 }

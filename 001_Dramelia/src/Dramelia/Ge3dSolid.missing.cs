@@ -12,13 +12,7 @@ namespace Dramelia
         /// </summary>
         public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, [MarshalAs(UnmanagedType.U1)] bool enableBreak)
         {
-            using (new Lock(StObject.GlobalLocker))
-            using (new Lock(StObject.GlobalLocker2))
-            {
-                expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                buffer.transformByJointOf(this, rc.projection);
-                buffer.renderPolyline(rc, pen, enableBreak);
-            }
+            renderExpansion(rc, buffer, pen, enableBreak, rc.projection.m_pixelAccuracy);
         }
         /// <summary>
         /// The kernel B-rep of this solid, built through its ER form: per shell the vertices, then

@@ -150,24 +150,12 @@ namespace Dramelia
 
         public override void displayOn(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, GbBrush brush)
         {
-            using (new Lock(StObject.GlobalLocker))
-            using (new Lock(StObject.GlobalLocker2))
-            {
-                expand(buffer, 0, Module1.ComputeSurfaceAccuracy(buffer, gc.projection, this));
-                buffer.transformByJointOf(this, gc.projection);
-                buffer.displayPolyline(gc, pen);
-            }
+            displayExpansion(gc, buffer, pen, Module1.ComputeSurfaceAccuracy(buffer, gc.projection, this));
         }
 
         public override void renderEdge(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, [MarshalAs(UnmanagedType.U1)] bool enableBreak)
         {
-            using (new Lock(StObject.GlobalLocker))
-            using (new Lock(StObject.GlobalLocker2))
-            {
-                expand(buffer, 0, Module1.ComputeSurfaceAccuracy(buffer, rc.projection, this));
-                buffer.transformByJointOf(this, rc.projection);
-                buffer.renderPolyline(rc, pen, enableBreak);
-            }
+            renderExpansion(rc, buffer, pen, enableBreak, Module1.ComputeSurfaceAccuracy(buffer, rc.projection, this));
         }
 
         public override void renderFace(GlRenderingContext rc, GbGraphicsWork buffer, GbMaterial material)

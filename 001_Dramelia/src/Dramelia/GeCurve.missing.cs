@@ -80,14 +80,7 @@ namespace Dramelia
         [return: MarshalAs(UnmanagedType.U1)]
         internal override bool setSGLines(GlRenderingContext rc, GbGraphicsWork buffer)
         {
-            using (new Lock(StObject.GlobalLocker))
-            using (new Lock(StObject.GlobalLocker2))
-            {
-                expand(buffer, 0, rc.projection.m_pixelAccuracy);
-                buffer.transformByJointOf(this, rc.projection);
-                buffer.writeLines();
-                return buffer.count > 1;
-            }
+            return writeExpansionLines(rc, buffer);
         }
 
         /// <summary>

@@ -255,5 +255,48 @@ namespace Dramelia
         {
             return false;
         }
+
+        /// <summary>
+        /// Expands into buffer at tol under the global locks, moves the points by the joint matrix
+        /// and draws them as polylines.
+        /// </summary>
+        internal void displayExpansion(GbGraphicsContext gc, GbGraphicsWork buffer, GraphicsPen pen, double tol)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, tol);
+                buffer.transformByJointOf(this, gc.projection);
+                buffer.displayPolyline(gc, pen);
+            }
+        }
+
+        /// <summary>As displayExpansion, as GL line strips.</summary>
+        internal void renderExpansion(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen, bool enableBreak, double tol)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, tol);
+                buffer.transformByJointOf(this, rc.projection);
+                buffer.renderPolyline(rc, pen, enableBreak);
+            }
+        }
+
+        /// <summary>
+        /// The expansion at the view's pixel accuracy, moved by the joint matrix, in the scene
+        /// graph's line buffer; false when it has fewer than two points.
+        /// </summary>
+        internal bool writeExpansionLines(GlRenderingContext rc, GbGraphicsWork buffer)
+        {
+            using (new Lock(StObject.GlobalLocker))
+            using (new Lock(StObject.GlobalLocker2))
+            {
+                expand(buffer, 0, rc.projection.m_pixelAccuracy);
+                buffer.transformByJointOf(this, rc.projection);
+                buffer.writeLines();
+                return buffer.count > 1;
+            }
+        }
     } // End of GeEntity
 } // End of namespace
