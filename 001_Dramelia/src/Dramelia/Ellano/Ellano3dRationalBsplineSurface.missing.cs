@@ -5,86 +5,48 @@ namespace Dramelia.Ellano
 {
     public partial class Ellano3dRationalBsplineSurface
     {
-        EllanoNurbsSurface m_nurbs;
-        object m_nurbsKey;
-
         public Ellano3dRationalBsplineSurface(IntPtr p)
         {
             fromGhl(p);
         }
 
-        internal EllanoNurbsSurface nurbs()
+        internal override EllanoNurbsSurface nurbs()
         {
-            object key = Tuple.Create<object, object, object, object>(m_uKnotData, m_vKnotData, m_controlPoints, m_weights);
-            if (m_nurbs == null || !key.Equals(m_nurbsKey))
-            {
-                m_nurbs = EllanoNurbsSurface.From(m_uKnotData, m_vKnotData, m_controlPoints, m_weights);
-                m_nurbsKey = key;
-            }
-            return m_nurbs;
+            return cachedNurbs(m_uKnotData, m_vKnotData, m_controlPoints, m_weights, () => EllanoNurbsSurface.From(m_uKnotData, m_vKnotData, m_controlPoints, m_weights));
         }
 
         public override EllanoUVParameterDomain getParameterDomain()
         {
-            EllanoNurbsSurface n = nurbs();
-            return new EllanoUVParameterDomain(new EllanoParameterDomain(true, m_uKnotData.closed, new EllanoParameterSection(n.u0, n.u1 - n.u0)),
-                new EllanoParameterDomain(true, m_vKnotData.closed, new EllanoParameterSection(n.v0, n.v1 - n.v0)));
+            return knotDomain(m_uKnotData, m_vKnotData);
         }
 
         public override Ellano3dPoint coordinatesAt(double uParameter, double vParameter)
         {
-            EllanoNurbsSurface n = nurbs();
-            double[] p = n.eval(wrap(uParameter, n.u0, n.u1, m_uKnotData.closed), wrap(vParameter, n.v0, n.v1, m_vKnotData.closed));
-            return new Ellano3dPoint(p[0], p[1], p[2]);
-        }
-
-        static double wrap(double t, double a, double b, bool closed)
-        {
-            if (!closed || (t >= a && t <= b))
-                return t;
-            double r = (t - a) % (b - a);
-            return a + (r < 0.0 ? r + (b - a) : r);
-        }
-
-        internal override EllanoNurbsSurface toNurbs(EllanoParameterSection uSection, EllanoParameterSection vSection)
-        {
-            return nurbs().map(0, c => c.sub(uSection)).map(1, c => c.sub(vSection));
+            return nurbsAt(uParameter, vParameter, m_uKnotData.closed, m_vKnotData.closed);
         }
 
         /// <summary>The surface with an open (clamped) knot vector in u.</summary>
         public Ellano3dRationalBsplineSurface uOpened()
         {
-            EllanoNurbsSurface n = nurbs();
-            return (Ellano3dRationalBsplineSurface)n.map(0, c => c.sub(n.u0, n.u1)).toSurface(true);
+            return (Ellano3dRationalBsplineSurface)openedForm(0, true);
         }
 
         /// <summary>The surface with an open (clamped) knot vector in v.</summary>
         public Ellano3dRationalBsplineSurface vOpened()
         {
-            EllanoNurbsSurface n = nurbs();
-            return (Ellano3dRationalBsplineSurface)n.map(1, c => c.sub(n.v0, n.v1)).toSurface(true);
+            return (Ellano3dRationalBsplineSurface)openedForm(1, true);
         }
 
         /// <summary>The surface with its u direction run backwards (its normal turned over).</summary>
         public Ellano3dRationalBsplineSurface reverse()
         {
-            EllanoNurbsSurface n = nurbs();
-            if (m_uKnotData.closed)
-                n = n.map(0, c => c.sub(n.u0, n.u1));
-            return (Ellano3dRationalBsplineSurface)n.map(0, c => c.reverse()).toSurface(true);
+            return (Ellano3dRationalBsplineSurface)reversedForm(m_uKnotData, true);
         }
 
         /// <summary>The surface with a knot inserted in u (direction 0) or v (direction 1); null outside the domain.</summary>
         public Ellano3dRationalBsplineSurface insertKnot(double knot, int direction)
         {
-            EllanoNurbsSurface n = nurbs();
-            if (direction == 0 ? (knot <= n.u0 || knot >= n.u1) : (knot <= n.v0 || knot >= n.v1))
-                return null;
-            if (direction == 0 && m_uKnotData.closed)
-                n = n.map(0, c => c.sub(n.u0, n.u1));
-            if (direction != 0 && m_vKnotData.closed)
-                n = n.map(1, c => c.sub(n.v0, n.v1));
-            return (Ellano3dRationalBsplineSurface)n.map(direction == 0 ? 0 : 1, c => c.insert(knot)).toSurface(true);
+            return (Ellano3dRationalBsplineSurface)knotInsertedForm(knot, direction, m_uKnotData, m_vKnotData, true);
         }
 
         /// <summary>Points of the surface on a grid fine enough to stay within tol of it.</summary>

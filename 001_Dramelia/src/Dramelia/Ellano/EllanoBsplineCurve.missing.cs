@@ -5,32 +5,24 @@ namespace Dramelia.Ellano
 {
     public abstract partial class EllanoBsplineCurve
     {
-        internal EllanoNurbs nurbs()
+        internal override EllanoNurbs nurbs()
         {
             return cachedNurbs(m_controlPoints, m_knotData, null, m_controlPoints.Count, () => EllanoNurbs.From(m_knotData, m_controlPoints, null));
         }
 
         public override EllanoParameterDomain getParameterDomain()
         {
-            EllanoNurbs n = nurbs();
-            return new EllanoParameterDomain(true, m_knotData.closed, new EllanoParameterSection(n.t0, n.t1 - n.t0));
+            return knotDomain(m_knotData);
         }
 
         public override EllanoPoint coordinatesAt(double parameter)
         {
-            EllanoNurbs n = nurbs();
-            double[] p = n.eval(EllanoNurbs.wrap(parameter, n, m_knotData.closed));
-            return mkPoint(p[0], p[1], p[2]);
+            return nurbsAt(parameter, m_knotData.closed);
         }
 
         internal override List<double> breaks(EllanoParameterSection s)
         {
             return nurbs().breaks(s);
-        }
-
-        internal override EllanoNurbs toNurbs(EllanoParameterSection section)
-        {
-            return nurbs().sub(section);
         }
 
         /// <summary>The piece over the section as a B-spline, its knots on 0..1.</summary>
@@ -45,21 +37,9 @@ namespace Dramelia.Ellano
         /// </summary>
         void setDegree(int value)
         {
-            EllanoNurbs n = nurbs();
-            if (value == n.p || value < 1)
+            EllanoNurbs n = degreeChanged(value);
+            if (n == null)
                 return;
-            if (value > n.p)
-                n = n.sub(parameterSection()).elevate(value);
-            else
-            {
-                List<EllanoPoint> pts = new List<EllanoPoint>();
-                foreach (double t in samples(parameterSection(), 4))
-                    pts.Add(coordinatesAt(t));
-                EllanoCurve c = EllanoNurbs.Interpolate(pts, false, dimension(), value);
-                if (c == null)
-                    return;
-                n = c.toNurbs(c.parameterSection());
-            }
             double[] w;
             m_controlPoints = n.points(dimension(), out w);
             m_knotData = n.knot();
@@ -69,23 +49,19 @@ namespace Dramelia.Ellano
         /// <summary>The curve with an open (clamped) knot vector.</summary>
         protected EllanoBsplineCurve openedCurve()
         {
-            return (EllanoBsplineCurve)toNurbs(parameterSection()).toCurve(dimension(), false);
+            return (EllanoBsplineCurve)openedForm(false);
         }
 
         /// <summary>The curve run backwards; a closed curve comes back in open form.</summary>
         protected EllanoBsplineCurve reversedCurve()
         {
-            EllanoNurbs n = m_knotData.closed ? toNurbs(parameterSection()) : nurbs();
-            return (EllanoBsplineCurve)n.reverse().toCurve(dimension(), false);
+            return (EllanoBsplineCurve)reversedForm(m_knotData, false);
         }
 
         /// <summary>The same curve with the knot t inserted once.</summary>
         protected EllanoBsplineCurve knotInserted(double t)
         {
-            EllanoNurbs n = m_knotData.closed ? toNurbs(parameterSection()) : nurbs();
-            if (t <= n.t0 || t >= n.t1)
-                return null;
-            return (EllanoBsplineCurve)n.insert(t).toCurve(dimension(), false);
+            return (EllanoBsplineCurve)knotInsertedForm(t, m_knotData, false);
         }
     }
 }

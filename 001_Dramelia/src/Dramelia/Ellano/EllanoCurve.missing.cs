@@ -64,6 +64,33 @@ namespace Dramelia.Ellano
             return m_nurbsCache;
         }
 
+        /// <summary>The exact NURBS form of a B-spline or Bezier kind; null for the other kinds.</summary>
+        internal virtual EllanoNurbs nurbs()
+        {
+            return null;
+        }
+
+        /// <summary>The domain of a Bezier kind: 0..1, open.</summary>
+        internal static EllanoParameterDomain bezierDomain()
+        {
+            return new EllanoParameterDomain(true, false, new EllanoParameterSection(0.0, 1.0));
+        }
+
+        /// <summary>The domain of a B-spline kind: the span of its NURBS form, periodic when its knot data is closed.</summary>
+        internal EllanoParameterDomain knotDomain(EllanoBsplineKnot knot)
+        {
+            EllanoNurbs n = nurbs();
+            return new EllanoParameterDomain(true, knot.closed, new EllanoParameterSection(n.t0, n.t1 - n.t0));
+        }
+
+        /// <summary>The point of the NURBS form at the parameter, first brought into its span when the curve is closed.</summary>
+        internal EllanoPoint nurbsAt(double parameter, bool closed)
+        {
+            EllanoNurbs n = nurbs();
+            double[] p = n.eval(EllanoNurbs.wrap(parameter, n, closed));
+            return mkPoint(p[0], p[1], p[2]);
+        }
+
         internal EllanoPoint mkPoint(double x, double y, double z)
         {
             if (dimension() == 2)
@@ -224,9 +251,57 @@ namespace Dramelia.Ellano
         /// <summary>The curve over the section as a NURBS (exact for every kind but hyperbolas).</summary>
         internal virtual EllanoNurbs toNurbs(EllanoParameterSection section)
         {
+            EllanoNurbs n = nurbs();
+            if (n != null)
+                return n.sub(section);
             EllanoPolyline pl = asEllanoPolyline(Math.Max(EllanoSystem.Tolerance, 1e-7) * 10, section);
             EllanoCurve c = EllanoNurbs.Interpolate(pl.points, false, dimension());
             return c == null ? null : c.toNurbs(c.parameterSection());
+        }
+
+        /// <summary>
+        /// The NURBS form of a B-spline kind at another degree (for setDegree); null when the
+        /// degree stays, is below 1 or the refit fails.
+        /// </summary>
+        internal EllanoNurbs degreeChanged(int value)
+        {
+            EllanoNurbs n = nurbs();
+            if (value == n.p || value < 1)
+                return null;
+            if (value > n.p)
+                return n.sub(parameterSection()).elevate(value);
+            List<EllanoPoint> pts = new List<EllanoPoint>();
+            foreach (double t in samples(parameterSection(), 4))
+                pts.Add(coordinatesAt(t));
+            EllanoCurve c = EllanoNurbs.Interpolate(pts, false, dimension(), value);
+            return c == null ? null : c.toNurbs(c.parameterSection());
+        }
+
+        /// <summary>The curve with an open (clamped) knot vector, as a (rational) B-spline.</summary>
+        internal EllanoCurve openedForm(bool rational)
+        {
+            return toNurbs(parameterSection()).toCurve(dimension(), rational);
+        }
+
+        /// <summary>The NURBS form of a B-spline kind, in open form when its knot data is closed.</summary>
+        EllanoNurbs openNurbs(EllanoBsplineKnot knot)
+        {
+            return knot.closed ? toNurbs(parameterSection()) : nurbs();
+        }
+
+        /// <summary>The curve run backwards, as a (rational) B-spline; a closed curve comes back in open form.</summary>
+        internal EllanoCurve reversedForm(EllanoBsplineKnot knot, bool rational)
+        {
+            return openNurbs(knot).reverse().toCurve(dimension(), rational);
+        }
+
+        /// <summary>The same curve with the knot t inserted once, as a (rational) B-spline; null outside the domain.</summary>
+        internal EllanoCurve knotInsertedForm(double t, EllanoBsplineKnot knot, bool rational)
+        {
+            EllanoNurbs n = openNurbs(knot);
+            if (t <= n.t0 || t >= n.t1)
+                return null;
+            return n.insert(t).toCurve(dimension(), rational);
         }
 
         public virtual EllanoRationalBsplineCurve asEllanoRationalBspline(EllanoParameterSection section)

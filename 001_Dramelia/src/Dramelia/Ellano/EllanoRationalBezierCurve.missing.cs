@@ -4,25 +4,19 @@ namespace Dramelia.Ellano
 {
     public abstract partial class EllanoRationalBezierCurve
     {
-        internal EllanoNurbs nurbs()
+        internal override EllanoNurbs nurbs()
         {
             return cachedNurbs(m_controlPoints, m_weights, null, m_controlPoints.Count, () => EllanoNurbs.From(new EllanoBsplineKnot(degree, uicp, false), m_controlPoints, m_weights));
         }
 
         public override EllanoParameterDomain getParameterDomain()
         {
-            return new EllanoParameterDomain(true, false, new EllanoParameterSection(0.0, 1.0));
+            return bezierDomain();
         }
 
         public override EllanoPoint coordinatesAt(double parameter)
         {
-            double[] p = nurbs().eval(parameter);
-            return mkPoint(p[0], p[1], p[2]);
-        }
-
-        internal override EllanoNurbs toNurbs(EllanoParameterSection section)
-        {
-            return nurbs().sub(section);
+            return nurbsAt(parameter, false);
         }
 
         /// <summary>The piece over the section, as a rational Bezier curve of the same kind.</summary>

@@ -5,32 +5,24 @@ namespace Dramelia.Ellano
 {
     public abstract partial class EllanoRationalBsplineCurve
     {
-        internal EllanoNurbs nurbs()
+        internal override EllanoNurbs nurbs()
         {
             return cachedNurbs(m_controlPoints, m_knotData, m_weights, m_controlPoints.Count, () => EllanoNurbs.From(m_knotData, m_controlPoints, m_weights));
         }
 
         public override EllanoParameterDomain getParameterDomain()
         {
-            EllanoNurbs n = nurbs();
-            return new EllanoParameterDomain(true, m_knotData.closed, new EllanoParameterSection(n.t0, n.t1 - n.t0));
+            return knotDomain(m_knotData);
         }
 
         public override EllanoPoint coordinatesAt(double parameter)
         {
-            EllanoNurbs n = nurbs();
-            double[] p = n.eval(EllanoNurbs.wrap(parameter, n, m_knotData.closed));
-            return mkPoint(p[0], p[1], p[2]);
+            return nurbsAt(parameter, m_knotData.closed);
         }
 
         internal override List<double> breaks(EllanoParameterSection s)
         {
             return nurbs().breaks(s);
-        }
-
-        internal override EllanoNurbs toNurbs(EllanoParameterSection section)
-        {
-            return nurbs().sub(section);
         }
 
         /// <summary>The piece over the section as a rational B-spline, its knots on 0..1.</summary>
@@ -45,21 +37,9 @@ namespace Dramelia.Ellano
         /// </summary>
         void setDegree(int value)
         {
-            EllanoNurbs n = nurbs();
-            if (value == n.p || value < 1)
+            EllanoNurbs n = degreeChanged(value);
+            if (n == null)
                 return;
-            if (value > n.p)
-                n = n.sub(parameterSection()).elevate(value);
-            else
-            {
-                List<EllanoPoint> pts = new List<EllanoPoint>();
-                foreach (double t in samples(parameterSection(), 4))
-                    pts.Add(coordinatesAt(t));
-                EllanoCurve c = EllanoNurbs.Interpolate(pts, false, dimension(), value);
-                if (c == null)
-                    return;
-                n = c.toNurbs(c.parameterSection());
-            }
             double[] w;
             m_controlPoints = n.points(dimension(), out w);
             m_weights = w;
@@ -70,23 +50,19 @@ namespace Dramelia.Ellano
         /// <summary>The curve with an open (clamped) knot vector.</summary>
         protected EllanoRationalBsplineCurve openedCurve()
         {
-            return (EllanoRationalBsplineCurve)toNurbs(parameterSection()).toCurve(dimension(), true);
+            return (EllanoRationalBsplineCurve)openedForm(true);
         }
 
         /// <summary>The curve run backwards; a closed curve comes back in open form.</summary>
         protected EllanoRationalBsplineCurve reversedCurve()
         {
-            EllanoNurbs n = m_knotData.closed ? toNurbs(parameterSection()) : nurbs();
-            return (EllanoRationalBsplineCurve)n.reverse().toCurve(dimension(), true);
+            return (EllanoRationalBsplineCurve)reversedForm(m_knotData, true);
         }
 
         /// <summary>The same curve with the knot t inserted once.</summary>
         protected EllanoRationalBsplineCurve knotInserted(double t)
         {
-            EllanoNurbs n = m_knotData.closed ? toNurbs(parameterSection()) : nurbs();
-            if (t <= n.t0 || t >= n.t1)
-                return null;
-            return (EllanoRationalBsplineCurve)n.insert(t).toCurve(dimension(), true);
+            return (EllanoRationalBsplineCurve)knotInsertedForm(t, m_knotData, true);
         }
     }
 }

@@ -58,9 +58,103 @@ namespace Dramelia.Ellano
             return n == null ? null : (Ellano3dBsplineSurface)n.toSurface(false);
         }
 
+        /// <summary>The kind's own NURBS form cut to the sections when it has one, else gridNurbs.</summary>
         internal virtual EllanoNurbsSurface toNurbs(EllanoParameterSection uSection, EllanoParameterSection vSection)
         {
+            EllanoNurbsSurface n = nurbs();
+            if (n != null)
+                return n.map(0, c => c.sub(uSection)).map(1, c => c.sub(vSection));
             return gridNurbs(uSection, vSection, Math.Max(EllanoSystem.Tolerance, 1e-6) * 10);
+        }
+
+        EllanoNurbsSurface m_nurbsCache;
+        object m_nurbsKey;
+
+        /// <summary>The exact NURBS form of a B-spline or Bezier kind; null for the other kinds.</summary>
+        internal virtual EllanoNurbsSurface nurbs()
+        {
+            return null;
+        }
+
+        /// <summary>The NURBS form built from the given data, kept while the data objects stay the same.</summary>
+        internal EllanoNurbsSurface cachedNurbs(object uKnot, object vKnot, object controlPoints, object weights, Func<EllanoNurbsSurface> build)
+        {
+            object key = Tuple.Create<object, object, object, object>(uKnot, vKnot, controlPoints, weights);
+            if (m_nurbsCache == null || !key.Equals(m_nurbsKey))
+            {
+                m_nurbsCache = build();
+                m_nurbsKey = key;
+            }
+            return m_nurbsCache;
+        }
+
+        /// <summary>The domain of a Bezier kind: 0..1 in u and in v, open.</summary>
+        internal static EllanoUVParameterDomain bezierDomain()
+        {
+            return new EllanoUVParameterDomain(EllanoCurve.bezierDomain(), EllanoCurve.bezierDomain());
+        }
+
+        /// <summary>The domain of a B-spline kind: the span of its NURBS form, periodic in a direction whose knot data is closed.</summary>
+        internal EllanoUVParameterDomain knotDomain(EllanoBsplineKnot uKnot, EllanoBsplineKnot vKnot)
+        {
+            EllanoNurbsSurface n = nurbs();
+            return new EllanoUVParameterDomain(new EllanoParameterDomain(true, uKnot.closed, new EllanoParameterSection(n.u0, n.u1 - n.u0)),
+                new EllanoParameterDomain(true, vKnot.closed, new EllanoParameterSection(n.v0, n.v1 - n.v0)));
+        }
+
+        /// <summary>The point of the NURBS form at (u, v), a parameter of a closed direction first brought into its span.</summary>
+        internal Ellano3dPoint nurbsAt(double uParameter, double vParameter, bool uClosed, bool vClosed)
+        {
+            EllanoNurbsSurface n = nurbs();
+            double[] p = n.eval(wrap(uParameter, n.u0, n.u1, uClosed), wrap(vParameter, n.v0, n.v1, vClosed));
+            return new Ellano3dPoint(p[0], p[1], p[2]);
+        }
+
+        static double wrap(double t, double a, double b, bool closed)
+        {
+            if (!closed || (t >= a && t <= b))
+                return t;
+            double r = (t - a) % (b - a);
+            return a + (r < 0.0 ? r + (b - a) : r);
+        }
+
+        /// <summary>The NURBS form cut to its own span in u (direction 0) or v (direction 1), which opens a closed direction.</summary>
+        static EllanoNurbsSurface openedIn(EllanoNurbsSurface n, int direction)
+        {
+            if (direction == 0)
+                return n.map(0, c => c.sub(n.u0, n.u1));
+            return n.map(1, c => c.sub(n.v0, n.v1));
+        }
+
+        /// <summary>The surface with an open (clamped) knot vector in u (direction 0) or v (direction 1), as a (rational) B-spline surface.</summary>
+        internal EllanoBoundedSurface openedForm(int direction, bool rational)
+        {
+            return openedIn(nurbs(), direction).toSurface(rational);
+        }
+
+        /// <summary>The surface with its u direction run backwards (a closed u opened first), as a (rational) B-spline surface.</summary>
+        internal EllanoBoundedSurface reversedForm(EllanoBsplineKnot uKnot, bool rational)
+        {
+            EllanoNurbsSurface n = nurbs();
+            if (uKnot.closed)
+                n = openedIn(n, 0);
+            return n.map(0, c => c.reverse()).toSurface(rational);
+        }
+
+        /// <summary>
+        /// The surface with a knot inserted in u (direction 0) or v (direction 1), that direction
+        /// opened first when closed, as a (rational) B-spline surface; null outside the domain.
+        /// </summary>
+        internal EllanoBoundedSurface knotInsertedForm(double knot, int direction, EllanoBsplineKnot uKnot, EllanoBsplineKnot vKnot, bool rational)
+        {
+            EllanoNurbsSurface n = nurbs();
+            if (direction == 0 ? (knot <= n.u0 || knot >= n.u1) : (knot <= n.v0 || knot >= n.v1))
+                return null;
+            if (direction == 0 && uKnot.closed)
+                n = openedIn(n, 0);
+            if (direction != 0 && vKnot.closed)
+                n = openedIn(n, 1);
+            return n.map(direction == 0 ? 0 : 1, c => c.insert(knot)).toSurface(rational);
         }
 
         /// <summary>Interpolates a grid of the surface's points, denser until within tol at the cell centres.</summary>
