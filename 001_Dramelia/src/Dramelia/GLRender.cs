@@ -60,8 +60,13 @@ namespace Dramelia
         public GbGraphicsContext clone( )
         {
             // MemberwiseClone copies field values, so the copy shares the same picking buffer list
-            // and the same GDI handle values as this instance.
-            return ( GbGraphicsContext )this.MemberwiseClone( );
+            // and the DC's original objects with this instance. The created pen, brush and font
+            // stay owned by this instance; the copy creates its own when it draws.
+            GbGraphicsContext context = ( GbGraphicsContext )this.MemberwiseClone( );
+            context.m_penHandler = IntPtr.Zero;
+            context.m_brushHandler = IntPtr.Zero;
+            context.m_fontHandler = IntPtr.Zero;
+            return context;
         }
 
 		/// <summary>
