@@ -187,9 +187,8 @@ namespace Dramelia
         /// </returns>
         public override int indexOf(GbObject o)
         {
-            // Answers from the object's own stored position instead of searching m_list, so every
-            // change to the list order has to renumber xt.
-            return o.listIndex;
+            // Searches m_list, so an object that is not a child of this composite gives -1.
+            return m_list?.IndexOf(o) ?? -1;
         }
         
         /// <summary>
