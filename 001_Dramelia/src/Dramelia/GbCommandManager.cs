@@ -79,7 +79,7 @@ namespace Dramelia
                     {
                         // The command is no longer on top, so whatever now sits above it is the
                         // one to activate.
-                        peek().activate();
+                        if (peek() != null) peek().activate();
                     }
                     break;
             }
