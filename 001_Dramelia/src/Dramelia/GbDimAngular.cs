@@ -1039,7 +1039,7 @@ namespace Dramelia
                 if (rv0 <= m_arrowSize)
 				{
 					Ge3dMatrix tMatrix1 = m_text.position;
-					Ge3dCircle tDim_Arc1 = Ge3dCircle.StartEnd(new Ge3dMatrix(ref tMatrix1.u, ref tMatrix1.v, ref tMatrix1.w, ref work.m_points[2]), length0, work.m_angleS.GetRadians(), work.m_angleE.GetRadians(), false);
+					Ge3dCircle tDim_Arc1 = Ge3dCircle.StartEnd(new Ge3dMatrix(ref tMatrix1.u, ref tMatrix1.v, ref tMatrix1.w, ref work.m_center), length0, work.m_angleS.GetRadians(), work.m_angleE.GetRadians(), false);
 					insertObject(tDim_Arc1);
 				}
 				else
