@@ -343,14 +343,10 @@ namespace Dramelia
          *second = pSeconds;
          // After one pass, % 60 leaves seconds of magnitude below 60, so the condition fails and
          // the body runs only once. C# % keeps the dividend's sign, so negative seconds stay
-         // negative while the minutes added use the magnitude.
+         // negative and the minutes added keep the same sign.
          do
          {
-            var quotient = pSeconds / 60;
-            if (quotient < 0)
-               pMinutes = -quotient;
-            else
-               pMinutes = quotient;
+            pMinutes = pSeconds / 60;
             *minute = (int)pMinutes + *minute;
             pSeconds = (pSeconds) % 60;
          }
@@ -580,11 +576,14 @@ namespace Dramelia
       public override StObject postCopy()
       {
          // Gives the copy its own text object so that edits to the copy do not show in the
-         // original. This needs textObject to be non-null.
+         // original. A copy with no text object keeps none.
          base.postCopy();
          var p = this.textObject;
-         var o = (GbText)p.Clone();
-         this.textObject = o;
+         if (p != null)
+         {
+            var o = (GbText)p.Clone();
+            this.textObject = o;
+         }
          return this;
       }
       #endregion
