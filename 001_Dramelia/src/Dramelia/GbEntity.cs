@@ -451,7 +451,7 @@ namespace Dramelia
                             else
                             {
                                 // マスターサーフェスがマテリアルを持たない場合はコンポジットのマテリアルをなくす
-                                c.material = null;
+                                r = null;
                             }
                         }
                         else
