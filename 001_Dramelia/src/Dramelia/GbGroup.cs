@@ -234,9 +234,9 @@ namespace Dramelia
                             }
                             else
                             {
-                                // This clears the ancestor's stored material, not just the local
-                                // result. After this the parent has no material on later calls.
-                                gbComposite.material = null;
+                                // The ancestor's own material is ignored for this result only;
+                                // its stored material stays as it is.
+                                material = null;
                             }
                         }
                         else
