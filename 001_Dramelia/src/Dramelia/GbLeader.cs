@@ -659,6 +659,10 @@ namespace Dramelia
 			{
 				this.m_controlPoints[i].transformBy(m);
 			}
+			if (this.m_annotation != null && this.isTextMove())
+			{
+				this.m_annotation.transformBy(m);
+			}
 			this.reset();
 		}
 
