@@ -326,6 +326,10 @@ namespace Dramelia
 			var value = entry.Value;
 			int num = value.Length;
 			GbObject obj = entry.Key.Target;
+			if (obj == null)
+			{
+				return;
+			}
 			if (obj.isNurbsCurve())
 			{
 				var gbPen = new GraphicsPen(Color.FromArgb(GbSystemVariable.GetInt32(8199)), 1); using (gbPen as IDisposable)
