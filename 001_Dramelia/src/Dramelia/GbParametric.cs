@@ -289,7 +289,11 @@ namespace Dramelia
 			param.isMove = isMove;
 
 			// 摘んだパーツに動的を実行
-			if ( !((GbComposite)m_symbol).parametric( param ) ) return false;
+			if ( !((GbComposite)m_symbol).parametric( param ) )
+			{
+				m_symbol.transformBy( transpose );
+				return false;
+			}
 
 			// シンボルに座標を戻す
 			m_symbol.transformBy( transpose );
