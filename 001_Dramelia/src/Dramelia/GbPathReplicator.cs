@@ -397,7 +397,7 @@ namespace Dramelia
 
 						// The tolerance lets a copy fall exactly on the end point even with
 						// floating-point error. The loop ends only because computeDelta never
-						// returns zero for a nonzero length.
+						// returns zero in step mode.
 						while (totalLength - offset > -0.000001) {
 							if (m_skip_head && offset < 0.000001) {
 								offset += delta;
@@ -924,9 +924,9 @@ namespace Dramelia
 						}
 					}
 				} else {
-					// If the path is not longer than one step, rounding type 2 uses the path
-					// length as the step, so copies fall on both ends.
-					if (m_step_rounding_type == 2) {
+					// If the path has length but is not longer than one step, rounding type 2 uses
+					// the path length as the step, so copies fall on both ends.
+					if (m_step_rounding_type == 2 && dv > 0.000001) {
 						dv2 = dv;
 					}
 				}
