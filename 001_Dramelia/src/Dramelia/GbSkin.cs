@@ -203,7 +203,7 @@ namespace Dramelia
                         int n = 0;
                         for (int i = 0; i < this.m_binds.Count; ++i)
                         {
-                            if (this.m_binds[i] != null && this.m_binds[i].jointID.Target != null && this.m_binds[i].jointID.Target.m_parent != null)
+                            if (this.m_binds[i] != null && this.m_binds[i].jointID != null && this.m_binds[i].jointID.Target != null && this.m_binds[i].jointID.Target.m_parent != null)
                             {
                                 ++n;
                             }
@@ -211,7 +211,7 @@ namespace Dramelia
                         StObject.Write7BitEncodedInt(writer2, n);
                         for (int j = 0; j < this.m_binds.Count; ++j)
                         {
-                            if (this.m_binds[j] != null && this.m_binds[j].jointID.Target != null && this.m_binds[j].jointID.Target.m_parent != null)
+                            if (this.m_binds[j] != null && this.m_binds[j].jointID != null && this.m_binds[j].jointID.Target != null && this.m_binds[j].jointID.Target.m_parent != null)
                             {
                                 this.m_binds[j].writeToSpeed(writer2);
                             }
