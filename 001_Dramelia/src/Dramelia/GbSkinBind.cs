@@ -107,10 +107,13 @@ namespace Dramelia
 			using (MemoryStream buffer = new MemoryStream(64))
 			using (BinaryWriter w = new BinaryWriter(buffer, StPL.StSystem.Encoding))
 			{
-				// Assumes the joint ID is set. A null ID cannot be written in this format.
-				int id = m_jointID.m_number;
-				StPL.StObject.Write7BitEncodedInt(w, id);
-				w.Write(m_weight);
+				// Without a joint ID the block is left empty, which reads back as no joint.
+				if (m_jointID != null)
+				{
+					int id = m_jointID.m_number;
+					StPL.StObject.Write7BitEncodedInt(w, id);
+					w.Write(m_weight);
+				}
 				StPL.StObject.WriteToBlock(w, writer);
 			}
 		}
