@@ -609,7 +609,7 @@ namespace Dramelia
 			if (this.m_keepImageRatio != o.m_keepImageRatio)
 				return false;
 
-			if ((this.m_isFitting == false) && (o.m_isFitting == true))
+			if (this.m_isFitting != o.m_isFitting)
 				return false;
 
 			if (this.m_isTransparent != o.m_isTransparent)
