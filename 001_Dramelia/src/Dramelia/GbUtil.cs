@@ -262,7 +262,7 @@ namespace Dramelia
                             Ge3dPolyline polyline5 = (Ge3dPolyline)curves[1].asPolyline().Clone();
                             polyline5.closed = true;
                             Ge3dPoint point13 = polyline5.balancePoint(ref tol);
-                            op = polyline3.balancePoint(ref tol) - point13;
+                            op = point13 - polyline3.balancePoint(ref tol);
                         }
                     }
                 }
