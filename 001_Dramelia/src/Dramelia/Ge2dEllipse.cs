@@ -859,10 +859,10 @@ namespace Dramelia
 			}
 			else
 			{
-				// Integer parts differing by at most one admit an end lying exactly on the next
-				// axis; an arc from 0 to 90° has endParam 1.0.
+				// The end must share the start's quadrant or lie exactly on the next axis; an arc
+				// from 0 to 90° has endParam 1.0.
 				int diffParam = (int)startParam - (int)endParam;
-				bool inQuadrant = Math.Abs(diffParam) <= 1;
+				bool inQuadrant = (diffParam == 0) || (endParam == (int)startParam + 1.0);
 				// An arc wrapping from quadrant 4 into quadrant 1 counts as one quadrant if its
 				// sweep is at most a quarter turn.
 				if(!inQuadrant && (startParam >= 3) && (endParam < 1.0))
