@@ -519,6 +519,11 @@ namespace Dramelia
             {
                 weights.CopyTo(m_weights, x_length);
             }
+            else if (m_weights != null)
+            {
+                for (int i = 0; i < y_length; i++)
+                    m_weights[x_length + i] = weights != null ? weights[i] : 1.0;
+            }
         }
 
         public void addPoints(Ge2dPoint[] points, VertexType[] flags)
@@ -1354,6 +1359,8 @@ namespace Dramelia
             else if (hasWeights)
             {
                 m_weights = new double[capacity];
+                for (int i = 0; i < capacity; i++)
+                    m_weights[i] = 1.0;
             }
         }
 
@@ -1520,10 +1527,10 @@ namespace Dramelia
         {
             VertexType[] flags = m_flags;
 
-            if (flags == null)
+            if (flags == null && m_holes == null)
                 return true;
 
-            for (int index = 0; index < flags.Length; index++)
+            for (int index = 0; flags != null && index < flags.Length; index++)
             {
                 if (flags[index] == VertexType.Bezier)
                     return false;
@@ -1549,10 +1556,10 @@ namespace Dramelia
         {
             VertexType[] flags = m_flags;
 
-            if (flags == null)
+            if (flags == null && m_holes == null)
                 return true;
 
-            for (int index = 0; index < flags.Length; index++)
+            for (int index = 0; flags != null && index < flags.Length; index++)
             {
                 VertexType flag = flags[index];
 
@@ -3095,7 +3102,8 @@ namespace Dramelia
             }
             else
             {
-                List<Ge2dCurve> curves = explode();
+                List<Ge2dCurve> curves = new List<Ge2dCurve>(m_points.Length);
+                _explode(curves);
 
                 for (int i = 0; i < curves.Count; i++)
                 {
@@ -4454,7 +4462,7 @@ namespace Dramelia
             {
                 first = (int)Math.Ceiling(paramSection.start);
                 last = (int)Math.Floor(paramSection.end);
-                if (polyline.closed)
+                if (polyline.closed && last == paramSection.end)
                 {
                     last--;
                 }
@@ -4463,7 +4471,7 @@ namespace Dramelia
             {
                 first = (int)Math.Floor(paramSection.start);
                 last = (int)Math.Ceiling(paramSection.end);
-                if (polyline.closed)
+                if (polyline.closed && last == paramSection.end)
                 {
                     last++;
                 }
