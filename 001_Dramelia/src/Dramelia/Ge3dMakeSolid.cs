@@ -60,7 +60,7 @@ namespace Dramelia
 				// Heron's formula: s is half the perimeter and the root is the area. Sides 3, 4, 5
 				// give s = 6 and area √(6·3·2·1) = 6. A triangle under 1e-06 adds no edges and no
 				// face.
-				if (Math.Sqrt((s - a) * s * (s - b) * (s - c)) < 1e-06)
+				if (Math.Sqrt(Math.Max(0.0, (s - a) * s * (s - b) * (s - c))) < 1e-06)
 				{
 					return;
 				}
@@ -271,6 +271,11 @@ namespace Dramelia
 			Face face = new Face(s2);
 			face.index = m_faces.Count;
 			m_faces.Add(face);
+
+			if (edge0.face.edge == s0)
+			{
+				edge0.face.edge = edge0;
+			}
 
 			s0.next = s2;
 			s0.prev = s3;
