@@ -81,10 +81,10 @@ namespace Dramelia
 			this.m_rKD = this.m_pPlan.Offset;
 			this.ClassifyPolygonWithInters();
 			List<Ge3dPolyline> list = this.FormInteriorPlg(0);
-			// If side 0 yields nothing, null is returned and side 1 is not built.
+			// If side 0 yields nothing, only the side 1 pieces are kept.
 			if (list == null)
 			{
-				return null;
+				list = new List<Ge3dPolyline>();
 			}
 			// formInters rebuilds the view with cleared marks, so the side 1 pass never sees the
 			// marks left by side 0.
@@ -326,7 +326,7 @@ namespace Dramelia
 					{
 						dz = -dz;
 					}
-					if (dx > dy && dx > dz)
+					if (dx >= dy && dx >= dz)
 					{
 						this.m_View.Sort(new XCoordinateComparer());
 					}
