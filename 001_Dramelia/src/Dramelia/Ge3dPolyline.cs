@@ -480,6 +480,10 @@ namespace Dramelia
             points.CopyTo(this.m_points, num4);
             if (flag) flags.CopyTo(this.m_flags, num4);
             if (flag2) weights.CopyTo(this.m_weights, num4);
+            else if (this.m_weights != null)
+            {
+                for (index = num4; index < length + num4; index++) this.m_weights[index] = 1.0;
+            }
         }
 
         public void addPoints(Ge3dPoint[] points, VertexType[] flags)
@@ -1119,6 +1123,8 @@ namespace Dramelia
             else if (hasWeights)
             {
                 m_weights = new double[capacity];
+                for (int i = 0; i < capacity; i++)
+                    m_weights[i] = 1.0;
             }
         }
 
@@ -1257,9 +1263,9 @@ namespace Dramelia
         {
             int index;
             VertexType[] flagArray = m_flags;
-            if (flagArray == null)
+            if (flagArray == null && m_holes == null)
                 return true;
-            for (index = 0; index < flagArray.Length; index++)
+            for (index = 0; flagArray != null && index < flagArray.Length; index++)
             {
                 if (flagArray[index] == VertexType.Bezier)
                     return false;
@@ -1292,9 +1298,9 @@ namespace Dramelia
         {
             int index;
             VertexType[] flagArray = m_flags;
-            if (flagArray == null)
+            if (flagArray == null && m_holes == null)
                 return true;
-            for (index = 0; index < flagArray.Length; index++)
+            for (index = 0; flagArray != null && index < flagArray.Length; index++)
             {
                 var num = flagArray[index];
                 if (num == VertexType.Bezier || num == VertexType.Fillet)
@@ -2370,13 +2376,12 @@ namespace Dramelia
             }
             else
             {
-                // A curved shape is exploded into exact pieces. _explode reads m_points, so the
-                // transformed copy is swapped in for that call and the stored array is put back
-                // right after.
-                Ge3dPoint[] pointArray2 = m_points;
-                m_points = pointArray;
-                List<Ge3dCurve> list = _explode();
-                m_points = pointArray2;
+                // A curved shape is exploded into exact pieces. The transformed copy is already
+                // skinned, so it is exploded through a separate polyline without skinning again.
+                Ge3dPolyline polyline2 = new Ge3dPolyline(pointArray, (m_flags != null) ? (VertexType[])m_flags.Clone() : null, m_weights, m_closed);
+                polyline2.normalizeEqualPoint();
+                List<Ge3dCurve> list = new List<Ge3dCurve>(pointArray.Length);
+                polyline2.ExplodeInto(list);
                 if (list == null)
                 {
                     return;
@@ -3538,7 +3543,8 @@ namespace Dramelia
             }
             else
             {
-                List<Ge3dCurve> list2 = this.explode();
+                List<Ge3dCurve> list2 = new List<Ge3dCurve>(this.m_points.Length);
+                ((Ge3dPolyline)this.applySkin()).ExplodeInto(list2);
                 index = 0;
                 if (index < list2.Count)
                 {
