@@ -42,7 +42,7 @@ namespace Dramelia
 
         /// <summary>
         /// op is 0 for difference, 1 for union and 2 for intersection. Returns null when either
-        /// solid is empty, when a non-union has disjoint boxes, when a side has no face with a
+        /// solid is empty, when an intersection has disjoint boxes, when a side has no face with a
         /// local frame, or when the outcome is empty.
         /// </summary>
         private static List<Ge3dCurve> calcSolid(List<Ge3dCurve> polyA, List<Ge3dCurve> polyB, int op, out int result)
@@ -66,7 +66,7 @@ namespace Dramelia
             }
             // Union carries on even with disjoint boxes, because the answer is then both solids
             // (code 0 leads to copying both).
-            if (op != 1 && boxA.intersectsOrTouches(boxB) == false)
+            if (op == 2 && boxA.intersectsOrTouches(boxB) == false)
             {
                 return null;
             }

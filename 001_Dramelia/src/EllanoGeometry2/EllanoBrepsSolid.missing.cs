@@ -91,21 +91,11 @@ namespace Dramelia.Ellano
             List<Ge3dCurve> a = faceCurves(), b = other.faceCurves();
             int result = 0;
             List<Ge3dCurve> faces = op == 0 ? Ge3dSetOperation.Diff(a, b, ref result) : op == 1 ? Ge3dSetOperation.Union(a, b, ref result) : Ge3dSetOperation.Inter(a, b, ref result);
-            if (faces == null && op == 0 && !boxOf(a).intersectsOrTouches(boxOf(b)))
-                faces = a; // nothing of a is taken away
             if (faces == null || faces.Count == 0)
                 return null;
             Ge3dSolid s = Ge3dSolid.FromCurves(faces);
             EllanoBrepsSolid k = s == null ? null : s.createEllanoBrepsSolid();
             return k == null ? null : new List<EllanoBrepsSolid> { k };
-        }
-
-        static Ge3dBox boxOf(List<Ge3dCurve> faces)
-        {
-            Ge3dBox box = new Ge3dBox();
-            foreach (Ge3dCurve c in faces)
-                c.boundingBox(box, null);
-            return box;
         }
 
         public List<EllanoBrepsSolid> setOpUnion(EllanoBrepsSolid other)
