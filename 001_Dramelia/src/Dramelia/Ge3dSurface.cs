@@ -73,7 +73,7 @@ namespace Dramelia
 			// intersecting, and a periodic one is opened in u and v first.
 			if (ellanoSurf1.isRationalBsplineSurface())
 			{
-				if (ellanoSurf1.isUPeriodic() && ellanoSurf1.isVPeriodic())
+				if (ellanoSurf1.isUPeriodic() || ellanoSurf1.isVPeriodic())
 					ellanoSurf1 = ((Ellano3dRationalBsplineSurface) ellanoSurf1).uOpened().vOpened();
 				ellanoSurf1 = ellanoSurf1.asEllano3dPolylineBoundedSurface(Tolerance2.Tol);
 			}
