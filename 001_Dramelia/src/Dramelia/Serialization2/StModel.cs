@@ -104,9 +104,9 @@ namespace Dramelia.StPL
                 if (dependents != null)
                 {
                     // Listeners run while this model's monitor is held. The monitor is reentrant,
-                    // so a listener that adds or removes dependents on the same thread changes the
-                    // set during this enumeration, and the enumeration then throws.
-                    foreach (IDependentListener listener in dependents)
+                    // so a listener may add or remove dependents on the same thread; the loop runs
+                    // over a copy of the set taken before any listener is called.
+                    foreach (IDependentListener listener in new List<IDependentListener>(dependents))
                     {
                         listener.update(evt);
                     }
