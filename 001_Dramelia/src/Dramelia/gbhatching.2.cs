@@ -296,8 +296,12 @@ namespace Dramelia
             pos.y = startY;
 
             double sy = 0.0;
-            // m_points is read without a null check, and loading an empty list sets it to null.
-            // The pattern therefore needs at least one point pair before it is expanded.
+            // m_points is null when no list was set or an empty list was loaded, and then there
+            // is nothing to draw.
+            if (m_points == null)
+            {
+                return;
+            }
             int pts_le = m_points.Length;
 
             // The bounds use a strict < against max, unlike the tile and brick loops, so a cell
