@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Dramelia.StPL;
 
 namespace Dramelia.Ellano
@@ -8,6 +9,8 @@ namespace Dramelia.Ellano
 	public partial class EllanoBrepsSolid : StObject, IDisposable
 	{
 		private unsafe SolidHandle* handle;
+
+		private int[] shareCount = new int[] { 1 };
 
 		/// <summary>Copy this object.</summary>
 		public new EllanoBrepsSolid Duplicate()
@@ -18,9 +21,18 @@ namespace Dramelia.Ellano
 		/// <summary>Clone this object.</summary>
 		public new EllanoBrepsSolid clone()
 		{
-			// The copy holds the same handle pointer, so both objects wrap one native solid;
-			// disposing one clears only its own field.
-			return (EllanoBrepsSolid)this.MemberwiseClone();
+			// The copy holds the same handle pointer and shares the owner count, so the native
+			// solid is released only when the last object wrapping it is disposed.
+			EllanoBrepsSolid copy = (EllanoBrepsSolid)this.MemberwiseClone();
+			Interlocked.Increment(ref copy.shareCount[0]);
+			return copy;
+		}
+
+		/// <summary>A copy made through Clone or Duplicate wraps the same handle, so it is one more owner.</summary>
+		public override StObject postCopy()
+		{
+			Interlocked.Increment(ref this.shareCount[0]);
+			return base.postCopy();
 		}
 
 		public unsafe EllanoBrepsSolid(SolidHandle* solid)
@@ -38,7 +50,10 @@ namespace Dramelia.Ellano
 			bool flag = ptr != null;
 			if (flag)
 			{
-				Module1.a(ptr);
+				if (Interlocked.Decrement(ref this.shareCount[0]) == 0)
+				{
+					Module1.a(ptr);
+				}
 				// Clearing the field makes a repeated ReleaseHandle or Dispose skip the native
 				// call, since the null check above then fails.
 				this.handle = null;
