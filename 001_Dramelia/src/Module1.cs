@@ -38,7 +38,7 @@ partial class Module1
                     hashSet.Add(vertexNo);
 
                 foreach (int edgeNo in face.edgeNumbers)
-                    border.Add(edgeNo);
+                    border?.Add(edgeNo);
 
                 if (face.hasLoop())
                 {
@@ -48,7 +48,7 @@ partial class Module1
                             hashSet.Add(loopVertexNo);
 
                         foreach (int loopEdgeNo in loop.edgeNumbers)
-                            border.Add(loopEdgeNo);
+                            border?.Add(loopEdgeNo);
                     }
                 }
             }
@@ -534,13 +534,9 @@ partial class Module1
 
         double length = start1.distance(ref end1);
         double startProjection = DotProductRelative(ref direction, ref start1, ref start2);
-        if (startProjection < 0.0)
-            startProjection = (0.0 - startProjection);
         double minProjection = startProjection;
 
         double endProjection = DotProductRelative(ref direction, ref start1, ref end2);
-        if (endProjection < 0.0)
-            endProjection = (0.0 - endProjection);
         double maxProjection = endProjection;
 
         if (startProjection > endProjection)
