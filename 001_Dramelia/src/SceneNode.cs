@@ -12,8 +12,9 @@ class SceneNode
         this.Geometry = geometry;
         this.Projection = projection;
         // When there are no points or no qualifying triangle, the matrix is null and the facing
-        // test below throws.
+        // test below is skipped.
         Transform = geometry.geometry3D.localToWorldMatrix();
+        if (Transform == null) return;
         Ge3dPoint eye;
         // In perspective the view direction runs from the eye to the node's origin; otherwise it
         // is the fixed direction from the eye to the sight point.
