@@ -1,6 +1,7 @@
 using Dramelia;
 using Dramelia.StPL;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -49,10 +50,9 @@ namespace speed
                             input.Close();
                             return result2;
                         }
-                        // The version is written with ToString and parsed with double.Parse, both
-                        // using the current culture, so a file is read back reliably only under a
-                        // culture with the same decimal separator.
-                        ModuleGlobals.LoadedVersion = double.Parse(binaryReader.ReadString());
+                        // The version is written with ToString under the writer's current culture,
+                        // so a comma decimal separator is normalised and the value parsed invariantly.
+                        ModuleGlobals.LoadedVersion = double.Parse(binaryReader.ReadString().Replace(',', '.'), CultureInfo.InvariantCulture);
                         if (ModuleGlobals.LoadedVersion < 0.01)
                         {
                             binaryReader.Close();
