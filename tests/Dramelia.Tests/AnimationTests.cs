@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Dramelia;
 using Xunit;
 
@@ -513,6 +514,14 @@ namespace Dramelia.Tests
             GbPathReplicator closed = Replicator(model, true, out GbGroup g2);
             Assert.Null(closed.doReplicate());
             Assert.Equal(1, closed.childCount);
+
+            // a path of no length, stepped with rounding type 2, still ends
+            GbPathReplicator flat = Replicator(model, false, out GbGroup g3);
+            Ge3dPoint none = V(0, 1, 1);
+            g3[0].transformBy(Ge3dMatrix.Scale(ref none));
+            flat.mode = 1;
+            flat.step_rounding_type = 2;
+            Assert.True(Task.Run(() => flat.doReplicate()).Wait(5000));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dramelia;
+using Dramelia.Ellano;
 using Xunit;
 
 namespace Dramelia.Tests
@@ -71,6 +72,9 @@ namespace Dramelia.Tests
             Ge2dPolyline l = Square(0, 0, 10);
             l.addPoint(new Ge2dPoint(5, 5));
             Assert.False(l.isConvex());
+            // a closed outline trimmed from 0.5 to 2.5 keeps both corners between
+            var ring = new Ellano2dPolyline(new List<EllanoPoint> { new Ellano2dPoint(0, 0), new Ellano2dPoint(4, 0), new Ellano2dPoint(4, 4), new Ellano2dPoint(0, 4) }, true);
+            Assert.Equal(4, Ge2dPolyline.FromEllano(Ellano2dTrimmedCurve.StartIncrease(ring, 0.5, 2.0)).pointCount);
         }
 
         // J5

@@ -482,6 +482,9 @@ namespace Dramelia.Tests
             List<Ge3dPolyline> whole = new Ge3dPolygonDivider(sq, Ge3dPlane.FromVector(ref far, ref xv, ref yv)).doDivide2Result();
             Assert.Single(whole);
             Assert.Equal(12, Math.Abs(whole[0].Area()), 9);
+            // and on the other side the whole outline is on side 1
+            Ge3dPoint beyond = Q(5, 0, 0);
+            Assert.Single(new Ge3dPolygonDivider(sq, Ge3dPlane.FromVector(ref beyond, ref xv, ref yv)).doDivide2Result());
         }
 
         [Fact]
