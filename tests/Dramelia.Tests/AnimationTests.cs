@@ -38,7 +38,6 @@ namespace Dramelia.Tests
             return hinge;
         }
 
-        // J26
         [Fact]
         public void JointPlaysAnimationAndDrivesSkin()
         {
@@ -80,7 +79,6 @@ namespace Dramelia.Tests
             Assert.True(curve.isUsed(hinge.objectID));
         }
 
-        // J27
         [Fact]
         public void SymbolMotionAndSwitch()
         {
@@ -120,7 +118,6 @@ namespace Dramelia.Tests
             Near(V(11, 2), box.p1);
         }
 
-        // J28
         [Fact]
         public void ParametricResizeRepeatAndPathCopies()
         {

@@ -45,7 +45,6 @@ namespace Dramelia.Tests
             Assert.Equal(y, p.y, 4);
         }
 
-        // J23
         [Fact]
         public void LinearDimensionInModelMeasuresAndBuildsLines()
         {
@@ -365,7 +364,6 @@ namespace Dramelia.Tests
             Assert.Equal("[30.75|30.00]", Shown(a));
         }
 
-        // J24
         [Fact]
         public void TextRowsCharactersAndLeaderLabel()
         {
@@ -513,7 +511,6 @@ namespace Dramelia.Tests
             Assert.Equal("ABCXYD", row.innerString);
         }
 
-        // J25
         [Fact]
         public void HatchedSquareDrawsInView()
         {

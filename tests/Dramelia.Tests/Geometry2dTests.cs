@@ -17,7 +17,6 @@ namespace Dramelia.Tests
             }, true);
         }
 
-        // J1
         [Fact]
         public void PointAngleAndMatrixMaths()
         {
@@ -30,7 +29,6 @@ namespace Dramelia.Tests
             Assert.Equal(Math.PI, GeAngle.Regulate(3 * Math.PI), 9);
         }
 
-        // J2
         [Fact]
         public void LineFootDistanceAndPlaneHit()
         {
@@ -46,7 +44,6 @@ namespace Dramelia.Tests
             Assert.Equal(1, Math.Abs(plane.distance(ref p)), 9);
         }
 
-        // J3
         [Fact]
         public void CircleThroughThreePointsIntersectsLine()
         {
@@ -58,7 +55,6 @@ namespace Dramelia.Tests
             Assert.Equal(Math.PI, c.Area(), 6);
         }
 
-        // J4
         [Fact]
         public void PolylineWithHoleAreaCentroidAndConvexity()
         {
@@ -77,7 +73,6 @@ namespace Dramelia.Tests
             Assert.Equal(4, Ge2dPolyline.FromEllano(Ellano2dTrimmedCurve.StartIncrease(ring, 0.5, 2.0)).pointCount);
         }
 
-        // J5
         [Fact]
         public void PointInRegionAndRegionsFromCurves()
         {
@@ -90,7 +85,6 @@ namespace Dramelia.Tests
             Assert.Equal(3, regions.Count);
         }
 
-        // J6
         [Fact]
         public void BooleansOnClosedPolylines()
         {
@@ -119,7 +113,6 @@ namespace Dramelia.Tests
             Assert.Equal(13.5708, Math.Abs(Ge2dSetOperation.Union(Rect(), circle.asPolyline(), ref result)[0].Area()), 4);
         }
 
-        // J7
         [Fact]
         public void OffsetPolylineAndEdge()
         {

@@ -68,7 +68,6 @@ namespace Dramelia.Tests
             return best;
         }
 
-        // J8
         [Fact]
         public void NurbsAndBezierEvaluateFlattenAndEdit()
         {
@@ -101,7 +100,6 @@ namespace Dramelia.Tests
             foreach (Ge3dPoint p in thru) { Ge3dPoint q = p; Assert.True(ic.distance(ref q) < 1e-6); }
         }
 
-        // J10
         [Fact]
         public void CurveTessellatesIntoBufferAndSegments()
         {
@@ -121,7 +119,6 @@ namespace Dramelia.Tests
             }
         }
 
-        // J11
         [Fact]
         public void NurbsSurfaceEvaluateEditAndTessellate()
         {
@@ -144,7 +141,6 @@ namespace Dramelia.Tests
             Assert.Equal(2, top, 2);
         }
 
-        // J13
         [Fact]
         public void PolyhedralBooleansInsideAndPlaneCut()
         {
@@ -193,7 +189,6 @@ namespace Dramelia.Tests
             Assert.Equal(1.0 / 6, box.setOpDifference(prism)[0].getVolume(), 6);
         }
 
-        // J14
         [Fact]
         public void MeshBuildCutAndPushPull()
         {
@@ -215,7 +210,6 @@ namespace Dramelia.Tests
             Assert.Equal(12, Volume(mesh.explode()), 9);
         }
 
-        // J15
         [Fact]
         public void ExtrudeLoftAndTriangleVolumes()
         {
@@ -253,7 +247,6 @@ namespace Dramelia.Tests
             Assert.Equal(1, cube.volumeWithPlane(new Ellano3dPlane(new Ellano3dPoint(c[0]), new Ellano3dPoint(Q(0, 0, 1)), new Ellano3dPoint(Q(1, 0, 0)))), 9);
         }
 
-        // J3
         [Fact]
         public void Circle3dThroughPointsEvaluateAndBox()
         {
@@ -278,7 +271,6 @@ namespace Dramelia.Tests
             Assert.Equal(2, box.height(), 6);
         }
 
-        // J4
         [Fact]
         public void Polyline3dEditNormalizeAndCentroid()
         {

@@ -26,7 +26,6 @@ namespace Dramelia.Tests
 
         static Ge3dPlane Plane(Ge3dPoint o, Ge3dPoint xv, Ge3dPoint yv) { return Ge3dPlane.FromVector(ref o, ref xv, ref yv); }
 
-        // J9
         [Fact]
         public void GenericCurveIntersectProjectSplitAreaInside()
         {
@@ -132,7 +131,6 @@ namespace Dramelia.Tests
             Assert.Null(new Ge3dCircle(new Ge3dMatrix(), 2.0, true).divisionBy(xz));
         }
 
-        // J12
         [Fact]
         public void SolidFromFacesVolumeBooleansAndSlice()
         {
@@ -211,7 +209,6 @@ namespace Dramelia.Tests
             Assert.Null(a.slice(new Ge3dNurbsSurface(cp)));
         }
 
-        // J37
         [Fact]
         public void KernelStartsAndMapsGeometryToManagedClasses()
         {
@@ -283,7 +280,7 @@ namespace Dramelia.Tests
             Assert.Equal("0-2 5-6", string.Join(" ", ends));
         }
 
-        // J10: a Fillet vertex expands to the arc through it, its two ends given once, by the
+        // A Fillet vertex expands to the arc through it, its two ends given once, by the
         // neighbouring vertices: the D-shape (0,0) (1,1) (2,0) is a half unit circle about (1,0)
         [Fact]
         public void FilletVertexExpandsToItsArc()
@@ -305,7 +302,7 @@ namespace Dramelia.Tests
             }
         }
 
-        // J9: the pieces of a split NURBS curve run on 0..1, as middlePoint (t = 0.5) reads them:
+        // The pieces of a split NURBS curve run on 0..1, as middlePoint (t = 0.5) reads them:
         // the parabola (0,0) (1,2) (2,0) meets y = 0.75 at t = 1/4 and 3/4
         [Fact]
         public void SplitNurbsPiecesRunOnZeroToOne()

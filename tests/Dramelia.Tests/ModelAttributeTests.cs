@@ -30,7 +30,6 @@ namespace Dramelia.Tests
             return box;
         }
 
-        // J21
         [Fact]
         public void PenBrushAndMaterialResolveByLayerAndByClass()
         {
@@ -138,7 +137,6 @@ namespace Dramelia.Tests
             Assert.Equal(Color.Green.ToArgb(), e.drawingMaterial(rc).diffuse.ToArgb());
         }
 
-        // J22
         [Fact]
         public void MoveRotateScaleMirrorAndGripEdit()
         {
@@ -228,7 +226,6 @@ namespace Dramelia.Tests
             Assert.Equal(0.75, c.position.Translation.y, 9);
         }
 
-        // J29
         [Fact]
         public void LightsImagesReportsAndTagsSaveAndLoad()
         {

@@ -37,7 +37,6 @@ namespace Dramelia.Tests
             }
         }
 
-        // J16
         [Fact]
         public void ModelTreeCopyMergeAndPurge()
         {
@@ -64,7 +63,6 @@ namespace Dramelia.Tests
             Assert.Equal(0, model.bitmapList.childCount);
         }
 
-        // J17
         [Fact]
         public void ModelSavesAndLoadsBack()
         {
@@ -80,7 +78,6 @@ namespace Dramelia.Tests
             Assert.Equal(2, c.radius, 9);
         }
 
-        // J19
         [Fact]
         public void BlockFromObjectsInsertedAndExploded()
         {
@@ -99,7 +96,6 @@ namespace Dramelia.Tests
             Assert.Equal(14, box.p1.x, 9);
         }
 
-        // J28
         [Fact]
         public void GroupAndPathCopiesExplode()
         {
@@ -116,7 +112,6 @@ namespace Dramelia.Tests
             Assert.Equal(7, g.explode().Count); // the path too: nested composites flatten
         }
 
-        // J20
         [Fact]
         public void SelectionAddXorTransformDelete()
         {

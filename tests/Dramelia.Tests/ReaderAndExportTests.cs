@@ -20,7 +20,6 @@ namespace Dramelia.Tests
             return ((LispList)list).ToList();
         }
 
-        // J36
         [Fact]
         public void LispTextReadsIntoObjectsAndSystemVariables()
         {
@@ -210,7 +209,6 @@ namespace Dramelia.Tests
             return v;
         }
 
-        // J38
         [Fact]
         public void ShrinkWrapCubeGivesClosedMesh()
         {
@@ -290,7 +288,6 @@ namespace Dramelia.Tests
             return string.Join(" ", points.Select(p => p.x + "," + p.y + "," + p.z));
         }
 
-        // J39
         [Fact]
         public unsafe void SkpExportAndLoad()
         {
@@ -394,7 +391,6 @@ namespace Dramelia.Tests
             Assert.InRange(ExportAndLoadAreas(model, circle, red).Single(), 12.4, 4 * Math.PI);
         }
 
-        // J40
         [Fact]
         public void SceneGraphSavesAndExports()
         {

@@ -9,7 +9,6 @@ namespace Dramelia.Tests
 {
     public class SpeedTests
     {
-        // J18
         [Fact]
         public void BlockFileSavesLoadsAndReloads()
         {

@@ -45,7 +45,6 @@ namespace Dramelia.Tests
             Assert.Equal(z, p.z, 6);
         }
 
-        // J30
         [Fact]
         public void ViewProjectsFitsAndPicks()
         {
@@ -66,7 +65,6 @@ namespace Dramelia.Tests
             Assert.Null(view.pick(model.currentGroup, new Point(300, 300), new Point(302, 302)));
         }
 
-        // J31
         [Fact]
         public void ModelDrawsIntoGraphicsAndGlContexts()
         {
@@ -103,7 +101,6 @@ namespace Dramelia.Tests
             }
         }
 
-        // J32
         [Fact]
         public void CommandStepsPerMousePressAndEnds()
         {
@@ -125,7 +122,6 @@ namespace Dramelia.Tests
             Assert.Null(cmd.controller);
         }
 
-        // J33
         [Fact]
         public void TextureMakesFrontFaceUvsAndGlPixels()
         {
@@ -151,7 +147,6 @@ namespace Dramelia.Tests
                 Assert.Equal(new[] { 4, 8 }, new[] { gl.width, gl.height });
         }
 
-        // J34
         [Fact]
         public void CompressContextSharesEqualItems()
         {
@@ -161,7 +156,6 @@ namespace Dramelia.Tests
             Assert.Equal(2, cc.points.Count);
         }
 
-        // J35
         [Fact]
         public void RenderSettingsDuplicateIsDeep()
         {
