@@ -339,8 +339,8 @@ namespace Dramelia
 
 					double delta = computeDelta(totalLength);
 
-					// createReplicated has already added r, so listCount still counts r itself,
-					// which is subtracted here to get the number of source children.
+					// listCount counts all descendants, r included; r has no copies yet. equals_path
+					// takes r's copies off the same count later, so the two sides match.
 					r.SourceCount = listCount - r.listCount;
 					r.Mode = m_mode;
 					r.Count = m_count;
