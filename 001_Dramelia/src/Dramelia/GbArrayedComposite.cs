@@ -207,9 +207,9 @@ namespace Dramelia
                 System.Diagnostics.Trace.WriteLine("■■■リンクがあるオブジェクトが登録された。■■■");
             }
             m_list.Add(o);
-            // xt is the child's position in m_list; after Add the new child is last, so its
+            // m_listIndex is the child's position in m_list; after Add the new child is last, so its
             // position is Count - 1.
-            o.xt = m_list.Count - 1;
+            o.m_listIndex = m_list.Count - 1;
             o.model = model;
             o.m_parent = this;
         }
@@ -245,8 +245,8 @@ namespace Dramelia
                 for (int i = 0; i < count; ++i)
                 {
                     // Every remaining child is renumbered, because the removed object's position
-                    // is not taken from its xt.
-                    m_list[i].xt = i;
+                    // is not taken from its m_listIndex.
+                    m_list[i].m_listIndex = i;
                 }
             }
             return ret;
@@ -279,7 +279,7 @@ namespace Dramelia
                 // the items now at 2 through 5.
                 for (int i = index; i < count; ++i)
                 {
-                    m_list[i].xt = i;
+                    m_list[i].m_listIndex = i;
                 }
                 p.model = model;
                 p.m_parent = this;
@@ -341,12 +341,12 @@ namespace Dramelia
         public virtual void sort(Comparison<GbObject> comparison)
         {
             // Positions are rebuilt afterward because List.Sort moves the children without
-            // touching xt. Its ordering of equal elements is not guaranteed to stay the same.
+            // touching m_listIndex. Its ordering of equal elements is not guaranteed to stay the same.
             this.m_list.Sort(comparison);
 
             for (int i = 0, count = this.m_list.Count; i < count; ++i)
             {
-                this.m_list[i].xt = i;
+                this.m_list[i].m_listIndex = i;
             }
         }
 
@@ -454,10 +454,10 @@ namespace Dramelia
             int count = m_list.Count;
             if (index >= 0 && index < count)
             {
-                // Only the new object's xt is set. Its parent and model, and the replaced object,
+                // Only the new object's m_listIndex is set. Its parent and model, and the replaced object,
                 // are left as they are.
                 m_list[index] = o;
-                o.xt = index;
+                o.m_listIndex = index;
             }
         }
 
@@ -1064,7 +1064,7 @@ namespace Dramelia
         public List<GbObject> list()
         {
             // Returns the live list itself; adding, removing or reordering through it bypasses the
-            // xt, parent and model upkeep done by add, insert and remove.
+            // m_listIndex, parent and model upkeep done by add, insert and remove.
             return m_list;
         }
 
@@ -1076,7 +1076,7 @@ namespace Dramelia
         /// </param>
         public void setList(List<GbObject> o)
         {
-            // The new list is used as given; its children's xt, parent and model are not updated.
+            // The new list is used as given; its children's m_listIndex, parent and model are not updated.
             m_list = o;
         }
 

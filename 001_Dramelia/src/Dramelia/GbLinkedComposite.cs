@@ -9,7 +9,7 @@ using Dramelia.StPL;
 namespace Dramelia;
 
 /// <summary>
-/// Group node that keeps its children in a LinkedList. Each child stores its own list node in xu
+/// Group node that keeps its children in a LinkedList. Each child stores its own list node in m_listNode
 /// and its parent in m_parent, so remove and insert-before use that node directly instead of
 /// searching.
 /// </summary>
@@ -198,8 +198,8 @@ public class GbLinkedComposite : GbComposite
 			}
 			LinkedListNode<GbObject> linkedListNode = m_list.AddLast(o);
 			o.model = model;
-			// xu must hold the node just created, because remove and insert(o, p) rely on it.
-			o.xu = linkedListNode;
+			// m_listNode must hold the node just created, because remove and insert(o, p) rely on it.
+			o.m_listNode = linkedListNode;
 			o.m_parent = this;
 			flag = true;
 		}
@@ -229,10 +229,10 @@ public class GbLinkedComposite : GbComposite
 		try
 		{
 			@lock = lock2;
-			LinkedListNode<GbObject> xu = o.xu;
-			// xu must be a node of this list. LinkedList.Remove throws for a null node or one
+			LinkedListNode<GbObject> node = o.m_listNode;
+			// m_listNode must be a node of this list. LinkedList.Remove throws for a null node or one
 			// owned by another list.
-			m_list.Remove(xu);
+			m_list.Remove(node);
 			flag = true;
 		}
 		finally
@@ -268,12 +268,12 @@ public class GbLinkedComposite : GbComposite
 					p.unlink();
 					Trace.WriteLine("■■■リンクがあるオブジェクトが登録された。■■■");
 				}
-				LinkedListNode<GbObject> xu = gbObject.xu;
+				LinkedListNode<GbObject> node = gbObject.m_listNode;
 				// AddBefore gives p the requested position and shifts the old child up by one. For
 				// example, A,B,C with insert(1, P) gives A,P,B,C.
-				LinkedListNode<GbObject> xu2 = m_list.AddBefore(xu, p);
+				LinkedListNode<GbObject> newNode = m_list.AddBefore(node, p);
 				p.model = model;
-				p.xu = xu2;
+				p.m_listNode = newNode;
 				p.m_parent = this;
 			}
 			flag = true;
@@ -304,10 +304,10 @@ public class GbLinkedComposite : GbComposite
 				p.unlink();
 				Trace.WriteLine("■■■リンクがあるオブジェクトが登録された。■■■");
 			}
-			LinkedListNode<GbObject> xu = o.xu;
-			LinkedListNode<GbObject> xu2 = m_list.AddBefore(xu, p);
+			LinkedListNode<GbObject> node = o.m_listNode;
+			LinkedListNode<GbObject> newNode = m_list.AddBefore(node, p);
 			p.model = model;
-			p.xu = xu2;
+			p.m_listNode = newNode;
 			p.m_parent = this;
 			flag = true;
 		}
@@ -337,9 +337,9 @@ public class GbLinkedComposite : GbComposite
 				p.unlink();
 				Trace.WriteLine("■■■リンクがあるオブジェクトが登録された。■■■");
 			}
-			LinkedListNode<GbObject> xu = m_list.AddFirst(p);
+			LinkedListNode<GbObject> node = m_list.AddFirst(p);
 			p.model = model;
-			p.xu = xu;
+			p.m_listNode = node;
 			p.m_parent = this;
 			flag = true;
 		}
@@ -985,7 +985,7 @@ public class GbLinkedComposite : GbComposite
 
 	/// <summary>
 	/// Returns the live list, not a copy. Changes made through it bypass the global lock and the
-	/// children's xu and m_parent.
+	/// children's m_listNode and m_parent.
 	/// </summary>
 	public LinkedList<GbObject> list()
 	{
@@ -993,7 +993,7 @@ public class GbLinkedComposite : GbComposite
 	}
 
 	/// <summary>
-	/// The children's xu and m_parent are not updated here.
+	/// The children's m_listNode and m_parent are not updated here.
 	/// </summary>
 	public void setList(LinkedList<GbObject> o)
 	{

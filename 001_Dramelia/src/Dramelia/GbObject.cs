@@ -29,9 +29,9 @@ namespace Dramelia
         // 再構築フラグ
         protected bool m_rebuild;
         // 連結リストの親の中のノード
-        protected internal LinkedListNode<GbObject> xu;
+        protected internal LinkedListNode<GbObject> m_listNode;
         // 配列の親の中の位置
-        protected internal int xt = -1;
+        protected internal int m_listIndex = -1;
         // レンダリングキャッシュ (ネイティブ)
         protected internal ap* a;
         // シーングラフ用の変換行列
@@ -58,8 +58,8 @@ namespace Dramelia
             m_objectID = new GbObjectID();
             m_objectID.m_object = this;
             m_parent = null;
-            xu = null;
-            xt = -1;
+            m_listNode = null;
+            m_listIndex = -1;
             a = null;
             sgTransform3D = null;
             if (m_xdata != null)
@@ -100,7 +100,7 @@ namespace Dramelia
 
         public virtual bool rebuild { get { return m_rebuild; } set { m_rebuild = value; } }
 
-        public int listIndex { get { return xt; } }
+        public int listIndex { get { return m_listIndex; } }
 
         public List<GbSkin> skins { get { return m_skins; } set { m_skins = value; } }
 
@@ -190,8 +190,8 @@ namespace Dramelia
             if (p != null)
                 p.remove(this);
             m_parent = null;
-            xu = null;
-            xt = -1;
+            m_listNode = null;
+            m_listIndex = -1;
         }
 
         // Detaches this object; its ID keeps pointing at it (the selection updates removed
@@ -242,8 +242,8 @@ namespace Dramelia
 
         public GbObject prev()
         {
-            if (xu != null)
-                return xu.Previous == null ? null : xu.Previous.Value;
+            if (m_listNode != null)
+                return m_listNode.Previous == null ? null : m_listNode.Previous.Value;
             if (m_parent != null)
             {
                 int i = m_parent.indexOf(this);
@@ -255,8 +255,8 @@ namespace Dramelia
 
         public GbObject next()
         {
-            if (xu != null)
-                return xu.Next == null ? null : xu.Next.Value;
+            if (m_listNode != null)
+                return m_listNode.Next == null ? null : m_listNode.Next.Value;
             if (m_parent != null)
             {
                 int i = m_parent.indexOf(this);
@@ -848,10 +848,10 @@ namespace Dramelia
                     id.Dispose();
                 m_objectID = null;
                 // Leave the parent's list (refused while the parent disposes all its children).
-                if (m_parent != null && (xu != null ? xu.List != null && ReferenceEquals(xu.Value, this) : !(m_parent is GbLinkedComposite)))
+                if (m_parent != null && (m_listNode != null ? m_listNode.List != null && ReferenceEquals(m_listNode.Value, this) : !(m_parent is GbLinkedComposite)))
                     m_parent.remove(this);
                 m_parent = null;
-                xu = null;
+                m_listNode = null;
                 a = null;
             }
         }
