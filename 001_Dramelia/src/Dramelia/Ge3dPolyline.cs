@@ -2377,11 +2377,9 @@ namespace Dramelia
             else
             {
                 // A curved shape is exploded into exact pieces. The transformed copy is already
-                // skinned, so it is exploded through a separate polyline without skinning again.
-                Ge3dPolyline polyline2 = new Ge3dPolyline(pointArray, (m_flags != null) ? (VertexType[])m_flags.Clone() : null, m_weights, m_closed);
-                polyline2.normalizeEqualPoint();
-                List<Ge3dCurve> list = new List<Ge3dCurve>(pointArray.Length);
-                polyline2.ExplodeInto(list);
+                // skinned, so it is exploded through a polyline that belongs to no object and so
+                // has no skin to apply again.
+                List<Ge3dCurve> list = new Ge3dPolyline(pointArray, m_flags, m_weights, m_closed)._explode();
                 if (list == null)
                 {
                     return;
