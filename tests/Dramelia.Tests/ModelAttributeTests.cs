@@ -224,6 +224,11 @@ namespace Dramelia.Tests
             Ge2dCircle c = (Ge2dCircle)arc.curve2D;
             Assert.Equal(1.25, c.radius, 9); // centre (0, 0.75): 1 + 0.75² = 1.25²
             Assert.Equal(0.75, c.position.Translation.y, 9);
+            // An arc from 30 to 120 degrees reaches the next quadrant, so its stretch box is the
+            // upper half box: its left side stays and the radius grows by half the stretch.
+            Ge2dCircle upper = Ge2dCircle.Arc(new Ge2dPoint(Math.Sqrt(3) / 2, 0.5), new Ge2dPoint(0, 1), new Ge2dPoint(-0.5, Math.Sqrt(3) / 2));
+            Assert.True(upper.parametric(new GbParametricParam { baseCoord = 0.5, value = 1, direction = 0, sideFlag = 1 }));
+            Assert.Equal(1.5, upper.radius, 9);
         }
 
         [Fact]

@@ -140,6 +140,9 @@ namespace Dramelia.Tests
                     byte[] px = new byte[12];
                     for (int i = 0; i < 12; i++) px[i] = gl.pixels[i];
                     Assert.Equal(new byte[] { 0, 0, 255, 255, 255, 255, 255, 0, 0, 0, 255, 0 }, px);
+                    // A copy owns its pixels and bitmap, so both can be disposed.
+                    using (GlTexture copy = gl.Duplicate())
+                        Assert.True(copy.pixels != gl.pixels && copy.pixels[2] == 255 && copy.bitmap != gl.bitmap);
                 }
             }
             // Sides that are not powers of two grow to the next one up.

@@ -2532,8 +2532,9 @@ namespace Dramelia
 			}
 			else
 			{
+				// One quadrant: both ends in it, or the end on the axis that closes it.
 				int value3 = (int)num - (int)num2;
-				bool flag2 = ((value3 < 0) ? (-value3) : value3) <= 1;
+				bool flag2 = value3 == 0 || num2 == (int)num + 1;
 				if (flag2)
 				{
 					bool flag3 = num >= 0.0 && num < 1.0;

@@ -429,10 +429,10 @@ namespace Dramelia
                 array[i] = ((Dramelia.Ellano.Ellano3dIntersectionPoint)list[i]).parameter.X;
             }
             Dramelia.Ellano.EllanoParameterSection ellanoParameterSection = ellanoCurve.parameterSection();
-            // Cut parameters are sorted against the direction of travel as the code stands:
-            // descending when the section increases, ascending when it decreases. Each trimmed
-            // piece runs from the previous cut to the next one, and the last runs to the section
-            // end.
+            // Cut parameters are sorted along the direction of travel (each comparer sorts the
+            // other way from its name): ascending when the section increases, descending when it
+            // decreases. Each trimmed piece runs from the previous cut to the next one, and the
+            // last runs to the section end.
             if (ellanoParameterSection.increase < 0.0)
             {
 				Array.Sort(array, new AscendingDoubleComparer());

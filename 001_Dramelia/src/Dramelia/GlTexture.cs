@@ -31,6 +31,25 @@ namespace Dramelia
             return (GlTexture)MemberwiseClone();
         }        
 
+        /// <summary>
+        /// A copy gets its own pixel buffer, and its own bitmap where the original owns one, so
+        /// disposing both frees each once.
+        /// </summary>
+        public override StObject postCopy()
+        {
+            base.postCopy();
+            if (pixels != null)
+            {
+                ulong size = (ulong)(width * height * components);
+                byte* own = (byte*)Module1.c(size);
+                Buffer.MemoryCopy(pixels, own, (long)size, (long)size);
+                pixels = own;
+            }
+            if (isDisposeBitmap && bitmap != null)
+                bitmap = (Bitmap)bitmap.Clone();
+            return this;
+        }
+
         public GlTexture(Bitmap bitmap)
         {
             init();
