@@ -66,7 +66,7 @@ namespace Dramelia.Tests
             MethodInfo query = typeof(Ge3dSetOperation).GetMethod("query_polyHole", BindingFlags.NonPublic | BindingFlags.Static);
             query.Invoke(null, new object[] { new List<Ge2dPolyline> { outer } });
             Assert.Equal(1, outer.holeCount);
-            Assert.Equal(3, Math.Abs(outer.holes[0].Area()), 6);
+            Assert.Equal(31, Math.Abs(outer.holes[0].Area()), 6);
         }
     }
 }

@@ -765,7 +765,7 @@ namespace Dramelia
         }
 
         /// <summary>
-        /// Merges pairs of overlapping holes of each polygon when their difference is one polygon
+        /// Merges pairs of overlapping holes of each polygon when their union is one polygon
         /// without holes.
         /// </summary>
         private static void query_polyHole(List<Ge2dPolyline> detPlgon)
@@ -801,7 +801,7 @@ namespace Dramelia
                         }
 
                         int qw = 0;
-                        var rlps = Ge2dSetOperation.Diff(itm, it, ref qw);
+                        var rlps = Ge2dSetOperation.Union(itm, it, ref qw);
 
                         if (rlps == null || rlps.Count != 1 || rlps[0].hasHole())
                         {
