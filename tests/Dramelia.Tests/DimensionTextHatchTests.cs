@@ -472,6 +472,13 @@ namespace Dramelia.Tests
             mi.seek(1, 0);
             mi.prev();
             Near(mi.topleft(), 0, 0);
+            // Stepping back within a row takes off the width of the character stepped over.
+            mixed.setFontSize(9, 1, 0);
+            mi.seek(1, 0);
+            Ge3dPoint rowStart = mi.topleft();
+            mi.next();
+            mi.prev();
+            Near(mi.topleft(), rowStart.x, rowStart.y);
             GbTextIterator none = new GbTextIterator(GbText.New());
             none.last();
             Assert.True(none.done());

@@ -20,16 +20,15 @@ namespace Dramelia
 
         public override unsafe void createSGLines(GlRenderingContext rc, GbGraphicsWork buffer, GraphicsPen pen)
         {
-            // The shared line buffer starts empty so the size read after expand reflects only this
-            // sweep.
-            SGSceneGraph.SetLineBufferSize(0ul);
-
             // Both global locks are taken in this order. Other code taking them together must use
             // the same order.
             using (new Lock(StObject.GlobalLocker))
             {
                 using (new Lock(StObject.GlobalLocker2))
                 {
+                    // The shared line buffer starts empty so the size read after expand reflects
+                    // only this sweep; the reset is under the locks that guard its filling.
+                    SGSceneGraph.SetLineBufferSize(0ul);
                     double pixelAccuracy = rc.projection.m_pixelAccuracy;
                     m_geometry.expand(buffer, 0, pixelAccuracy);
 

@@ -141,12 +141,12 @@ namespace Dramelia
                         double objChWdMM;
                         if (this.pText.isVertical())
                         {
-                            double objChWdMM1 = objectChar().calcWidthMM() + objectChar().calcSpaceMM();
+                            double objChWdMM1 = objectRow().objectChar(this.m_pos.X - 1).calcWidthMM() + objectRow().objectChar(this.m_pos.X - 1).calcSpaceMM();
                             this.m_topleft.y += objChWdMM1;
                         }
                         else
                         {
-                            objChWdMM = objectChar().calcWidthMM() + objectChar().calcSpaceMM();
+                            objChWdMM = objectRow().objectChar(this.m_pos.X - 1).calcWidthMM() + objectRow().objectChar(this.m_pos.X - 1).calcSpaceMM();
                             this.m_topleft.x -= objChWdMM;
                         }
                         int num = this.m_pos.X - 1;

@@ -366,7 +366,8 @@ namespace Dramelia
             EllanoCurve curve = profile.asEllanoCurve();
             EllanoCurve curve2 = sweepPath1.asEllanoCurve();
             EllanoCurve curve3 = sweepPath2.asEllanoCurve();
-            // When the rails differ in closure, the closed one is opened so both rails match.
+            // When the rails differ in closure, the closed one is opened so both rails match, and
+            // the sweep is closed only when both rails are.
             if (sweepPath1.closed != sweepPath2.closed)
             {
                 if (sweepPath1.closed)
@@ -378,7 +379,7 @@ namespace Dramelia
                     curve3 = curve3.asEllanoRationalBspline().opened();
                 }
             }
-            Ellano3dRationalBsplineSurface surface = Ellano3dRationalBsplineSurface.Sweep2Rail(curve, curve2, curve3, sweepPath1.closed);
+            Ellano3dRationalBsplineSurface surface = Ellano3dRationalBsplineSurface.Sweep2Rail(curve, curve2, curve3, sweepPath1.closed && sweepPath2.closed);
             if (surface == null)
             {
                 return null;
