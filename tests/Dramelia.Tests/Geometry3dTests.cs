@@ -784,6 +784,12 @@ namespace Dramelia.Tests
             // the notch's top and bottom joined the old ones into 2x2 faces
             Assert.Equal(4, Math.Abs(FaceAt(prism, p => Math.Abs(p.z - 1) < 1e-9).getPolyline3D().Area()), 9);
             Assert.Equal(4, Math.Abs(FaceAt(prism, p => Math.Abs(p.z) < 1e-9).getPolyline3D().Area()), 9);
+            // moving the step at z=1 up by 5 stops at 1, where the end face's corner (1.5,2) overhangs it
+            var s = new Ge3dPolyline(new[] { Q(0, 0, 0), Q(2, 0, 0), Q(2, 0, 1), Q(1, 0, 1), Q(0.8, 0, 2), Q(1.5, 0, 2), Q(1.5, 0, 3), Q(0, 0, 3) }, true);
+            Ge3dMesh step = Ge3dMesh.FromCurves(new Ge3dExtrude(s, Q(0, 1, 0)).explode(), false);
+            Ge3dPoint up = Q(0, 0, 5);
+            Assert.True(FaceAt(step, p => Math.Abs(p.z - 1) < 1e-9).adjustMovingDistance(new GlRenderingContext(new GbView { model = new GbModel() }), ref up, 1));
+            Assert.Equal(1, up.z, 9);
         }
 
         [Fact]
