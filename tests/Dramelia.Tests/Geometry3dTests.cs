@@ -530,6 +530,11 @@ namespace Dramelia.Tests
             Ge3dMesh tet = Ge3dMesh.FromIndexedFaceSet(set, false);
             Assert.Equal(6, tet.edges.Count);
             Assert.Equal(1.0 / 6, Volume(tet.explode()), 9);
+            // aligning a strip to its face at x 3..4 turns all the others, the far end at x 0..1 too
+            Func<double, Ge3dCurve> cw = k => new Ge3dPolyline(new[] { Q(k, 0, 0), Q(k, 1, 0), Q(k + 1, 1, 0), Q(k + 1, 0, 0) }, true);
+            Ge3dMesh strip = Ge3dMesh.FromCurves(new List<Ge3dCurve> { cw(0), cw(1), cw(2), cw(4), new Ge3dPolyline(new[] { Q(3, 0, 0), Q(4, 0, 0), Q(4, 1, 0), Q(3, 1, 0) }, true) }, false);
+            strip.adjustAroundFaceClockwise(strip.faces[4]);
+            Assert.All(strip.faces, f => Assert.Equal(1, f.getPolyline3D().Area(), 9));
         }
 
         [Fact]

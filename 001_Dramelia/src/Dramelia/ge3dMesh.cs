@@ -2412,7 +2412,7 @@ namespace Dramelia
 						{
 							if (f.m_ppFlag == 1)
 							{
-								real = _adjustAroundFaceClockwise(f);
+								real |= _adjustAroundFaceClockwise(f);
 							}
 						}
 					}
