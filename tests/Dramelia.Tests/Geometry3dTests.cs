@@ -535,6 +535,7 @@ namespace Dramelia.Tests
             Ge3dMesh strip = Ge3dMesh.FromCurves(new List<Ge3dCurve> { cw(0), cw(1), cw(2), cw(4), new Ge3dPolyline(new[] { Q(3, 0, 0), Q(4, 0, 0), Q(4, 1, 0), Q(3, 1, 0) }, true) }, false);
             strip.adjustAroundFaceClockwise(strip.faces[4]);
             Assert.All(strip.faces, f => Assert.Equal(1, f.getPolyline3D().Area(), 9));
+            Assert.All(strip.faces, f => Assert.Equal(1, f.getVector().z, 9));
         }
 
         [Fact]

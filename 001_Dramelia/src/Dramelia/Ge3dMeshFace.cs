@@ -894,9 +894,10 @@ namespace Dramelia
 				}
 			}
 
-			// The cached outline and UVs are reversed in place rather than discarded.
+			// The cached outline, UVs and plane are reversed in place rather than discarded.
 			if(_pline!=null) _pline.reversed();
 			if(_plineUVs!=null) _plineUVs.reversed();
+			if(_plane!=null) _plane.reversed();
 			checkStartVertex();
 		}
 
